@@ -1,0 +1,389 @@
+using System;
+using System.Drawing;
+using Microsoft.DirectX;
+using Microsoft.DirectX.Direct3D;
+using System.Collections;
+
+namespace Hexcentric
+{
+    public class CScoreMode : CRunGame
+    {
+        CRemovalEvents m_clStoreRemEvents = null;
+        CScoreObj m_clScoreObj = null;
+        CShowEndLevelStats.CAccumulatedStats m_clAccumulatedStats = null;
+        CChallangeManager m_clChallangeM = null;
+
+
+        CShowEndLevelStats m_clShowEndLevelStats = null;
+
+        public CScoreMode()
+        {
+            m_clStoreRemEvents = new CRemovalEvents();
+            m_eMode = Hexcentric.CRunGame.EGameType.ScoreMode;
+            m_clAccumulatedStats = new CShowEndLevelStats.CAccumulatedStats();
+        }
+
+        public override void StartGame()
+        {
+            m_clStatsDisplayM.GSShowFlash = false;
+            m_dlCurrUpdate              = new DUpdateFunction(StartOnInput);
+            StartLevelDesc();
+            m_clScoreObj.ResetStoredScore();
+            m_clStatsDisplayM.SetScore(m_clScoreObj.GSCurrentScore);
+            m_clStatsDisplayM.SCompleteness = 0;
+        }
+
+        private void StartOnInput()
+        {
+            if(!m_clInputObject.InputStored())
+                return;
+
+            m_clAccumulatedStats.Reset();
+            //state if not compressed      
+            m_dlRender             = new DRenderFunc(RenderGameRunning);
+            m_clChallangeM.RestartAll();
+            m_clBoardHandler.GSRemovalEvents = m_clStoreRemEvents;
+
+            //reset the stack holding all the update states
+            while(0 != m_clUpdateStates.Count)
+                m_clUpdateStates.Pop();
+
+            m_clGameTimer.Restart();
+            m_clStoreRemEvents.Reset();
+
+            RunStartState();
+        }
+
+        private void StartLose()
+        {
+            m_dlRender             = new DRenderFunc(this.RenderLose);
+            m_clWinLoseDisplay.StartWinLose(false);
+            m_clBoardHandler.StartBoardEnd(CBaseBoard.ETraversalMethod.RowLRTB); 
+            m_dlCurrUpdate         = new DUpdateFunction(this.UpdateLose);
+            m_bAllowPause          = false;
+            m_clAppVals.StoreScore(m_clScoreObj.GSCurrentScore, m_eMode);
+        }
+
+        private void StartWin()
+        {
+            m_dlRender            = new DRenderFunc(this.RenderWin);
+            m_clWinLoseDisplay.StartWinLose(true);
+            m_dlCurrUpdate        = new DUpdateFunction(this.UpdateWin);
+            m_bAllowPause         = false;
+            m_clBoardHandler.StartBoardEnd(CBaseBoard.ETraversalMethod.ColLRTB);       
+
+            m_clShowEndLevelStats.Start(m_clAccumulatedStats);
+        }
+
+        private void UpdateLose()
+        {
+            m_clBoardHandler.Update();
+            if(m_clWinLoseDisplay.Update(m_clGameTimer.EllapsedTime()) && m_clInputObject.InputStored())
+            {
+                StartGame();
+            }
+
+            m_clInputObject.ClearStoredInputs();
+        }
+
+        private void UpdateWin()
+        {
+            m_clBoardHandler.Update();
+
+            if(m_clWinLoseDisplay.GFinished)
+                m_clShowEndLevelStats.Update(m_clGameTimer.EllapsedTime());
+            
+            if(m_clWinLoseDisplay.Update(m_clGameTimer.EllapsedTime()) && m_clInputObject.InputStored())
+            {
+                m_bLoadRequired = true;
+            }
+
+            m_clInputObject.ClearStoredInputs();
+        }
+
+        private void RenderWin(Device clD3D)
+        {
+            base.Render(clD3D);
+            m_clStatsDisplayM.RenderScore(clD3D);
+
+            m_clSpriteM.Begin();
+            if(!m_clWinLoseDisplay.GFinished)
+                m_clWinLoseDisplay.Render(m_clSpriteM.GSprite);
+            else
+                m_clShowEndLevelStats.Render(m_clSpriteM.GSprite);
+
+            m_clSpriteM.End();
+
+            if(m_clWinLoseDisplay.GFinished)
+                m_clShowEndLevelStats.Render(clD3D);
+        }
+
+        private void RenderLose(Device clD3D)
+        {
+            base.Render(clD3D);
+            m_clStatsDisplayM.RenderScore(clD3D);
+
+            m_clSpriteM.Begin();
+            m_clWinLoseDisplay.Render(m_clSpriteM.GSprite);
+            m_clSpriteM.End();
+        }
+
+        private void RenderGameRunning(Device clD3D)
+        {
+            if(!m_bPaused)
+                base.Render(clD3D);
+            else
+                RenderSkybox(clD3D);
+
+            if(m_clStatsDisplayM != null)
+            {
+                m_clStatsDisplayM.Render(clD3D, m_clSpriteM);
+                m_clStatsDisplayM.RenderScore(clD3D);
+            }
+        }
+
+        public override void Render(Device clD3D)
+        {
+            m_dlRender.Invoke(clD3D);
+        }
+
+        public CScoreObj GSScoreObj
+        {
+            get
+            {return m_clScoreObj;}
+            set
+            {m_clScoreObj = value;}
+        }
+
+        public int GSTotalScore
+        {
+            set
+            {
+                m_clScoreObj.GSCurrentScore = value;
+                m_clStatsDisplayM.SetScore(m_clScoreObj.GSCurrentScore);
+            }
+            get
+            {
+                return m_clScoreObj.GSCurrentScore;
+            }
+        }
+
+        public void ResetScore()
+        {
+            m_clScoreObj.ResetStoredScore();
+            m_clStoreRemEvents.Reset();
+
+            m_clChallangeM.GSLinkChallanges[0].Restart();
+        }
+        private void StartUpdateScore()
+        {
+            m_clAccumulatedStats.AddStats(m_clStoreRemEvents);
+            //get the score change
+            CScoreVals clScoreGained = m_clScoreObj.CalcValue(m_clStoreRemEvents);
+            m_clScoreObj.IncScore(clScoreGained);
+
+            clScoreGained.Reset();
+
+            //call the appropriate display extension and pass the
+            //  event data and the score value
+            m_clStatsDisplayM.SetScore(m_clScoreObj.GSCurrentScore);
+
+            //check if the game is over
+            if(m_clChallangeM != null)
+            {
+                UpdateChallange(m_clChallangeM.GSLinkChallanges[0]);
+                if(EChallangeStates.Completed == 
+                        m_clChallangeM.GSLinkChallanges[0].GState)
+                {
+                    StartWin();
+                    return;
+                }
+                else 
+                    if(EChallangeStates.Failed == 
+                        m_clChallangeM.GSLinkChallanges[0].GState)
+                {
+                    StartLose();
+                    return;
+                }
+            }
+            m_clStoreRemEvents.Reset();
+
+            m_clStatsDisplayM.SCompleteness 
+                    = ((CRemovePieceCount)m_clChallangeM.GSLinkChallanges[0]).
+                            GPercentComplete;
+        }
+
+        public CRemovalEvents GStoreRemEvent
+        {get{return m_clStoreRemEvents;}}
+
+        public CChallangeManager SChallangeM
+        {
+            set
+            {
+                //store the challanges
+                m_clChallangeM = value;
+            }
+        }
+
+        //this function avoids updating the board and taking inputs until all
+        //  the necessary calcualtions have been performed. This avoids problmes
+        //  like take an input to a recently deleted spot before it till spawns
+        private void UpdateHandler()
+        {
+            //check if a change has occured that requires the update call
+            if(m_clStoreRemEvents.IsSet())
+            {
+                m_clUpdateStates.Push(m_dlCurrUpdate);   
+                m_clUpdateStates.Push(new DUpdateFunction(this.StartUpdateScore));
+
+                m_dlCurrUpdate = new DUpdateFunction(this.UpdateTillReadyForSpawn);
+
+                //return since no update or inputs should happen until
+                //  UpdateScore is called and finished
+                return;
+            }
+
+            //we can only take the new spawn if the chance to nullify the 
+            //  rotation effect is over which is signaled by this handler state
+            if(CBoardHandler.EHandlerState.WAITING_FOR_SPAWN == 
+                        m_clBoardHandler.GHandlerState)
+            {
+                if(!StartSpawn())  //for if a spawn is not possible
+                    return;
+            }
+
+            //update the game where there are no changes 
+            m_clBoardHandler.Update();
+            CBoardHandler.EHandlerState clHandleState = 
+                m_clBoardHandler.GHandlerState;
+            if(CBoardHandler.EHandlerState.UPDATE_DEFAULT == clHandleState)
+            {
+                if(UpdateNPPSpawn())
+                    return;
+
+                //check for the forceplacement
+                m_clForcePlace.Update(m_clGameTimer.EllapsedTime());
+                if(m_clForcePlace.Finished())
+                {
+                    m_clBoardHandler.PassInput(EInputTypes.SET_HEX_PIECE);
+                    return;
+                }
+
+                //check for non-event challanges
+                if(UpdateNonEventChallanges())
+                    return;
+            }
+
+            UpdateInput();
+
+        }
+
+        public void RunStartState()
+        {
+            m_dlCurrUpdate = new DUpdateFunction(this.UpdateHandler);
+            base.StartGame();
+        }
+
+
+        //start the new spawn check if it can occur and push the states
+        //  to return to after the spawn check has finish
+        private bool StartSpawn()
+        {
+            if(AttemptSpawn())
+            {
+                m_clUpdateStates.Push(m_dlCurrUpdate);                
+                m_dlCurrUpdate = new DUpdateFunction(this.RunSpawning);
+                m_clForcePlace.Restart();
+                return true;
+            }
+            else
+                StartLose();
+
+            return false;
+
+        }
+
+        private void RunSpawning()
+        {
+            //wait for spawn check to pass or fail and then continue with the game
+            if(CBoardHandler.EHandlerState.UPDATE_DEFAULT == 
+                                m_clBoardHandler.GHandlerState)
+            {
+                m_dlCurrUpdate = (DUpdateFunction)m_clUpdateStates.Pop();
+                m_clInputObject.ClearStoredInputs();
+                return;
+            }
+            //we do not want to take inputs after the spawn since it will
+            //  have been called on a removal
+            m_clBoardHandler.Update();
+        }
+
+        private void StartGameOver()
+        {
+            StartGame();
+        }
+
+        private void UpdateChallange(CBaseChallange clChallange)
+        {
+            ArrayList clUpdateParams = new ArrayList();
+            EObjReqs[] aReqs = clChallange.GObjReqs;
+            clUpdateParams.Capacity = clChallange.GObjReqs.Length;
+
+            for(int u = 0; u < clChallange.GObjReqs.Length; u++)
+            {
+                
+                //check if the needed data can be used
+                if(aReqs[u] == EObjReqs.RemEvents)
+                    clUpdateParams.Add(m_clStoreRemEvents);
+                else if(EObjReqs.TimeEllapsed == aReqs[u])
+                    clUpdateParams.Add(m_clGameTimer.EllapsedTime());
+                else
+                    throw new Exception(
+                        "The EObjReqs value did not have a matching object.");
+            }
+
+            clChallange.Update(clUpdateParams);
+        }
+
+        public override void Resize(Size stDim)
+        {
+            m_clWinLoseDisplay.Resize(stDim);
+            m_clShowEndLevelStats.Resize(ref stDim);
+            base.Resize(stDim);
+
+            //resize the score
+            m_clStatsDisplayM.SetScore(m_clScoreObj.GSCurrentScore);
+        }
+
+        //function returns false if no failure or win has occured else
+        //returns true and start the appropriae state
+        private bool UpdateNonEventChallanges()
+        {
+            //--update the non-event based challanges--
+            CBaseChallange[] aChallanges = m_clChallangeM.GSChallanges;
+            if(null == aChallanges)
+                return false;
+
+            //go through each challange and update it while checking for failure
+            for(int u = 0; u < aChallanges.Length; u++)
+            {
+                UpdateChallange(aChallanges[u]);
+
+                //check if it has failed
+                if(EChallangeStates.Failed == aChallanges[u].GState)
+                {
+                    StartLose();
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        public CShowEndLevelStats GSShowEndLevelStats
+        {
+            get{return m_clShowEndLevelStats;}
+            set{m_clShowEndLevelStats = value;}
+        }
+    }
+}

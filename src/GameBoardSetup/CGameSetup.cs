@@ -1,0 +1,12 @@
+namespace Hexcentric
+{
+	public enum EGameRuleTypes
+	{
+		NONE,
+		BoardInitObjects,
+		BoardDimensions,
+		BoardHandlerSetup,
+		BoardObjectUse,
+		SetupDetSpawn
+	}
+}

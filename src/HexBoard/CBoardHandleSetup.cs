@@ -1,0 +1,19 @@
+namespace Hexcentric
+{
+	public enum EInputTypes
+	{
+		MOVE_HEX_UP,
+		MOVE_HEX_RIGHT,
+		MOVE_HEX_DOWN,
+		MOVE_HEX_LEFT,
+		ROT_HEX_LEFT,
+		ROT_HEX_RIGHT,
+		SET_HEX_PIECE,
+		NO_INPUT,
+		ROTATE_BOARD_UP,
+		ROTATE_BOARD_DOWN,
+		ROTATE_BOARD_LEFT,
+		ROTATE_BOARD_RIGHT
+
+	}
+}

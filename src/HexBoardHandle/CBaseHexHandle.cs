@@ -1,0 +1,9 @@
+namespace Hexcentric
+{
+	public enum EHexMoveState
+	{
+		UPDATING,
+		FINISHED,
+		NONE
+	}
+}

@@ -1,0 +1,106 @@
+using System;
+using System.Drawing;
+using Microsoft.DirectX;
+using Microsoft.DirectX.Direct3D;
+
+
+namespace Hexcentric.Board
+{
+	public class CGenBoardSprite {
+
+		private CBaseSprite m_clMiniBoard = null;
+		private CTransform m_clTransform = null;
+
+		private Size m_stRenderTargetSize;
+
+		private string m_clBoardDesc = null;
+
+		public CGenBoardSprite() {
+
+		}
+
+		public CBaseSprite GenBoardSprite(CBaseBoard clDataBoard, String clBoardDispData, Device clD3D, CPieceGenerator clPieceGen, CObjectManager clObjM) {
+            m_clBoardDesc = clBoardDispData;
+
+            Surface c_clBackBuffer = clD3D.GetBackBuffer(0, 0, BackBufferType.Mono);
+
+            if (null == ((CStaticTexture)(m_clMiniBoard.GSTexture)).m_clTexture.GTexture) {
+                CreateTexture(clD3D);
+            }
+
+            Surface c_clSurface = ((CStaticTexture)(m_clMiniBoard.GSTexture)).m_clTexture.GTexture.GetSurfaceLevel(0);
+
+            clD3D.SetRenderTarget(0, c_clSurface);
+
+            clD3D.Clear(ClearFlags.Target | ClearFlags.ZBuffer, Color.FromArgb(0, 0, 0, 0), 1.0f, 0);
+
+            RenderBoard(clDataBoard, clBoardDispData, clD3D, clPieceGen, clObjM);
+
+			clD3D.SetRenderTarget(0, c_clBackBuffer);
+
+			return m_clMiniBoard;
+		}
+
+		private void RenderBoard(CBaseBoard clDataBoard, String clBoardDispData, Device clD3D, CPieceGenerator clPieceGen, CObjectManager clObjM) {
+
+			CBaseHex c_clBlankHex = clPieceGen.GenerateBlankHex(clObjM);
+            CBaseHex c_clSteelHex = clPieceGen.GenerateSteelHex(clObjM);
+
+			Matrix c_clMatrix = this.m_clTransform.Transform;
+
+            Int32 c_iInd = 0;
+
+            for (Int32 c_iR = 0; c_iR < clDataBoard.NumRows; c_iR++) {
+                for (Int32 c_iC = 0; c_iC < clDataBoard.NumCols; c_iC++) {
+
+                    Vector3 c_stPos = clDataBoard.GetWorldPos(c_iC, c_iR);
+
+                    if ('0' == clBoardDispData[c_iInd]) {
+                        c_clBlankHex.GetBaseTransform().AbsTrans(c_stPos.X, c_stPos.Y, c_stPos.Z);
+                        c_clBlankHex.Render(ref c_clMatrix, clD3D);
+                    } else if ('1' == clBoardDispData[c_iInd]) {
+                        c_clSteelHex.GetBaseTransform().AbsTrans(c_stPos.X, c_stPos.Y, c_stPos.Z);
+                        c_clSteelHex.Render(ref c_clMatrix, clD3D);
+                    }
+
+                    c_iInd++;
+                }
+            }
+
+            c_clSteelHex.Reinsert(clObjM);
+            c_clBlankHex.Reinsert(clObjM);
+		}
+
+		public void Resize(Size stDim) {
+			m_clMiniBoard.SetDim(new Vector2(stDim.Width, stDim.Height));
+		}
+
+		public void DeviceReset(Device clD3D) {
+            if (null != ((CStaticTexture)(m_clMiniBoard.GSTexture)).m_clTexture.GTexture) {
+                ((CStaticTexture)(m_clMiniBoard.GSTexture)).m_clTexture.GTexture.Dispose();
+                ((CStaticTexture)(m_clMiniBoard.GSTexture)).m_clTexture.GTexture = null;
+                CreateTexture(clD3D);
+            }
+		}
+
+		public void CreateTexture(Device clD3D) {
+			try {
+				Texture c_clTexture = new Texture (clD3D, m_stRenderTargetSize.Width, m_stRenderTargetSize.Height, 1, Usage.RenderTarget, Format.A8R8G8B8, Pool.Default);
+
+				CTexture c_clTex = new CTexture();
+				c_clTex.GTexture = c_clTexture;
+
+				CStaticTexture c_clSTex = new CStaticTexture();
+
+                c_clSTex.m_bUseRect = false;
+
+				c_clSTex.m_clTexture = c_clTex;
+
+				m_clMiniBoard.GSTexture = c_clSTex;
+			}
+			catch(DirectXException ex) {
+				System.Windows.Forms.MessageBox.Show(ex.ToString(), "Error");
+			}
+		}
+	}
+}

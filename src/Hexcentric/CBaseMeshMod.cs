@@ -1,0 +1,49 @@
+using Microsoft.DirectX.Direct3D;
+
+namespace Hexcentric
+{
+    public abstract class CBaseMeshMod
+    {
+        public abstract void Update(CMesh clMesh, float fTimePassed);
+        public abstract bool GFinished { get; }
+    }
+
+    public class CScaleMaterial : CBaseMeshMod
+    {
+        public CScaleMaterial()
+        {
+            m_clTimeWait = new CTimeWait();
+        }
+
+        public float STimeWait { set { m_clTimeWait.GSTimeWait = value; m_clTimeWait.Restart(); } }
+        public void SetShade(float fEndShade)
+        {
+            m_fEndShade = fEndShade;
+        }
+
+        public override void Update(CMesh clMesh, float fTimePassed)
+        {
+            m_clTimeWait.Update(fTimePassed);
+            float fAmt = m_fEndShade * (fTimePassed / m_clTimeWait.GSTimeWait);
+            for (int i = 0; i < clMesh.Materials.Length; ++i)
+            {
+                ColorValue r = clMesh.Materials[i].DiffuseColor;
+                r.Red -= fAmt;
+                r.Green -= fAmt;
+                r.Blue -= fAmt;
+                clMesh.Materials[i].DiffuseColor = r;
+            }
+        }
+
+        public override bool GFinished
+        {
+            get
+            {
+                return m_clTimeWait.Finished();
+            }
+        }
+
+        private float m_fEndShade;
+        private CTimeWait m_clTimeWait = null;
+    }
+}

@@ -1,0 +1,17 @@
+namespace Hexcentric.Networking
+{
+	public enum EMessageType
+	{
+		None,
+		PlayerLostGame,
+		PlayerWonGame,
+		PlayerAttacks,
+		PlayerAttacked,
+		PlayerStartGame,
+		PlayerDisconnected,
+		LostServer,
+		ReactionData,
+		RandSeed,
+		BoardDescrip,
+	}
+}

@@ -1,0 +1,12 @@
+namespace Hexcentric.Networking
+{
+    public enum ENetworkMessage
+    {
+        NoError,
+		LostServer,
+		LostOpponent,
+		NoServerFound,
+		WaitingForConnection,
+		NetworkGameEnded,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Hexcentric
+{
+	public enum ETransformModType
+	{
+		Translate,
+		Rotate, 
+		Scale,
+	}
+}

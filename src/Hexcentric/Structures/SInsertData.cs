@@ -1,0 +1,7 @@
+namespace Hexcentric
+{
+    public struct SInsertData
+    {
+        public float fDist, fTime;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Hexcentric
+{
+	public struct SMeshID
+	{
+		public EMeshType eType;
+		public int iInd;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Hexcentric
+{
+	public enum ETextureType
+	{
+		Static,
+		Animated,
+	}
+}

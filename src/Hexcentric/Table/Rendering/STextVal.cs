@@ -1,0 +1,8 @@
+namespace Hexcentric
+{
+	public struct STextVal
+	{
+		public char cCharVal;
+		public CTexture clTexture;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Hexcentric
+{
+	public enum ETimerState
+	{
+		Running,
+		Paused,
+		Stopped,
+	};
+}

@@ -1,0 +1,42 @@
+using Microsoft.DirectX;
+
+namespace Hexcentric
+{
+	/// <summary>
+	/// Summary description for CSetRotate.
+	/// </summary>
+	public class CSetRotate : CCreateTransformMod
+	{
+		private Vector3			m_stRot;
+		private float			m_fTime;
+
+		public void Set ( ref Vector3 rRot, float fTime )
+		{
+			m_fTime = fTime;
+			m_stRot = rRot;
+		}
+
+		public override void SetHex ( CBaseHex clHex, bool bStartWithRot )
+		{
+			CTransformMod clNewRotate = new CTransformMod ();
+			clNewRotate.SetType ( ETransformModType.Rotate );
+
+			if ( bStartWithRot ){
+				Vector3 rStart = clHex.GetBaseTransform ().Rotation;
+				clHex.GetBaseTransform ().RelRot ( m_stRot.X, m_stRot.Y, m_stRot.Z );
+				Vector3 rEnd = clHex.GetBaseTransform ().Rotation;
+
+				clNewRotate.Set ( ref rEnd, ref rStart, m_fTime );
+			}
+			else {
+				Vector3 stCurrRot = clHex.GetBaseTransform ().Rotation;
+				Vector3 stCurrRotModed = stCurrRot + m_stRot;
+
+				clNewRotate.Set ( ref stCurrRot, ref stCurrRotModed, m_fTime );
+			}
+
+			clHex.SetMovement ( clNewRotate );
+
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using Microsoft.DirectX;
+
+namespace Hexcentric
+{
+	/// <summary>
+	/// Summary description for CTransformForce.
+	/// </summary>
+	public class CTransformForce
+	{
+		public CTransformForce()
+		{
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace Hexcentric.Transform
+{
+	/// <summary>
+	/// Summary description for TransformManager.
+	/// </summary>
+	public class TransformManager
+	{
+		public TransformManager()
+		{
+		}
+	}
+}

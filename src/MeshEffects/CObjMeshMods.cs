@@ -1,0 +1,10 @@
+namespace Hexcentric
+{
+	public enum EControlTransformType
+	{
+		None,
+		ControlMove,
+		ControlScale,
+		ControlRotate
+	}
+}

@@ -1,0 +1,12 @@
+using Microsoft.DirectX;
+
+namespace Hexcentric
+{
+	public class CAnimTransformData
+	{
+		public CAnimTransformData()
+		{
+		 
+		}
+	}
+}
