@@ -8,7 +8,6 @@ using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using Hexcentric;
 using Hexcentric.Menus;
-using Hexcentric.FileIO;
 using Hexcentric.MiscAppObjs;
 using Hexcentric.Networking;
 

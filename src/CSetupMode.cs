@@ -95,7 +95,7 @@ namespace Hexcentric
                                 out CSoundManager oSoundM)
         {
             CSoundManager clSoundM = new CSoundManager();
-            clSoundM.GSFilePath = "Sounds\\";
+            clSoundM.GSFilePath = "Sounds/";
             clSoundM.SSoundDeviceManager = clSoundDeviceM;
 
             CBoardSounds clBoardSnd = new CBoardSounds();
@@ -117,7 +117,7 @@ namespace Hexcentric
         protected CScoreObj LoadScoreObj()
         {
             StreamReader clStrm = new StreamReader(m_clModePath + 
-                                                    "\\ScoreDataSetup.txt");
+                                                    "/ScoreDataSetup.txt");
             CScoreObj clScoreObj = new CScoreObj();
             CScoreVals clScoreVals = new CScoreVals();
             
@@ -173,7 +173,7 @@ namespace Hexcentric
         protected CLightPiller LoadSpawnLight(string clPath, Device clD3D)
         {
             StreamReader clData = new StreamReader(clPath + 
-                                                "\\SpawnLightData.txt");
+                                                "/SpawnLightData.txt");
             CLightPiller clPile = new CLightPiller();
 
             string clMesh = clData.ReadLine();

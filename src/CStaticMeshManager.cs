@@ -3,7 +3,6 @@ using System.Collections;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 
-using Microsoft.VisualC;
 
 namespace Hexcentric
 {

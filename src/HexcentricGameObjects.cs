@@ -5,8 +5,6 @@ namespace Hexcentric {
     using Microsoft.DirectX;
 	using Microsoft.DirectX.Direct3D;
 
-	using Hexcentric.Collision;
-	using Hexcentric.Particle;
 	using Hexcentric.Quad;
 	
 

@@ -3,7 +3,6 @@ namespace Hexcentric {
 	using System.Collections;
 	using System.IO;
 	using Hexcentric.Menus;
-	using Hexcentric.Particle;
 	using Microsoft.DirectX.Direct3D;
 	using Hexcentric.Quad;
 
@@ -18,7 +17,7 @@ namespace Hexcentric {
 			m_clModeData = new CScoreModeData();
 
 			//Board Data
-			m_clFile = new StreamReader(clFolder + "\\BoardData.txt");
+			m_clFile = new StreamReader(clFolder + "/BoardData.txt");
 			SPieceDescrip[] aDefinedPieces = LoadPieceDescriptions();
             ((CScoreModeData)m_clModeData).clObjCounts = new CStoreObjAmounts();
 			LoadObjAmounts(((CScoreModeData)m_clModeData).clObjCounts);
@@ -31,7 +30,7 @@ namespace Hexcentric {
 			m_clFile.Close();
 
 			//Spawn Data
-			m_clFile = new StreamReader(clFolder + "\\SpawnData.txt");
+			m_clFile = new StreamReader(clFolder + "/SpawnData.txt");
 			LoadObjAmounts(((CScoreModeData)m_clModeData).clObjCounts);
 			m_clFile.ReadLine();
 			((CScoreModeData)m_clModeData).m_stInsertData = LoadInsertData();
@@ -54,12 +53,12 @@ namespace Hexcentric {
 			m_clFile.Close();
 
             //Removal Data
-            m_clFile = new StreamReader(clFolder + "\\RemovalData.txt");
+            m_clFile = new StreamReader(clFolder + "/RemovalData.txt");
             ((CScoreModeData)m_clModeData).m_clRemovalSetups = LoadRemovalSetups();
             m_clFile.Close();
 
 			//Game Data
-			m_clFile = new StreamReader(clFolder + "\\GameData.txt");
+			m_clFile = new StreamReader(clFolder + "/GameData.txt");
 			((CScoreModeData)m_clModeData).m_clChallanges = LoadChallanges();
 			m_clFile.ReadLine();
 			((CScoreModeData)m_clModeData).m_fForcePlaceTime = (float)Convert.ToDouble(m_clFile.ReadLine().Split(' ')[2]);
@@ -68,7 +67,7 @@ namespace Hexcentric {
 			m_clFile.Close();
 
 			//Particle Data
-			m_clFile = new StreamReader(clFolder + "\\ParticleData.txt");
+			m_clFile = new StreamReader(clFolder + "/ParticleData.txt");
 			((CScoreModeData)m_clModeData).m_clParticleMData = LoadParticleManagerData();
 			m_clFile.Close();
 			

@@ -36,7 +36,7 @@ namespace Hexcentric
 			m_clLevelTracker.GetNextLev(out iLevID, out clLevPath);
 
 			// construct the path to the level
-			clLevPath = m_clModePath + clLevPath + "\\";
+			clLevPath = m_clModePath + clLevPath + "/";
 
 			// load all mode independent data
 			CLoadSetupData clSDLoader = new CLoadSetupData();

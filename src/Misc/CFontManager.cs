@@ -5,11 +5,11 @@ using System.Drawing.Drawing2D;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using Microsoft.DirectX.DirectSound;
+using Device = Microsoft.DirectX.Direct3D.Device;
 using System.IO;
 using Microsoft.Win32;
 namespace Hexcentric
 {
-	using Hexcentric.XML;
 	
 	/// <summary>
 	/// This class deals with a font.  This lets you put different letters into

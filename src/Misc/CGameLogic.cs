@@ -8,7 +8,6 @@ using Microsoft.Win32;
 
 namespace Hexcentric
 {
-	using Hexcentric.XML;
 
 	/// <summary>
 	/// This is a challange which is based on the number of times

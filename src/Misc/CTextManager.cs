@@ -1,13 +1,14 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
+using Matrix = Microsoft.DirectX.Matrix;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using Microsoft.DirectX.DirectSound;
+using Device = Microsoft.DirectX.Direct3D.Device;
 using Microsoft.Win32;
 namespace Hexcentric
 {
-	using Hexcentric.XML;
 	
 	/// <summary>
 	/// This class is used to write a string out to the screen a letter at a time.

@@ -18,6 +18,8 @@ namespace Hexcentric
 		PLACEMENT_REQ_PIECE,
 		LINK_REQ_PIECE,
 		BOMB_ITEM,
+		NONE = NONE_OBJECT,
+		DEATH = NONE_OBJECT,
 
 	}
 }

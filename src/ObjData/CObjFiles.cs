@@ -28,8 +28,8 @@ namespace Hexcentric
 
 		public CObjFiles()
 		{
-			m_clObjDataPath = "ObjData\\";
-			m_clDefaultObjDataPath = "ObjDataFiles\\";
+			m_clObjDataPath = "ObjData/";
+			m_clDefaultObjDataPath = "ObjDataFiles/";
 		}
 		public void SetFile(string clFileName)
 		{ m_clFileName = (string)clFileName.Clone(); }
@@ -74,9 +74,9 @@ namespace Hexcentric
 		public void CreateManagers(out CTextureManager oTexM, out CMeshManager oMeshM)
 		{
 			oTexM = new CTextureManager();
-			oTexM.GSTexturePath = "MeshData\\";
+			oTexM.GSTexturePath = "MeshData/";
 			oMeshM = new CMeshManager();
-			oMeshM.GSTexturePath = "MeshData\\";
+			oMeshM.GSTexturePath = "MeshData/";
 		}
 		private void LoadPieceSegment(Device clD3D, CPieceGenerator clPieceGen,
 			CTextureManager clTexM, CMeshManager clMeshM, string clFileName)
@@ -247,7 +247,7 @@ namespace Hexcentric
 		}
 		public string GSObjDataPath
 		{
-			set { m_clObjDataPath = value + "ObjData\\"; }
+			set { m_clObjDataPath = value + "ObjData/"; }
 			get { return m_clObjDataPath; }
 		}
 	}

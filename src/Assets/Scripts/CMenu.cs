@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows.Forms;
 using Microsoft.DirectX.Direct3D;
 using Microsoft.DirectX.DirectSound;
+using Device = Microsoft.DirectX.Direct3D.Device;
 using Microsoft.DirectX;
 using System.Drawing;
 using Hexcentric.Quad;

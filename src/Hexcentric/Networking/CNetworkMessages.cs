@@ -5,31 +5,6 @@ using System.Runtime.Remoting.Activation;
 
 namespace Hexcentric.Networking
 {
-	public enum EMessageType
-	{
-		PlayerLostGame,
-		PlayerWonGame,
-		PlayerStartGame,
-		PlayerAttacks,
-		PlayerAttacked,
-		PlayerDisconnected,
-		BoardDescrip,
-		ReactionData,
-		RandSeed,
-		LostServer,
-
-		None
-	}
-
-	public enum ENetworkMessage
-	{
-		PlayerWon,
-		PlayerLost,
-		BeginGame,
-		RefreshCommand,
-		NoServerFound,
-	}
-
 	#region BaseMessage
 	public abstract class CBaseNetworkMessage
 	{

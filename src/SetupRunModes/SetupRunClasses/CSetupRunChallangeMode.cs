@@ -21,7 +21,7 @@ namespace Hexcentric
             string clLevPath;
             int i;
             m_clLevelTracker.GetNextLev(out i, out clLevPath);
-            clLevPath = m_clModePath + clLevPath + "\\";
+            clLevPath = m_clModePath + clLevPath + "/";
 
             CLoadSetupData clLoader = new CLoadSetupData();
             m_clModeData = clLoader.LoadScoreMode(clLevPath);            

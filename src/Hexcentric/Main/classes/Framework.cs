@@ -272,6 +272,12 @@ namespace Hexcentric
 		private bool AppStillIdle
 		{
 			get {
+				// Mono has no User32 PeekMessage: pump the waiting messages and go on while the window is open
+				if ( PlatformID.Win32NT != Environment.OSVersion.Platform ){
+					Application.DoEvents ();
+					return !IsDisposed;
+				}
+
 				NativeMethods.Message msg;
 				return !NativeMethods.PeekMessage( out msg, IntPtr.Zero, 0, 0, 0 );
 			}
