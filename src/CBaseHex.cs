@@ -713,6 +713,7 @@ namespace Hexcentric
             {
                if ((EObjectTypes.NONE == eType)
                   || (EObjectTypes.STEEL_PIECE == eType)
+                  || (EObjectTypes.PLACEMENT_REQ_PIECE == eType)
                )
                {
                   returnValue = false;

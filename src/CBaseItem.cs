@@ -47,6 +47,25 @@ namespace Hexcentric
 
 #region Methods
 
+#region Constructors and Destructors
+
+        /// @brief Construct a new base item with its symbol and expire timer.
+        /// @date 7/26/2005
+        public CBaseItem()
+        {
+#region Function vars
+#endregion
+#region Operations
+            m_clItemSymbol =
+               new CDisplayObj();
+
+            m_clExpire =
+               new CTimeWait();
+#endregion
+
+        }
+#endregion
+
 #region Properties
 
         /// @brief Return the symbol of this item.

@@ -235,7 +235,7 @@ namespace Hexcentric {
 			}
 			if( Keys.Back == clEvent.KeyCode && ( false == bOfflineMode ) ) {
 				m_clRunMode.RestartMode( );
-			}	else if( clEvent.KeyCode == m_clAppVals.m_clInput.m_aInputVals[ ( int )CAppValues.CInputValues.EAction.Pause ] && ( false == bOfflineMode ) ) {
+			}	else if( clEvent.KeyCode == m_clAppVals.m_clInput.m_aInputVals[ ( int )CInputValues.EAction.Pause ] && ( false == bOfflineMode ) ) {
 				m_clRunMode.SwitchPauseMode( );
 			}	else if( Keys.OemPipe == clEvent.KeyCode && ( false == bOfflineMode ) ) {
 				m_clRunMode.GetGame( ).SetToLoadNext( );
@@ -592,7 +592,7 @@ namespace Hexcentric {
 
 		//Functions for starting, ending, or resetting the menus
 		void StartMenuOnInputInput( KeyEventArgs clEvent ) {
-			if( Keys.Escape == clEvent.KeyCode || clEvent.KeyCode == m_clAppVals.m_clInput.m_aInputVals[ ( int )CAppValues.CInputValues.EAction.Action7 ] ) {
+			if( Keys.Escape == clEvent.KeyCode || clEvent.KeyCode == m_clAppVals.m_clInput.m_aInputVals[ ( int )CInputValues.EAction.Action7 ] ) {
 				m_clRunMode.DeviceDestroyed( );
 				m_clRunMode = null;
 				StartupMenu( m_clFramework.GDevice , false );
@@ -657,13 +657,13 @@ namespace Hexcentric {
 
 			CreateInputObj( );
 			m_clMenu.GSInput = m_clSetInput.m_clInputObj;
-			m_clInput.SetKeyForAssoc( ( int ) CInputObject.EInputButtons.b0 , m_clAppVals.m_clMenuInput.m_aInputVals[ ( int )CAppValues.CInputValues.EAction.Action1 ] );
-			m_clInput.SetKeyForAssoc( ( int ) CInputObject.EInputButtons.b2 , m_clAppVals.m_clMenuInput.m_aInputVals[ ( int )CAppValues.CInputValues.EAction.Action3 ] );
-			m_clInput.SetKeyForAssoc( ( int ) CInputObject.EInputButtons.b3 , m_clAppVals.m_clMenuInput.m_aInputVals[ ( int )CAppValues.CInputValues.EAction.Action2 ] );
-			m_clInput.SetKeyForAssoc( ( int ) CInputObject.EInputButtons.b1 , m_clAppVals.m_clMenuInput.m_aInputVals[ ( int )CAppValues.CInputValues.EAction.Action4 ] );
-			m_clInput.SetKeyForAssoc( ( int ) CInputObject.EInputButtons.b4 , m_clAppVals.m_clMenuInput.m_aInputVals[ ( int )CAppValues.CInputValues.EAction.Action5 ] );
-			m_clInput.SetKeyForAssoc( ( int ) CInputObject.EInputButtons.b5 , m_clAppVals.m_clMenuInput.m_aInputVals[ ( int )CAppValues.CInputValues.EAction.Action6 ] );
-			m_clInput.SetKeyForAssoc( ( int ) CInputObject.EInputButtons.b6 , m_clAppVals.m_clMenuInput.m_aInputVals[ ( int )CAppValues.CInputValues.EAction.Action7 ] );
+			m_clInput.SetKeyForAssoc( ( int ) CInputObject.EInputButtons.b0 , m_clAppVals.m_clMenuInput.m_aInputVals[ ( int )CInputValues.EAction.Action1 ] );
+			m_clInput.SetKeyForAssoc( ( int ) CInputObject.EInputButtons.b2 , m_clAppVals.m_clMenuInput.m_aInputVals[ ( int )CInputValues.EAction.Action3 ] );
+			m_clInput.SetKeyForAssoc( ( int ) CInputObject.EInputButtons.b3 , m_clAppVals.m_clMenuInput.m_aInputVals[ ( int )CInputValues.EAction.Action2 ] );
+			m_clInput.SetKeyForAssoc( ( int ) CInputObject.EInputButtons.b1 , m_clAppVals.m_clMenuInput.m_aInputVals[ ( int )CInputValues.EAction.Action4 ] );
+			m_clInput.SetKeyForAssoc( ( int ) CInputObject.EInputButtons.b4 , m_clAppVals.m_clMenuInput.m_aInputVals[ ( int )CInputValues.EAction.Action5 ] );
+			m_clInput.SetKeyForAssoc( ( int ) CInputObject.EInputButtons.b5 , m_clAppVals.m_clMenuInput.m_aInputVals[ ( int )CInputValues.EAction.Action6 ] );
+			m_clInput.SetKeyForAssoc( ( int ) CInputObject.EInputButtons.b6 , m_clAppVals.m_clMenuInput.m_aInputVals[ ( int )CInputValues.EAction.Action7 ] );
 
 			m_dlRenderFrame = new DFunction( this.RenderMenu );
 			m_dlUpdateFrame = new DFunction( this.UpdateMenu );

@@ -170,7 +170,7 @@ namespace Hexcentric.Menus
                 }
                 foreach (CMenu.CExtraButtonFunctionallity funct in sel.GSExtraFunctionallity)
                 {
-                    if (CMenu.CExtraButtonFunctionallity.EExtraFunctionallityType.ShowSprite == funct.GType)
+                    if (CMenu.CExtraButtonFunctionallity.EExtraFunctionallityType.ShowExtraSprite == funct.GType)
                     {
                         if (iSelInd == m_stSelections.SelectedInd())
                             GetExtraSprite(((CMenu.CShowExtraSprite)funct).GSSpriteInd).m_bDisp = true;

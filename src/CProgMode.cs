@@ -345,7 +345,7 @@ namespace Hexcentric
             {
                 
                 //check if the needed data can be used
-                if(aReqs[u] == EObjReqs.RemEvents)
+                if(aReqs[u] == EObjReqs.LinkRemEvents)
                     clUpdateParams.Add(m_clStoreRemEvents);
                 else if(EObjReqs.TimeEllapsed == aReqs[u])
                     clUpdateParams.Add(m_clGameTimer.EllapsedTime());

@@ -159,6 +159,15 @@ namespace Hexcentric
             return clScoreObj;
         }
 
+        // Board rotation per ROTATE_BOARD_* input: yaw (X) for left/right, pitch (Y) for up/down, 5 degrees a step.
+        protected SInputSetupVals LoadInputVals()
+        {
+            SInputSetupVals stVals = new SInputSetupVals();
+            stVals.stLRWorldRotS = new Vector3((float)Math.PI / 36.0f, 0.0f, 0.0f);
+            stVals.stUDWorldRotS = new Vector3(0.0f, (float)Math.PI / 36.0f, 0.0f);
+            return stVals;
+        }
+
         public string GSModePath
         {
             get{return (string)m_clModePath.Clone();}
@@ -206,6 +215,13 @@ namespace Hexcentric
             clCanMove.GSDispTex = m_clTexM.GetTexture("MovementArrow.bmp"); 
 
             return clCanMove;
+        }
+
+        // The level's particle systems; the piece generator hands their IDs to fire and bomb items.
+        protected void SetupParticleM(Device clD3D)
+        {
+            m_clParticleMs = new CParticleManagers(m_clModeData.m_clParticleMData);
+            m_clPieceGen.GSParticleManagers = m_clParticleMs;
         }
 
         public CTrackLevels SLevelTracker

@@ -80,7 +80,7 @@ namespace Hexcentric {
 			CDisplayBoard.EDisplayBoardType eType = CDisplayBoard.StringToType(m_clFile.ReadLine());
 			CDisplayBoard clRet = null;
 
-			if (eType == CDisplayBoard.EDisplayBoardType.Solid) {
+			if (eType == CDisplayBoard.EDisplayBoardType.DisplaySolidBoard) {
 				clRet = new CDisplaySolidBoard();
 			} else if (CDisplayBoard.EDisplayBoardType.SolidTransformMod == eType) {
 				CSolidTransformMod clMod = new CSolidTransformMod();

@@ -13,8 +13,20 @@ namespace Hexcentric.MiscAppObjs
 			RotLeft = 4,
 			RotRight = 5,
 			Set = 6,
-			Pause = 7
+			Pause = 7,
+			Menu = 7
         }
+		public enum EAction
+		{
+			Action1 = 0,
+			Action2 = 1,
+			Action3 = 2,
+			Action4 = 3,
+			Action5 = 4,
+			Action6 = 5,
+			Action7 = 6,
+			Pause = 7
+		}
 		public Keys[] m_aInputVals;
 
         public CInputValues()

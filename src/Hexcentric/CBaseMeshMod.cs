@@ -23,6 +23,7 @@ namespace Hexcentric
 
         public override void Update(CMesh clMesh, float fTimePassed)
         {
+            if (m_clTimeWait.Finished()) return;	// shaded to m_fEndShade
             m_clTimeWait.Update(fTimePassed);
             float fAmt = m_fEndShade * (fTimePassed / m_clTimeWait.GSTimeWait);
             for (int i = 0; i < clMesh.Materials.Length; ++i)

@@ -10,7 +10,7 @@ namespace Hexcentric
 		public int[] m_aLinkStart = null;
 		
 		public ERemTypes m_eRem;
-		public CBaseObj m_clSegObj;
+		public CBaseHex m_clSegObj;
 
         
 		public CHexBoardSeg() {

@@ -39,7 +39,7 @@ namespace Hexcentric
 		{
 			m_iLinkReq = 0;
 			m_iSizeReq = 0;
-			m_aObjReqs = new EObjReqs[] {EObjReqs.RemovalEvents};
+			m_aObjReqs = new EObjReqs[] {EObjReqs.LinkRemEvents};
 			m_eTypeReq = EReqType.GreaterThanOrEqual;
 			Restart();
 		}
@@ -153,7 +153,7 @@ namespace Hexcentric
 		public CRemovePieceCount() : base()
 		{
 			m_iPieceReq = 0;
-			m_aObjReqs = new EObjReqs[] {EObjReqs.RemovalEvents};
+			m_aObjReqs = new EObjReqs[] {EObjReqs.LinkRemEvents};
 			Restart();
 		}
 
@@ -248,7 +248,7 @@ namespace Hexcentric
 		public CRemoveTypeCount() : base()
 		{
 			m_iPieceReq = 0;
-			m_aObjReqs = new EObjReqs[] {EObjReqs.RemovalEvents};
+			m_aObjReqs = new EObjReqs[] {EObjReqs.LinkRemEvents};
 			m_eRemType = EObjectTypes.NONE;
 			Restart();
 		}

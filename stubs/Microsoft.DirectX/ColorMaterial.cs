@@ -14,7 +14,7 @@ namespace Microsoft.DirectX.Direct3D
 		{
 		}
 
-		internal ColorValue( float r , float g , float b , float a )
+		public ColorValue( float r , float g , float b , float a )
 		{
 			m_fRed = r;
 			m_fGreen = g;

@@ -1,10 +1,12 @@
 // Plain stand-in for Managed DirectX 1.1, written from the game's call sites: it draws and plays nothing.
 // This file holds the resources (textures, surfaces, meshes) and the D3DX helpers (TextureLoader, Sprite).
 // A file they are asked to load must exist (FileNotFoundException otherwise); its contents are not used,
-// except that a texture takes the size of an image that System.Drawing can read (1x1 otherwise).
+// except that a texture takes the size of an image that System.Drawing can read (1x1 otherwise)
+// and a mesh takes the materials (face colour, texture file) of a text .x file.
 using System;
 using System.Drawing;
 using System.IO;
+using System.Text.RegularExpressions;
 
 namespace Microsoft.DirectX.Direct3D
 {
@@ -184,15 +186,29 @@ namespace Microsoft.DirectX.Direct3D
 		{
 		}
 
-		/// <summary>The file must exist; the mesh comes back with no materials.</summary>
+		/// <summary>The file must exist; each "Material { r; g; b; a;; ... TextureFilename { "file"; } }" block of a text .x file gives one material.</summary>
 		public static Mesh FromFile( string clFilename , MeshFlags eOptions , Device clDevice , out ExtendedMaterial[] aMaterials )
 		{
 			if( !File.Exists( clFilename ) ) {
 				throw new FileNotFoundException( "Mesh file not found: " + clFilename , clFilename );
 			}
 
-			aMaterials = new ExtendedMaterial[ 0 ];
+			string[] aBlocks = Regex.Split( File.ReadAllText( clFilename ) , @"\bMaterial\b[^{]*\{" );
+			aMaterials = new ExtendedMaterial[ aBlocks.Length - 1 ];
+			for( int i = 1; i < aBlocks.Length; i++ ) {
+				MatchCollection aNums = Regex.Matches( aBlocks[ i ] , @"-?[0-9.]+" );
+				Material stMaterial = new Material();
+				stMaterial.DiffuseColor = new ColorValue( ParseFloat( aNums[ 0 ] ) , ParseFloat( aNums[ 1 ] ) , ParseFloat( aNums[ 2 ] ) , ParseFloat( aNums[ 3 ] ) );
+				aMaterials[ i - 1 ].Material3D = stMaterial;
+				Match stTexture = Regex.Match( aBlocks[ i ] , "TextureFilename\\s*\\{\\s*\"([^\"]*)\"" );
+				aMaterials[ i - 1 ].TextureFilename = stTexture.Success ? stTexture.Groups[ 1 ].Value : null;
+			}
 			return new Mesh();
+		}
+
+		private static float ParseFloat( Match stNumber )
+		{
+			return float.Parse( stNumber.Value , System.Globalization.CultureInfo.InvariantCulture );
 		}
 
 		public void DrawSubset( int iAttributeID )

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 
@@ -17,6 +18,33 @@ namespace Hexcentric.Board
 
 		public CGenBoardSprite() {
 
+		}
+
+		/// <summary>
+		/// Reads the mini board set-up file and creates its render target:
+		///   TargetSize = 256 256      render target width height
+		///   Position = 760 20         sprite top-left x y in design pixels
+		///   Scale = 1 1               sprite x y scale at the design size
+		///   Dims = 1024 768           design width height
+		///   then the board transform for the render: 3 lines "x y z" (position, rotation, scale)
+		/// </summary>
+		public void Setup(Device clD3D, string clFile) {
+			using (StreamReader c_clFile = new StreamReader(clFile)) {
+				string[] c_aSize = c_clFile.ReadLine().Split(' ');
+				m_stRenderTargetSize = new Size(Convert.ToInt32(c_aSize[2]), Convert.ToInt32(c_aSize[3]));
+
+				string[] c_aPos = c_clFile.ReadLine().Split(' ');
+				string[] c_aScale = c_clFile.ReadLine().Split(' ');
+				string[] c_aDims = c_clFile.ReadLine().Split(' ');
+				m_clMiniBoard = new CBaseSprite();
+				m_clMiniBoard.GSTransform.SetTransform(Convert.ToSingle(c_aPos[2]), Convert.ToSingle(c_aPos[3]), 0, 0, 0, 0,
+					Convert.ToSingle(c_aScale[2]), Convert.ToSingle(c_aScale[3]), 1);
+				m_clMiniBoard.GSTransform.GSDim = new Vector2(Convert.ToSingle(c_aDims[2]), Convert.ToSingle(c_aDims[3]));
+
+				m_clTransform = CLoadSetupData.LoadStandardTransform(c_clFile);
+			}
+
+			CreateTexture(clD3D);
 		}
 
 		public CBaseSprite GenBoardSprite(CBaseBoard clDataBoard, String clBoardDispData, Device clD3D, CPieceGenerator clPieceGen, CObjectManager clObjM) {

@@ -122,7 +122,7 @@ namespace Hexcentric
             return (CHexBoardSeg)(((ArrayList)m_clBoard[iR])[iC]);
         }
 
-        public CBaseObj GetSegContent(ref SBoardLoc rSegPos)
+        public CBaseHex GetSegContent(ref SBoardLoc rSegPos)
         {
             CHexBoardSeg clSeg = GetSeg(rSegPos.iC, rSegPos.iR);
             if (clSeg == null)
@@ -142,14 +142,14 @@ namespace Hexcentric
         /// <param name="bSetAsFilled">self-explanatory, true to set as filled</param>
         /// <param name="bReinsertOldObj">false to return the object replaced, true to reinsert it in the master list</param>
         /// <returns>null if bReinsertObj == true, else the old CBaseObj stored</returns>
-        public CBaseObj SetPiece(int iC, int iR, CBaseObj clObj, bool bSetAsFilled, bool bReinsertOldObj)
+        public CBaseHex SetPiece(int iC, int iR, CBaseHex clObj, bool bSetAsFilled, bool bReinsertOldObj)
         {
             CHexBoardSeg clBoardSeg = GetSeg(iC, iR);
             if (clBoardSeg == null)
             {
                 throw (new Exception("Attempted to retrive an invalid segment."));
             }
-            CBaseObj clReturnObj = clBoardSeg.m_clSegObj;
+            CBaseHex clReturnObj = clBoardSeg.m_clSegObj;
             clBoardSeg.m_clSegObj = clObj;
             clBoardSeg.m_bHoldsPiece = bSetAsFilled;
 

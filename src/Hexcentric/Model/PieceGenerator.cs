@@ -208,10 +208,9 @@ namespace Hexcentric
         public CBaseHex GenerateMysteryPiece(CObjectManager clObjM)
         {
             CBaseHexData clHexData = (CBaseHexData)GetDataType(EObjectTypes.GAME_PIECE);
-            CMysteryPieceData clMystData = (CMysteryPieceData)GetDataType(EObjectTypes.MYSTERY_PIECE);
 
             //First generate the object with a segment value almost exactly like
-            //the final one will be
+            //the final one will be (GenerateWithSegVal hides it)
             CMysteryPiece clPiece = (CMysteryPiece)GenerateWithSegVal(
                 EObjectTypes.MYSTERY_PIECE, 
                 clHexData.m_aSegIDs[m_clRand.Next(m_iNumColsUse)], clObjM);
@@ -221,7 +220,6 @@ namespace Hexcentric
                 return null;
             }
 
-            clPiece.SetAsMystery(clMystData.m_clTexture);
             return clPiece;
         }
 
@@ -776,6 +774,7 @@ namespace Hexcentric
                     {
                         clHex.SetSeg(iIndex, clData.m_aTextures[iSeg], clData.m_aSegIDs[iSeg]);
                     }
+                    HideMystery(clHex);
                     
                     return clHex;
                 }
@@ -817,7 +816,11 @@ namespace Hexcentric
             }
             else if (EObjectTypes.MYSTERY_PIECE == eObjType)
             {
-                clHex = GenerateMagicPiece(clObjM);
+                clHex = GenerateRandomMysteryPiece(clObjM);
+            }
+            else if (EObjectTypes.LINK_REQ_PIECE == eObjType)
+            {
+                clHex = GenerateRandomLinkReqPiece(clObjM);
             }
             else if (EObjectTypes.STEEL_PIECE == eObjType)
             {
@@ -841,8 +844,20 @@ namespace Hexcentric
             {
                 clHex.SetSeg(iSeg, clData.m_aTextures[clData.GetIndForSegVal(aSegVal[iSeg])], aSegVal[iSeg]);
             }
+            HideMystery(clHex);
 
             return clHex;
+        }
+
+        /// <summary>
+        /// A mystery piece whose colours were just set: keep them for Reveal and show the mystery texture.
+        /// </summary>
+        private void HideMystery(CBaseHex clHex)
+        {
+            if (EObjectTypes.MYSTERY_PIECE == clHex.Type)
+            {
+                ((CMysteryPiece)clHex).SetAsMystery(((CMysteryPieceData)GetDataType(EObjectTypes.MYSTERY_PIECE)).m_clTexture);
+            }
         }
 
         /// <summary>

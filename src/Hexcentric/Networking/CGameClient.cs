@@ -73,6 +73,10 @@ namespace Hexcentric.Networking
 			{
 				throw new NetworkException(ENetworkMessage.NoServerFound);
 			}
+			catch(FormatException )
+			{
+				throw new NetworkException(ENetworkMessage.NoServerFound); // a mistyped server IP
+			}
 			catch(Exception clExcep)
 			{
 				throw new Exception(clExcep.Message);
@@ -117,6 +121,7 @@ namespace Hexcentric.Networking
 			{
 				CSockPack    clSockPack		= (CSockPack) clObj.AsyncState;
 				int			 iTotalMessages = clSockPack.m_clSocket.EndReceive(clObj);
+				if (0 == iTotalMessages) throw new SocketException((int)SocketError.ConnectionReset); // closed by the server: lost connection
 
 				char[] clArray			 = new char[iTotalMessages+1];
 				UTF8Encoding encoding	 = new UTF8Encoding();
@@ -141,6 +146,7 @@ namespace Hexcentric.Networking
 			catch(SocketException )
 			{
 				m_clSocket = null;
+				m_bProcessAcceptThread = false; // SendMessage must not use the null socket
 				m_clMessageProcessor.StoreMessage( CDecodeEncodeMessages.EncodeMessageAsString(new CLostServer()));
 			}
 		}

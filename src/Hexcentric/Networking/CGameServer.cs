@@ -138,6 +138,7 @@ namespace Hexcentric.Networking
 				lock(clClientSocket)
 				{
 					int iTotalMessages = clClientSocket.EndReceive(clObj);
+					if (0 == iTotalMessages) throw new SocketException((int)SocketError.ConnectionReset); // closed by the client: lost connection
 
 					char[] clArray			 = new char[iTotalMessages+1];
 					UTF8Encoding encoding	 = new UTF8Encoding();

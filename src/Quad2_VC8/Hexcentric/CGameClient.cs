@@ -18,6 +18,7 @@ namespace Hexcentric
       private CBaseSprite m_clMiniBoard = null;
       private String m_clMiniBoardDesc = null;      
       private CRemovalEvents m_clStoreRemEvents = null;
+      private CAttackItem.EAttackTypes m_eAttack;  // the attack read before m_clStoreRemEvents is reset
       
       // Start Values
       private float m_fForcePlaceTime;
@@ -372,7 +373,7 @@ namespace Hexcentric
          m_clAttackTypeMessage.m_clText = null;
 
          // Send the attack
-         m_clNetworkClient.SendMessage( new Networking.CPAttacksMessage( m_clStoreRemEvents.GAttack, 
+         m_clNetworkClient.SendMessage( new Networking.CPAttacksMessage( m_eAttack, 
             m_clAccumulatedStats.m_aAccumStats[(int)CShowEndLevelStats.EAccumType.BLOCKS] ) );
          SendBoardDesc();
       }
@@ -583,12 +584,13 @@ namespace Hexcentric
             // Accumulate the attacks
             m_clAccumulatedStats.Reset();
             m_clAccumulatedStats.AddStats( m_clStoreRemEvents );
+            m_eAttack = m_clStoreRemEvents.GAttack;
             m_clStoreRemEvents.Reset();
 
             // Start the attack type message string
             String clDesc;
             ColorValue stColor;
-            switch ( m_clStoreRemEvents.GAttack )
+            switch ( m_eAttack )
             {
                case CAttackItem.EAttackTypes.BLOCKING_MULTIPLIER:
                   clDesc = "Double Blocking x ";
@@ -749,7 +751,9 @@ namespace Hexcentric
                   StartLose();
                   return;
                case Networking.EMessageType.PlayerDisconnected:
-                  return;
+                  throw new Networking.NetworkException( Networking.ENetworkMessage.LostOpponent );
+               case Networking.EMessageType.LostServer:
+                  throw new Networking.NetworkException( Networking.ENetworkMessage.LostServer );
             }
          }
       }

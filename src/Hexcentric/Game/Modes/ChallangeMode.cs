@@ -328,7 +328,7 @@ namespace Hexcentric
 
             for ( int i = 0; i < clChallange.GObjReqs.Length; ++i )
             {
-                if ( EObjReqs.RemoveEvents == clObjReqs[ i ] )
+                if ( EObjReqs.LinkRemEvents == clObjReqs[ i ] )
                 {   // adding a remove event to the list
                     clParams.Add( m_clStoreRemEvents );
                 }

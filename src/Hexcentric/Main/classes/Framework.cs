@@ -28,12 +28,14 @@ namespace Hexcentric
 		private CSoundDeviceManager				m_clSoundDeviceM;
 		private	bool							m_bDisableResize;
 		private bool							m_bClosed;
+		private bool							m_bMonoFrameRun;
 		private Point							m_stWindowLocation;
 		private	Size							m_stWindowSize, m_stFullscreenBuff;
 		private	FillMode						m_eFillMode;
 
 		public CFramework()
 		{
+			InitializeComponent ();
 		}
 
 		protected override void Dispose( bool disposing )
@@ -272,10 +274,14 @@ namespace Hexcentric
 		private bool AppStillIdle
 		{
 			get {
-				// Mono has no User32 PeekMessage: pump the waiting messages and go on while the window is open
+				// Mono has no User32 PeekMessage: run one frame each time the message queue empties,
+				// and invalidate the window so that the queue empties again after its paint
 				if ( PlatformID.Win32NT != Environment.OSVersion.Platform ){
-					Application.DoEvents ();
-					return !IsDisposed;
+					m_bMonoFrameRun = !m_bMonoFrameRun;
+					if ( m_bMonoFrameRun ){
+						Invalidate ();
+					}
+					return m_bMonoFrameRun;
 				}
 
 				NativeMethods.Message msg;

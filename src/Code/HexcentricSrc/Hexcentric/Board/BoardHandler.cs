@@ -323,7 +323,7 @@ namespace Hexcentric
                 if ( null != clSeg && null != clSeg.m_clSegObj && !clSeg.m_bHoldsPiece )
                 {
                     clSeg.m_clSegObj.Update( fEllapsed );
-                    if( EHexMoveState.NONE == clSeg.m_clSegObj.GetMoveState() )
+                    if( EHexMoveState.UPDATING == clSeg.m_clSegObj.GetMoveState() )
                     {
                         bFinished = false;
                     }
@@ -348,7 +348,7 @@ namespace Hexcentric
                 if ( null != clSeg && null != clSeg.m_clSegObj && !clSeg.m_bHoldsPiece )
                 {
                     clSeg.m_clSegObj.Update( fEllapsed );
-                    if( EHexMoveState.NONE == clSeg.m_clSegObj.GetMoveState() )
+                    if( EHexMoveState.UPDATING == clSeg.m_clSegObj.GetMoveState() )
                     {
                         bFinished = false;
                     }
@@ -1258,6 +1258,7 @@ namespace Hexcentric
             if ( bMoreRemovals )
             {
                 m_stUpdate = this.GetUpdateState( EHandlerState.UPDATE_REMOVALS );
+                m_clStoreRemovals.m_iNumLinks++;
                 this.CheckForEventRemovals();
             }
             else

@@ -1,0 +1,81 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+using Microsoft.DirectX.Direct3D;
+using Hexcentric.Quad;
+
+namespace Hexcentric.Stats
+{
+	/// <summary>
+	/// The level description shown before play: a backdrop sprite, "Level N" and the level's lines of text.
+	/// The level description file (Split(' '), values from token [2] on):
+	///   Font = GameFont.fnt GameFont.tga     font description and glyph texture, under the texture manager's path
+	///   one CSpriteLoader block (5 lines): the backdrop
+	///   Dims = 1024 768                      design screen size the text is placed in
+	///   Text = 112 200 32                    left edge x, top y, glyph height; lines are centred between x and width - x
+	///   Lines = 2                            then that many lines of text, shown under "Level N"
+	/// </summary>
+	public class CLevelDesc
+	{
+		private CImageFont m_clFont = null;
+		private CBaseSprite m_clBack = null;
+		private CScaleDim m_clScaleDim = new CScaleDim();
+		private ArrayList m_clLines = new ArrayList();	// CStringBlocks at design size
+
+		public CLevelDesc()
+		{
+		}
+
+		/// <summary>
+		/// Reads the description (clFontPath, the mode folder, is not needed: the font comes with the level's textures).
+		/// </summary>
+		public void LoadFromFile( string clFontPath, StreamReader clFile, Device clD3D, CTextureManager clTexM, int iLevNum )
+		{
+			string[] s = clFile.ReadLine().Split( ' ' );
+			m_clFont = new CImageFont( s[ 2 ], s[ 3 ] );
+			m_clFont.OnCreateDevice( clD3D, clTexM );
+
+			m_clBack = CSpriteLoader.LoadSprite( clFile, clTexM, clD3D );
+
+			s = clFile.ReadLine().Split( ' ' );
+			m_clScaleDim.m_stDim = new Size( Convert.ToInt32( s[ 2 ] ), Convert.ToInt32( s[ 3 ] ) );
+
+			s = clFile.ReadLine().Split( ' ' );
+			float fX = Convert.ToSingle( s[ 2 ] );
+			float fY = Convert.ToSingle( s[ 3 ] );
+			float fSize = Convert.ToSingle( s[ 4 ] );
+
+			int iNumLines = Convert.ToInt32( clFile.ReadLine().Split( ' ' )[ 2 ] );
+			for ( int i = 0; i <= iNumLines; i++ )
+			{
+				string clText = ( 0 == i ) ? "Level " + iLevNum : clFile.ReadLine();
+				RectangleF stRect = new RectangleF( fX, fY + i * fSize * 1.5f, m_clScaleDim.m_stDim.Width - 2 * fX, fSize );
+				m_clLines.Add( new CStringBlock( clText, stRect, CImageFont.EAlign.Center, fSize, new ColorValue( 255, 255, 255 ), true ) );
+				m_clFont.AddString( (CStringBlock)m_clLines[ i ], true );
+			}
+		}
+
+		public void Render( Sprite clSprite )
+		{
+			m_clBack.Render( clSprite );
+		}
+
+		public void Render( Device clD3D )
+		{
+			m_clFont.Render( clD3D );
+		}
+
+		public void Resize( Size stDim )
+		{
+			m_clScaleDim.CalcNewScale( ref stDim );
+			m_clBack.SetDim( stDim );
+
+			m_clFont.ClearStrings();
+			foreach ( CStringBlock clLine in m_clLines )
+			{
+				m_clFont.AddString( clLine.GetAdjusted( m_clScaleDim.m_fScale ), true );
+			}
+		}
+	}
+}

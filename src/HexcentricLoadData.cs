@@ -1,0 +1,32 @@
+namespace Hexcentric {
+	using System;
+	using Microsoft.DirectX;
+
+	public partial class CLoadSetupData {
+		// Body of one ParticleData.txt block (after its "System = TYPE" line): 6 lines
+		// "MinV = f", "MaxV = f", "Length = x y z", "Width = x y z", "Center = x y z", "NumP = n".
+		private CParticleData LoadParticleData(string szSystemType) {
+			CExplosionParticleData clRet;
+			CBaseParticles.EParticleTypes eType = CBaseParticles.StringToType(szSystemType);
+			if(CBaseParticles.EParticleTypes.FlameParticles == eType)
+				clRet = new CFlameParticleData();
+			else if(CBaseParticles.EParticleTypes.SparkParticles == eType)
+				clRet = new CSparkParticleData();
+			else
+				clRet = new CExplosionParticleData();
+
+			clRet.m_fMinV = (float)Convert.ToDouble(m_clFile.ReadLine().Split(' ')[2]);
+			clRet.m_fMaxV = (float)Convert.ToDouble(m_clFile.ReadLine().Split(' ')[2]);
+			Vector3[] aVecs = new Vector3[3];
+			for(int i = 0; i < 3; ++i) {
+				string[] aLine = m_clFile.ReadLine().Split(' ');
+				aVecs[i] = new Vector3((float)Convert.ToDouble(aLine[2]), (float)Convert.ToDouble(aLine[3]), (float)Convert.ToDouble(aLine[4]));
+			}
+			clRet.m_stLength = aVecs[0];
+			clRet.m_stWidth = aVecs[1];
+			clRet.m_stCenter = aVecs[2];
+			clRet.m_iNumP = Convert.ToInt32(m_clFile.ReadLine().Split(' ')[2]);
+			return clRet;
+		}
+	}
+}

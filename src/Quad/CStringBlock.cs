@@ -1,0 +1,38 @@
+using System.Drawing;
+using Microsoft.DirectX.Direct3D;
+
+namespace Hexcentric.Quad
+{
+	/// <summary>
+	/// One line of text for a CImageFont: its rectangle (top-left and width), alignment, glyph height in pixels and colour.
+	/// </summary>
+	public class CStringBlock
+	{
+		public string m_clText;
+		public RectangleF m_stRect;
+		public CImageFont.EAlign m_eAlign;
+		public float m_fSize;
+		public ColorValue m_stColor;
+		private bool m_bFlag;	// every caller passes true and nothing in src/ shows its meaning: kept only for the copies
+
+		public CStringBlock(string clText, RectangleF stRect, CImageFont.EAlign eAlign, float fSize, ColorValue stColor, bool bFlag)
+		{
+			m_clText = clText;
+			m_stRect = stRect;
+			m_eAlign = eAlign;
+			m_fSize = fSize;
+			m_stColor = stColor;
+			m_bFlag = bFlag;
+		}
+
+		/// <summary>
+		/// A copy with the rectangle and size multiplied by fScale (design pixels to screen pixels).
+		/// </summary>
+		public CStringBlock GetAdjusted(float fScale)
+		{
+			return new CStringBlock(m_clText,
+				new RectangleF(m_stRect.X * fScale, m_stRect.Y * fScale, m_stRect.Width * fScale, m_stRect.Height * fScale),
+				m_eAlign, m_fSize * fScale, m_stColor, m_bFlag);
+		}
+	}
+}

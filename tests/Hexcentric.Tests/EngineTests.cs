@@ -1,0 +1,68 @@
+using System;
+using System.Collections;
+using System.Windows.Forms;
+using Hexcentric;
+using Microsoft.DirectX;
+using Xunit;
+
+namespace Hexcentric.Tests
+{
+	public class EngineTests
+	{
+		[Fact]
+		public void InputObjectMapsBoundKeysAndHandsOutOneKeyPerCallOldestFirst()
+		{
+			CInputObject clInput = new CInputObject();
+			clInput.AddKeysInputTypes(new ArrayList { Keys.Up, Keys.Left, Keys.Space },
+				new ArrayList { (int)CInputObject.EInputButtons.b0, (int)CInputObject.EInputButtons.b3, (int)CInputObject.EInputButtons.b6 });
+			clInput.AddInput(Keys.Up);
+			Assert.False(clInput.InputStored());
+
+			clInput.GSAcceptInput = true;
+			clInput.AddInput(Keys.Left);
+			clInput.AddInput(Keys.A);
+			clInput.AddInput(Keys.Space);
+
+			Assert.Equal((int)EInputTypes.MOVE_HEX_LEFT, clInput.GetCurrInputAssocVal());
+			Assert.Equal((int)EInputTypes.SET_HEX_PIECE, clInput.GetCurrInputAssocVal());
+			Assert.False(clInput.InputStored());
+
+			clInput.SetKeyForAssoc((int)CInputObject.EInputButtons.b6, Keys.Enter);
+			clInput.AddInput(Keys.Space);
+			clInput.AddInput(Keys.Enter);
+			Assert.Equal((int)EInputTypes.SET_HEX_PIECE, clInput.GetCurrInputAssocVal());
+
+			clInput.GSAcceptAllInput = true;
+			clInput.AddInput(Keys.A);
+			Assert.Equal((int)Keys.A, clInput.GetCurrInput());
+		}
+
+		[Fact]
+		public void TimeWaitFinishesWhenItsTimeHasPassed()
+		{
+			CTimeWait clWait = new CTimeWait();
+			clWait.GSTimeWait = 2.0f;
+			clWait.Update(1.5f);
+			Assert.False(clWait.Finished());
+			Assert.Equal(0.75f, clWait.PercentPassed(), 3);
+			clWait.Update(1.0f);
+			Assert.True(clWait.Finished());
+			clWait.Restart();
+			Assert.False(clWait.Finished());
+		}
+
+		[Fact]
+		public void TransformScalesThenRotatesThenTranslates()
+		{
+			CTransform clTrans = new CTransform();
+			clTrans.SetTransform(1, 2, 3, 0, (float)(Math.PI / 2), 0, 2, 2, 2);
+
+			Vector3 stPoint = Vector3.TransformCoordinate(new Vector3(1, 0, 0), clTrans.Transform);
+
+			// (1,0,0) scaled to (2,0,0), turned 90 degrees about y (left-handed: x goes to -z), moved by (1,2,3)
+			Assert.Equal(1.0f, stPoint.X, 4);
+			Assert.Equal(2.0f, stPoint.Y, 4);
+			Assert.Equal(1.0f, stPoint.Z, 4);
+		}
+	}
+}
