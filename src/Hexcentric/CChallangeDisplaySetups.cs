@@ -39,19 +39,8 @@ namespace Hexcentric
 		{
 			using (StreamReader clFile = new StreamReader(clLevelPath + "ChallangeDisplay.txt"))
 			{
-				string[] s = clFile.ReadLine().Split(' ');
-				m_clFont = new CImageFont(s[2], s[3]);
-				m_clFont.OnCreateDevice(clD3D, clTexM);
-
-				m_clBack = CSpriteLoader.LoadSprite(clFile, clTexM, clD3D);
-
-				s = clFile.ReadLine().Split(' ');
-				m_clScaleDim.m_stDim = new Size(Convert.ToInt32(s[2]), Convert.ToInt32(s[3]));
-
-				s = clFile.ReadLine().Split(' ');
-				float fX = Convert.ToSingle(s[2]);
-				float fY = Convert.ToSingle(s[3]);
-				float fSize = Convert.ToSingle(s[4]);
+				CStringBlock clFirstLine;
+				m_clFont = CImageFont.LoadPage(clFile, clD3D, clTexM, out m_clBack, m_clScaleDim, out clFirstLine);
 
 				m_clDone = clFile.ReadLine().Split(new char[] { ' ' }, 3)[2];
 
@@ -63,9 +52,7 @@ namespace Hexcentric
 				for (int i = 0; i < iNum; i++)
 				{
 					m_aDescrips[i] = clFile.ReadLine();
-					m_aLines[i] = new CStringBlock(m_aDescrips[i],
-						new RectangleF(fX, fY + i * fSize * 1.5f, m_clScaleDim.m_stDim.Width - 2 * fX, fSize),
-						CImageFont.EAlign.Left, fSize, new ColorValue(255, 255, 255), true);
+					m_aLines[i] = clFirstLine.GetLine(i, m_aDescrips[i], CImageFont.EAlign.Left);
 				}
 			}
 

@@ -44,6 +44,30 @@ namespace Hexcentric.Quad
 			m_clTextureFile = clTextureFile;
 		}
 
+		/// <summary>
+		/// Reads the head of a text page (Split(' '), values from token [2] on): "Font = desc.fnt glyphs.tga" (the font, returned),
+		/// a CSpriteLoader block (the backdrop), "Dims = w h" (the design size, into clScaleDim) and "Text = x y size":
+		/// the page's first line at design size, from x to width - x, white, left aligned (CStringBlock.GetLine places the others).
+		/// </summary>
+		public static CImageFont LoadPage(StreamReader clFile, Device clD3D, CTextureManager clTexM, out CBaseSprite clBack, CScaleDim clScaleDim, out CStringBlock clFirstLine)
+		{
+			string[] s = clFile.ReadLine().Split(' ');
+			CImageFont clFont = new CImageFont(s[2], s[3]);
+			clFont.OnCreateDevice(clD3D, clTexM);
+
+			clBack = CSpriteLoader.LoadSprite(clFile, clTexM, clD3D);
+
+			s = clFile.ReadLine().Split(' ');
+			clScaleDim.m_stDim = new Size(Convert.ToInt32(s[2]), Convert.ToInt32(s[3]));
+
+			s = clFile.ReadLine().Split(' ');
+			float fX = Convert.ToSingle(s[2]);
+			float fSize = Convert.ToSingle(s[4]);
+			clFirstLine = new CStringBlock("", new RectangleF(fX, Convert.ToSingle(s[3]), clScaleDim.m_stDim.Width - 2 * fX, fSize),
+				EAlign.Left, fSize, new ColorValue(255, 255, 255), true);
+			return clFont;
+		}
+
 		public void OnCreateDevice(Device clD3D, CTextureManager clTexM)
 		{
 			using (StreamReader clFile = new StreamReader(clTexM.GSTexturePath + m_clFontFile))

@@ -34,5 +34,14 @@ namespace Hexcentric.Quad
 				new RectangleF(m_stRect.X * fScale, m_stRect.Y * fScale, m_stRect.Width * fScale, m_stRect.Height * fScale),
 				m_eAlign, m_fSize * fScale, m_stColor, m_bFlag);
 		}
+
+		/// <summary>
+		/// Line iLine of the page whose first line this is (each next line 1.5 sizes lower), holding clText.
+		/// </summary>
+		public CStringBlock GetLine(int iLine, string clText, CImageFont.EAlign eAlign)
+		{
+			return new CStringBlock(clText, new RectangleF(m_stRect.X, m_stRect.Y + iLine * m_fSize * 1.5f, m_stRect.Width, m_stRect.Height),
+				eAlign, m_fSize, m_stColor, m_bFlag);
+		}
 	}
 }

@@ -1,6 +1,5 @@
 // Plain stand-in for Managed DirectX 1.1, written from the game's call sites: it draws and plays nothing.
 // This file holds the colour and material values of Microsoft.DirectX.Direct3D; they only store what the game sets.
-using System;
 using System.Drawing;
 
 namespace Microsoft.DirectX.Direct3D
@@ -45,12 +44,6 @@ namespace Microsoft.DirectX.Direct3D
 			set { m_fBlue = value; }
 		}
 
-		public float Alpha
-		{
-			get { return m_fAlpha; }
-			set { m_fAlpha = value; }
-		}
-
 		/// <summary>32-bit ARGB, each component clamped to 0..1 and scaled to 0..255.</summary>
 		public int ToArgb()
 		{
@@ -71,11 +64,6 @@ namespace Microsoft.DirectX.Direct3D
 				return 255;
 			}
 			return ( int ) ( f * 255.0f + 0.5f );
-		}
-
-		public override string ToString()
-		{
-			return "Red: " + m_fRed + " Green: " + m_fGreen + " Blue: " + m_fBlue + " Alpha: " + m_fAlpha;
 		}
 	}
 

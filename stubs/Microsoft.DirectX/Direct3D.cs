@@ -26,7 +26,6 @@ namespace Microsoft.DirectX.Direct3D
 
 	public enum Format
 	{
-		Unknown = 0,
 		A8R8G8B8 = 21,
 		X8R8G8B8 = 22
 	}
@@ -229,13 +228,7 @@ namespace Microsoft.DirectX.Direct3D
 		/// <summary>One adapter, number 0.</summary>
 		public AdapterInformation this[ int iAdapter ]
 		{
-			get
-			{
-				if( 0 != iAdapter ) {
-					throw new ArgumentOutOfRangeException( "iAdapter" );
-				}
-				return m_clDefault;
-			}
+			get { return m_clDefault; }
 		}
 	}
 
@@ -498,9 +491,6 @@ namespace Microsoft.DirectX.Direct3D
 		{
 			get
 			{
-				if( iIndex < 0 ) {
-					throw new ArgumentOutOfRangeException( "iIndex" );
-				}
 				while( m_clLights.Count <= iIndex ) {
 					m_clLights.Add( new Light() );
 				}
@@ -510,38 +500,33 @@ namespace Microsoft.DirectX.Direct3D
 	}
 
 	/// <summary>
-	/// The Direct3D device. It draws nothing. Reset raises DeviceReset; Dispose raises Disposing once and sets Disposed.
+	/// The Direct3D device. It draws nothing. Reset raises DeviceReset; it is never disposed.
 	/// </summary>
-	public class Device : IDisposable
+	public class Device
 	{
-		private PresentParameters m_clPP;
-		private readonly Control m_clRenderWindow;
 		private readonly Transforms m_clTransform = new Transforms();
 		private readonly RenderStates m_clRenderState = new RenderStates();
 		private readonly TextureStateManagerCollection m_clTextureState = new TextureStateManagerCollection();
 		private readonly LightsCollection m_clLights = new LightsCollection();
 		private Material m_stMaterial;
-		private Surface m_clBackBuffer;
-		private bool m_bDisposed;
+		private readonly Surface m_clBackBuffer = new Surface();
 
-		// DeviceLost and DeviceResizing are never raised: the stand-in is never lost and never resizes its buffers by itself.
+		// DeviceLost, DeviceResizing and Disposing are never raised: the stand-in is never lost, never resizes its buffers
+		// by itself and is never disposed.
 #pragma warning disable 0067
 		public event EventHandler DeviceLost;
 		public event CancelEventHandler DeviceResizing;
+		public event EventHandler Disposing;
 #pragma warning restore 0067
 		public event EventHandler DeviceReset;
-		public event EventHandler Disposing;
 
 		public Device( int iAdapter , DeviceType eDeviceType , Control clRenderWindow , CreateFlags eBehaviorFlags , params PresentParameters[] aPresentationParameters )
 		{
-			m_clRenderWindow = clRenderWindow;
-			m_clPP = ( null != aPresentationParameters && aPresentationParameters.Length > 0 ) ? aPresentationParameters[ 0 ] : new PresentParameters();
-			m_clBackBuffer = new Surface( this , BackBufferSize() , Format.X8R8G8B8 );
 		}
 
 		public bool Disposed
 		{
-			get { return m_bDisposed; }
+			get { return false; }
 		}
 
 		public Transforms Transform
@@ -564,11 +549,6 @@ namespace Microsoft.DirectX.Direct3D
 			get { return m_clLights; }
 		}
 
-		public Caps DeviceCaps
-		{
-			get { return Caps.Default; }
-		}
-
 		public Material Material
 		{
 			get { return m_stMaterial; }
@@ -582,14 +562,9 @@ namespace Microsoft.DirectX.Direct3D
 			return true;
 		}
 
-		/// <summary>Takes the new parameters and raises DeviceReset.</summary>
+		/// <summary>Raises DeviceReset.</summary>
 		public void Reset( params PresentParameters[] aPresentationParameters )
 		{
-			if( null != aPresentationParameters && aPresentationParameters.Length > 0 ) {
-				m_clPP = aPresentationParameters[ 0 ];
-			}
-			m_clBackBuffer = new Surface( this , BackBufferSize() , Format.X8R8G8B8 );
-
 			EventHandler dlReset = DeviceReset;
 			if( null != dlReset ) {
 				dlReset( this , EventArgs.Empty );
@@ -623,32 +598,6 @@ namespace Microsoft.DirectX.Direct3D
 
 		public void SetRenderTarget( int iIndex , Surface clRenderTarget )
 		{
-		}
-
-		public void Dispose()
-		{
-			if( m_bDisposed ) {
-				return;
-			}
-
-			EventHandler dlDisposing = Disposing;
-			if( null != dlDisposing ) {
-				dlDisposing( this , EventArgs.Empty );
-			}
-
-			m_bDisposed = true;
-		}
-
-		/// <summary>The back buffer's size: the parameters' size, or the window's client area when that is 0 (windowed).</summary>
-		private Size BackBufferSize()
-		{
-			Size stSize = new Size( m_clPP.BackBufferWidth , m_clPP.BackBufferHeight );
-			Control clWindow = ( null != m_clPP.DeviceWindow ) ? m_clPP.DeviceWindow : m_clRenderWindow;
-
-			if( ( 0 == stSize.Width || 0 == stSize.Height ) && null != clWindow ) {
-				stSize = clWindow.ClientSize;
-			}
-			return stSize;
 		}
 	}
 

@@ -1,8 +1,7 @@
 // Plain stand-in for Managed DirectX 1.1, written from the game's call sites: it draws and plays nothing.
 // This file holds the resources (textures, surfaces, meshes) and the D3DX helpers (TextureLoader, Sprite).
 // A file they are asked to load must exist (FileNotFoundException otherwise); its contents are not used,
-// except that a texture takes the size of an image that System.Drawing can read (1x1 otherwise)
-// and a mesh takes the materials (face colour, texture file) of a text .x file.
+// except that a mesh takes the materials (face colour, texture file) of a text .x file.
 using System;
 using System.Drawing;
 using System.IO;
@@ -20,51 +19,10 @@ namespace Microsoft.DirectX.Direct3D
 		Managed = 0x220
 	}
 
-	/// <summary>Size and format of a surface or texture level.</summary>
-	public struct SurfaceDescription
+	/// <summary>A surface (the back buffer or a texture level): a handle that holds nothing.</summary>
+	public class Surface
 	{
-		private int m_iWidth, m_iHeight;
-		private Format m_eFormat;
-
-		internal SurfaceDescription( Size stSize , Format eFormat )
-		{
-			m_iWidth = stSize.Width;
-			m_iHeight = stSize.Height;
-			m_eFormat = eFormat;
-		}
-
-		public int Width
-		{
-			get { return m_iWidth; }
-		}
-
-		public int Height
-		{
-			get { return m_iHeight; }
-		}
-
-		public Format Format
-		{
-			get { return m_eFormat; }
-		}
-	}
-
-	/// <summary>A surface (the back buffer or a texture level): only its size and format.</summary>
-	public class Surface : IDisposable
-	{
-		private readonly SurfaceDescription m_stDescription;
-
-		internal Surface( Device clDevice , Size stSize , Format eFormat )
-		{
-			m_stDescription = new SurfaceDescription( stSize , eFormat );
-		}
-
-		public SurfaceDescription Description
-		{
-			get { return m_stDescription; }
-		}
-
-		public void Dispose()
+		internal Surface()
 		{
 		}
 	}
@@ -81,53 +39,30 @@ namespace Microsoft.DirectX.Direct3D
 		}
 	}
 
-	/// <summary>A texture with one size; every level reports that size.</summary>
+	/// <summary>A texture; it keeps nothing of its size or contents.</summary>
 	public class Texture : BaseTexture
 	{
-		private readonly Device m_clDevice;
-		private readonly Size m_stSize;
-		private readonly Format m_eFormat;
-
 		public Texture( Device clDevice , int iWidth , int iHeight , int iNumLevels , Usage eUsage , Format eFormat , Pool ePool )
 		{
-			m_clDevice = clDevice;
-			m_stSize = new Size( iWidth , iHeight );
-			m_eFormat = eFormat;
-		}
-
-		public SurfaceDescription GetLevelDescription( int iLevel )
-		{
-			return new SurfaceDescription( m_stSize , m_eFormat );
 		}
 
 		public Surface GetSurfaceLevel( int iLevel )
 		{
-			return new Surface( m_clDevice , m_stSize , m_eFormat );
+			return new Surface();
 		}
 	}
 
 	/// <summary>Loads textures from files.</summary>
 	public static class TextureLoader
 	{
-		/// <summary>The file must exist; the texture has the image's size when System.Drawing reads it, else 1x1.</summary>
+		/// <summary>The file must exist; nothing of it is read.</summary>
 		public static Texture FromFile( Device clDevice , string clSrcFile )
 		{
 			if( !File.Exists( clSrcFile ) ) {
 				throw new FileNotFoundException( "Texture file not found: " + clSrcFile , clSrcFile );
 			}
 
-			int iWidth = 1, iHeight = 1;
-			try {
-				using( Image clImage = Image.FromFile( clSrcFile ) ) {
-					iWidth = clImage.Width;
-					iHeight = clImage.Height;
-				}
-			}
-			catch( Exception ) {
-				// not an image System.Drawing reads (.tga, .dds, a blank placeholder, no GDI+): keep 1x1
-			}
-
-			return new Texture( clDevice , iWidth , iHeight , 1 , 0 , Format.A8R8G8B8 , Pool.Managed );
+			return new Texture( clDevice , 1 , 1 , 1 , 0 , Format.A8R8G8B8 , Pool.Managed );
 		}
 	}
 
@@ -163,14 +98,6 @@ namespace Microsoft.DirectX.Direct3D
 
 		/// <summary>Would draw srcRectangle of the texture (Rectangle.Empty: all of it) at position, tinted by color.</summary>
 		public void Draw( Texture clSrcTexture , Rectangle stSrcRectangle , Vector3 stCenter , Vector3 stPosition , int iColor )
-		{
-		}
-
-		public void OnLostDevice()
-		{
-		}
-
-		public void OnResetDevice()
 		{
 		}
 

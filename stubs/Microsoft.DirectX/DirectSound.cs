@@ -15,7 +15,6 @@ namespace Microsoft.DirectX.DirectSound
 	[Flags]
 	public enum BufferPlayFlags
 	{
-		Default = 0
 	}
 
 	/// <summary>The sound device.</summary>

@@ -9,36 +9,15 @@ namespace Microsoft.DirectX.Direct3D
 	/// <summary>Base of the DirectX errors.</summary>
 	public class DirectXException : Exception
 	{
-		public DirectXException()
-		{
-		}
-
-		public DirectXException( string clMessage ) : base( clMessage )
-		{
-		}
 	}
 
 	/// <summary>A Direct3D error.</summary>
 	public class GraphicsException : DirectXException
 	{
-		public GraphicsException()
-		{
-		}
-
-		public GraphicsException( string clMessage ) : base( clMessage )
-		{
-		}
 	}
 
 	/// <summary>The device was lost. The stand-in never loses its device, so it never throws this.</summary>
 	public class DeviceLostException : GraphicsException
 	{
-		public DeviceLostException()
-		{
-		}
-
-		public DeviceLostException( string clMessage ) : base( clMessage )
-		{
-		}
 	}
 }

@@ -17,11 +17,6 @@ namespace Microsoft.DirectX
 			X = x;
 			Y = y;
 		}
-
-		public override string ToString()
-		{
-			return "X: " + X + " Y: " + Y;
-		}
 	}
 
 	/// <summary>A 3D vector, also used by the game as a point and as yaw/pitch/roll angles.</summary>
@@ -95,11 +90,6 @@ namespace Microsoft.DirectX
 		public void TransformCoordinate( Matrix m )
 		{
 			this = TransformCoordinate( this , m );
-		}
-
-		public override string ToString()
-		{
-			return "X: " + X + " Y: " + Y + " Z: " + Z;
 		}
 
 		internal static float Dot( Vector3 a , Vector3 b )
@@ -267,12 +257,6 @@ namespace Microsoft.DirectX
 			m.M34 = 1.0f;
 			m.M43 = -fZNear * fZFar / ( fZFar - fZNear );
 			return m;
-		}
-
-		public override string ToString()
-		{
-			return "[" + M11 + " " + M12 + " " + M13 + " " + M14 + "] [" + M21 + " " + M22 + " " + M23 + " " + M24 + "] ["
-				+ M31 + " " + M32 + " " + M33 + " " + M34 + "] [" + M41 + " " + M42 + " " + M43 + " " + M44 + "]";
 		}
 	}
 }

@@ -1002,7 +1002,7 @@ namespace Hexcentric
 			
 			for(Int32 i = 0; i < m_iUpToControlDisp; i++)
 			{
-				CStringBlock clTemp = new CStringBlock(((CInputValues.EKeyTypes)m_clAppVals.m_clInput.m_aInputVals[i]).ToString(), new RectangleF(m_clControlsMenu.m_aExtraPos[i].X, m_clControlsMenu.m_aExtraPos[i].Y, 900, 900),  
+				CStringBlock clTemp = new CStringBlock(m_clAppVals.m_clInput.m_aInputVals[i].ToString(), new RectangleF(m_clControlsMenu.m_aExtraPos[i].X, m_clControlsMenu.m_aExtraPos[i].Y, 900, 900),  
 																							CImageFont.EAlign.Left, 32, new ColorValue(0,0,0),true);
 				clTemp = clTemp.GetAdjusted(m_clScaleDims.m_fScale);
 				m_clFont.AddString(clTemp, true);

@@ -73,10 +73,6 @@ namespace Hexcentric.Networking
 			{
 				throw new NetworkException(ENetworkMessage.NoServerFound);
 			}
-			catch(FormatException )
-			{
-				throw new NetworkException(ENetworkMessage.NoServerFound); // a mistyped server IP
-			}
 			catch(Exception clExcep)
 			{
 				throw new Exception(clExcep.Message);

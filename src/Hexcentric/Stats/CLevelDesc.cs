@@ -32,26 +32,14 @@ namespace Hexcentric.Stats
 		/// </summary>
 		public void LoadFromFile( string clFontPath, StreamReader clFile, Device clD3D, CTextureManager clTexM, int iLevNum )
 		{
-			string[] s = clFile.ReadLine().Split( ' ' );
-			m_clFont = new CImageFont( s[ 2 ], s[ 3 ] );
-			m_clFont.OnCreateDevice( clD3D, clTexM );
-
-			m_clBack = CSpriteLoader.LoadSprite( clFile, clTexM, clD3D );
-
-			s = clFile.ReadLine().Split( ' ' );
-			m_clScaleDim.m_stDim = new Size( Convert.ToInt32( s[ 2 ] ), Convert.ToInt32( s[ 3 ] ) );
-
-			s = clFile.ReadLine().Split( ' ' );
-			float fX = Convert.ToSingle( s[ 2 ] );
-			float fY = Convert.ToSingle( s[ 3 ] );
-			float fSize = Convert.ToSingle( s[ 4 ] );
+			CStringBlock clFirstLine;
+			m_clFont = CImageFont.LoadPage( clFile, clD3D, clTexM, out m_clBack, m_clScaleDim, out clFirstLine );
 
 			int iNumLines = Convert.ToInt32( clFile.ReadLine().Split( ' ' )[ 2 ] );
 			for ( int i = 0; i <= iNumLines; i++ )
 			{
 				string clText = ( 0 == i ) ? "Level " + iLevNum : clFile.ReadLine();
-				RectangleF stRect = new RectangleF( fX, fY + i * fSize * 1.5f, m_clScaleDim.m_stDim.Width - 2 * fX, fSize );
-				m_clLines.Add( new CStringBlock( clText, stRect, CImageFont.EAlign.Center, fSize, new ColorValue( 255, 255, 255 ), true ) );
+				m_clLines.Add( clFirstLine.GetLine( i, clText, CImageFont.EAlign.Center ) );
 				m_clFont.AddString( (CStringBlock)m_clLines[ i ], true );
 			}
 		}

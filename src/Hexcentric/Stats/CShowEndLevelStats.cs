@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Drawing;
 using System.IO;
 using Microsoft.DirectX.Direct3D;
@@ -71,9 +70,7 @@ namespace Hexcentric
 		private CImageFont m_clFont = null;
 		private CBaseSprite m_clBack = null;
 		private CScaleDim m_clScaleDim = new CScaleDim();
-		private float m_fX;
-		private float m_fY;
-		private float m_fSize;
+		private CStringBlock m_clFirstLine = null;	// design size
 		private ETypeToDraw[] m_aTypes = null;
 		private string[] m_aDescrips = null;
 		private CStringBlock[] m_aLines = new CStringBlock[0];	// design size, filled by Start
@@ -88,19 +85,7 @@ namespace Hexcentric
 		{
 			using (StreamReader clFile = new StreamReader(clModePath + "EndLevelStats.txt"))
 			{
-				string[] s = clFile.ReadLine().Split(' ');
-				m_clFont = new CImageFont(s[2], s[3]);
-				m_clFont.OnCreateDevice(clD3D, clTexM);
-
-				m_clBack = CSpriteLoader.LoadSprite(clFile, clTexM, clD3D);
-
-				s = clFile.ReadLine().Split(' ');
-				m_clScaleDim.m_stDim = new Size(Convert.ToInt32(s[2]), Convert.ToInt32(s[3]));
-
-				s = clFile.ReadLine().Split(' ');
-				m_fX = Convert.ToSingle(s[2]);
-				m_fY = Convert.ToSingle(s[3]);
-				m_fSize = Convert.ToSingle(s[4]);
+				m_clFont = CImageFont.LoadPage(clFile, clD3D, clTexM, out m_clBack, m_clScaleDim, out m_clFirstLine);
 
 				m_clLineWait.GSTimeWait = Convert.ToSingle(clFile.ReadLine().Split(' ')[2]);
 
@@ -109,7 +94,7 @@ namespace Hexcentric
 				m_aDescrips = new string[iNum];
 				for (int i = 0; i < iNum; i++)
 				{
-					s = clFile.ReadLine().Split(new char[] { ' ' }, 3);
+					string[] s = clFile.ReadLine().Split(new char[] { ' ' }, 3);
 					m_aTypes[i] = (ETypeToDraw)Enum.Parse(typeof(ETypeToDraw), s[0]);
 					m_aDescrips[i] = s[2];
 				}
@@ -124,9 +109,7 @@ namespace Hexcentric
 			m_aLines = new CStringBlock[m_aTypes.Length];
 			for (int i = 0; i < m_aTypes.Length; i++)
 			{
-				m_aLines[i] = new CStringBlock(m_aDescrips[i] + " " + clStats.m_aAccumStats[(int)m_aTypes[i]],
-					new RectangleF(m_fX, m_fY + i * m_fSize * 1.5f, m_clScaleDim.m_stDim.Width - 2 * m_fX, m_fSize),
-					CImageFont.EAlign.Left, m_fSize, new ColorValue(255, 255, 255), true);
+				m_aLines[i] = m_clFirstLine.GetLine(i, m_aDescrips[i] + " " + clStats.m_aAccumStats[(int)m_aTypes[i]], CImageFont.EAlign.Left);
 			}
 
 			m_iShown = 0;

@@ -1,8 +1,5 @@
 using System;
 using System.Collections;
-using Microsoft.DirectX;
-using Microsoft.DirectX.Direct3D;
-using Hexcentric.Board;
 
 namespace Hexcentric
 {
