@@ -1440,7 +1440,7 @@ namespace Hexcentric
 
 			if(m_clAppVals.m_iMultiPlayerPieceHandycap > m_clAppVals.m_iMaxHandycap)
 			{
-				m_clAppVals.m_iMultiPlayerPieceHandycap = 1;
+				m_clAppVals.m_iMultiPlayerPieceHandycap = 2;	// the network generator deals no colour twice: 2 colours at least
 			}
 
 			m_clCurrMenu.m_dlFontSetup();
