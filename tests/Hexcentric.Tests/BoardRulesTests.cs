@@ -1,11 +1,5 @@
 using System;
-using System.Collections;
-using System.Diagnostics;
-using System.Drawing;
-using System.IO;
-using System.Reflection;
 using Hexcentric.MiscAppObjs;
-using Microsoft.DirectX.Direct3D;
 using Xunit;
 using EState = Hexcentric.CBoardHandler.EHandlerState;
 
@@ -17,21 +11,17 @@ namespace Hexcentric.Tests
 	/// </summary>
 	public class BoardRulesTests
 	{
-		private CBaseSetupRunMode m_clMode;
+		private GameRun m_clRun;
 		private CRunGame m_clGame;
 		private CBoardHandler m_clHandler;
 		private CBaseBoard m_clBoard;
-		private CInputObject m_clInput;
-		private CInputValues m_clKeys;
-		private Device m_clD3D;
-		private readonly Size m_stSize = new Size(1024, 768);
 
 		[Fact]
 		public void LinkOfOneColourIsRemovedAndCounted()
 		{
 			using (new GameFolder())
 			{
-				Play(new CSetupRunScoreMode(), "ScoreMode/", 1);
+				Play(CRunGame.EGameType.ScoreMode, 0);
 				CRemovalEvents clEvents = ((CScoreMode)m_clGame).GStoreRemEvent;
 				// the current piece at (3,3) closes a red triangle with (4,2) and (4,3); (5,5) is out of it
 				SetCurrent(Piece(EObjectTypes.GAME_PIECE, 0));
@@ -58,7 +48,7 @@ namespace Hexcentric.Tests
 		{
 			using (new GameFolder())
 			{
-				Play(new CSetupRunScoreMode(), "ScoreMode/", 1);
+				Play(CRunGame.EGameType.ScoreMode, 0);
 				CBaseHex clCurrent = Piece(EObjectTypes.GAME_PIECE, 0);
 				SetCurrent(clCurrent);
 				CBaseHex clAbove = Piece(EObjectTypes.GAME_PIECE, 1);
@@ -81,7 +71,7 @@ namespace Hexcentric.Tests
 		{
 			using (new GameFolder())
 			{
-				Play(new CSetupRunScoreMode(), "ScoreMode/", 1);
+				Play(CRunGame.EGameType.ScoreMode, 0);
 				SetCurrent(Piece(EObjectTypes.GAME_PIECE, 0));
 				// bomb at (1,1): pieces at (1,0) and (2,1), steel at (0,1), a long-fused bomb at (1,2) with a piece at (1,3) beyond it
 				Put(1, 1, Piece(EObjectTypes.BOMB_ITEM, 0));
@@ -106,7 +96,7 @@ namespace Hexcentric.Tests
 		{
 			using (new GameFolder())
 			{
-				Play(new CSetupRunScoreMode(), "ScoreMode/", 1);
+				Play(CRunGame.EGameType.ScoreMode, 0);
 				CRemovalEvents clEvents = ((CScoreMode)m_clGame).GStoreRemEvent;
 				SetCurrent(Piece(EObjectTypes.GAME_PIECE, 0));
 				CFireItem clFire = (CFireItem)Piece(EObjectTypes.FIRE_ITEM, 0);
@@ -131,7 +121,7 @@ namespace Hexcentric.Tests
 		{
 			using (new GameFolder())
 			{
-				Play(new CSetupRunScoreMode(), "ScoreMode/", 2);
+				Play(CRunGame.EGameType.ScoreMode, 1);
 				Put(1, 1, Piece(EObjectTypes.ACID_ITEM, 0));
 
 				Assert.True(RunUntil(() => EState.UPDATE_REMOVALS == m_clHandler.GHandlerState), Dump());
@@ -146,7 +136,7 @@ namespace Hexcentric.Tests
 		{
 			using (new GameFolder())
 			{
-				Play(new CSetupRunChallangeMode(), "ChallengeMode/", 2);
+				Play(CRunGame.EGameType.ChallengeMode, 1);
 				CRemovalEvents clEvents = ((CChallangeMode)m_clGame).GStoreRemEvent;
 				SetCurrent(Piece(EObjectTypes.GAME_PIECE, 0));
 				CLinkReqPiece clReq = (CLinkReqPiece)Piece(EObjectTypes.LINK_REQ_PIECE, 0);
@@ -169,7 +159,7 @@ namespace Hexcentric.Tests
 		{
 			using (new GameFolder())
 			{
-				Play(new CSetupRunScoreMode(), "ScoreMode/", 1);
+				Play(CRunGame.EGameType.ScoreMode, 0);
 				// the level spawns at (3,3), (3,2) or (3,4): the current piece holds one, fill the others
 				SetCurrent(Piece(EObjectTypes.GAME_PIECE, 0));
 				Put(3, 2, Piece(EObjectTypes.GAME_PIECE, 1));
@@ -182,47 +172,18 @@ namespace Hexcentric.Tests
 			}
 		}
 
-		/// <summary> Loads level iLev of a mode the way CGameApp.StartupGame does, starts play with a key and empties the board but for the current piece. </summary>
-		private void Play(CBaseSetupRunMode clMode, string clModePath, int iLev)
+		/// <summary> Starts level iLevStart (the menu's index) of a mode through GameRun, starts play with a key and empties the board but for the current piece. </summary>
+		private void Play(CRunGame.EGameType eType, int iLevStart)
 		{
-			m_clD3D = new Device(0, DeviceType.Hardware, null, CreateFlags.SoftwareVertexProcessing, new PresentParameters());
-			CAppValues clApp = new CAppValues();
-			clApp.m_clOptionPath = "Options/";
-			clApp.LoadHighScores();
-			using (StreamReader clFile = new StreamReader("Options/Keys.txt"))
-				m_clKeys = CAppValues.LoadInputVals(clFile);
-
-			m_clInput = new CInputObject();
-			m_clInput.AddKeysInputTypes(new ArrayList(m_clKeys.m_aInputVals).GetRange(0, 7), new ArrayList { 0, 3, 2, 1, 4, 5, 6 }); // the bindings of CGameApp.CreateInputObj
-			m_clInput.GSAcceptInput = true;
-
-			CTrackLevels clTrack = new CTrackLevels();
-			clTrack.SPath = clModePath;
-			clTrack.SNextLev = iLev;
-			m_clMode = clMode;
-			m_clMode.GSModePath = clModePath;
-			m_clMode.GSAppVals = clApp;
-			m_clMode.SLevelTracker = clTrack;
-			m_clMode.SUseMoveArrows = false;
-			m_clMode.GSDifficultyScale = 1.0f;
-			m_clMode.SetInputObj(new CSetInputObj { m_clInputObj = m_clInput });
-			CSoundDeviceManager clSoundDeviceM = new CSoundDeviceManager();
-			clSoundDeviceM.Initialize(null);
-			m_clMode.SSoundDeviceManager = clSoundDeviceM;
-			m_clMode.LoadMode(m_clD3D);
-			CSpriteManager clSpriteM = new CSpriteManager();
-			clSpriteM.CreateSprite(m_clD3D);
-			m_clMode.SetSpriteM(clSpriteM);
-			m_clMode.DeviceReset(m_clD3D, m_stSize);
-
-			m_clGame = m_clMode.GetGame();
-			m_clHandler = (CBoardHandler)typeof(CRunGame).GetField("m_clBoardHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_clGame);
+			m_clRun = new GameRun(eType, iLevStart);
+			m_clGame = m_clRun.Game();
+			m_clHandler = m_clRun.Handler();
 			m_clBoard = m_clHandler.GetBoard();
 
-			Frame();
+			m_clRun.Frame();
 			Press(CInputValues.EAction.Action7);
 			Assert.True(RunUntil(() => EState.UPDATE_DEFAULT == m_clHandler.GHandlerState), Dump());
-			Frame(); // the game leaves its spawn wait (dropping keys pressed during the spawn)
+			m_clRun.Frame(); // the game leaves its spawn wait (dropping keys pressed during the spawn)
 			for (int iR = 0; iR < m_clBoard.NumRows; iR++)
 				for (int iC = 0; iC < m_clBoard.NumCols; iC++)
 					if (Holds(iC, iR) && !IsCurrent(iC, iR))
@@ -262,29 +223,15 @@ namespace Hexcentric.Tests
 
 		private void Press(CInputValues.EAction eAction)
 		{
-			m_clInput.AddInput(m_clKeys.m_aInputVals[ (int)eAction ]);
-			Frame(); // the game passes the key to the board handler
-			Frame(); // the board handler acts on it
-		}
-
-		private void Frame()
-		{
-			m_clMode.UpdateMode(m_clD3D, m_stSize);
-			m_clMode.RenderMode(m_clD3D);
+			m_clRun.Press(m_clRun.m_clAppVals.m_clInput.m_aInputVals[ (int)eAction ]);
+			m_clRun.Frame(); // the game passes the key to the board handler
+			m_clRun.Frame(); // the board handler acts on it
 		}
 
 		/// <summary> Runs frames until the condition holds (true) or 8 seconds of play have passed (false). </summary>
 		private bool RunUntil(Func<bool> dlDone)
 		{
-			Stopwatch clClock = Stopwatch.StartNew();
-			while (!dlDone())
-			{
-				if (clClock.Elapsed.TotalSeconds > 8)
-					return false;
-				System.Threading.Thread.Sleep(1);
-				Frame();
-			}
-			return true;
+			return m_clRun.Until(dlDone, null, 8);
 		}
 
 		private string Dump()

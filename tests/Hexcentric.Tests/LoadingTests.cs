@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
-using System.Threading;
 using Hexcentric;
 using Hexcentric.MiscAppObjs;
 using Microsoft.DirectX.Direct3D;
@@ -34,28 +32,6 @@ namespace Hexcentric.Tests
 			foreach (CObjCount clCount in clData.clObjCounts.m_clCounts)
 				clObjFiles.LoadTypeData(clCount.eType, clD3D, clPieceGen, clTexM, clMeshM);
 			return clPieceGen;
-		}
-
-		/// <summary>
-		/// new CGameApp(frame) as Main makes it, and the CAppValues its LoadAppVals built. The constructor shows a modal
-		/// error box when loading fails, so it runs on its own thread and a box is reported as a failure, not a hang.
-		/// </summary>
-		internal static CAppValues StartApp()
-		{
-			CAppValues clVals = null;
-			Thread clStart = new Thread(() =>
-			{
-				using (CFramework clFrame = new CFramework())
-				{
-					CGameApp clApp = new CGameApp(clFrame);
-					clVals = (CAppValues)typeof(CGameApp).GetField("m_clAppVals", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(clApp);
-				}
-			});
-			clStart.IsBackground = true;
-			clStart.SetApartmentState(ApartmentState.STA);
-			clStart.Start();
-			Assert.True(clStart.Join(30000), "new CGameApp(frame) showed its error box");
-			return clVals;
 		}
 
 		[Fact]
@@ -171,7 +147,7 @@ namespace Hexcentric.Tests
 		{
 			using (new GameFolder())
 			{
-				CAppValues clVals = StartApp();
+				CAppValues clVals = GameRun.StartApp();
 
 				Assert.Equal("Options/", clVals.m_clOptionPath);
 				Assert.Equal("Options/Keys.txt", clVals.m_clKeyPath);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using Hexcentric;
 using Hexcentric.Menus;
@@ -23,16 +22,6 @@ namespace Hexcentric.Tests
 		{
 			m_clFrame.Dispose();
 			m_clFolder.Dispose();
-		}
-
-		private static object Field(object clObj, string clName)
-		{
-			for (Type clType = clObj.GetType(); ; clType = clType.BaseType)
-			{
-				FieldInfo clField = clType.GetField(clName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (null != clField)
-					return clField.GetValue(clObj);
-			}
 		}
 
 		// The menu as CGameApp.StartupMenu sets it up, with the input object CreateInputObj and the menu keys make.
@@ -76,7 +65,7 @@ namespace Hexcentric.Tests
 
 		private static string[] Texts(CMenu clMenu)
 		{
-			ArrayList clStrings = (ArrayList)Field(Field(clMenu, "m_clFont"), "m_clStrings");
+			ArrayList clStrings = (ArrayList)GameRun.Field(GameRun.Field(clMenu, "m_clFont"), "m_clStrings");
 			return Array.ConvertAll(clStrings.ToArray(), o => ((CStringBlock)o).m_clText);
 		}
 
@@ -88,15 +77,15 @@ namespace Hexcentric.Tests
 		[Fact]
 		public void TitleScreensGiveWayToTheMainMenuWithItsButtonsAndHighScores()
 		{
-			CMenu clMenu = StartMenu(LoadingTests.StartApp(), true);
-			CMenuScreen clMain = (CMenuScreen)Field(clMenu, "m_clMainMenu");
+			CMenu clMenu = StartMenu(GameRun.StartApp(), true);
+			CMenuScreen clMain = (CMenuScreen)GameRun.Field(clMenu, "m_clMainMenu");
 
 			Press(clMenu, Keys.Enter, Keys.Enter);
-			Assert.NotSame(clMain, Field(clMenu, "m_clCurrMenu"));
+			Assert.NotSame(clMain, GameRun.Field(clMenu, "m_clCurrMenu"));
 			Press(clMenu, Keys.Enter);
-			Assert.Same(clMain, Field(clMenu, "m_clCurrMenu"));
+			Assert.Same(clMain, GameRun.Field(clMenu, "m_clCurrMenu"));
 
-			string[] aActions = Array.ConvertAll(clMain.m_stSelections.aMenuSelections, clSel => ((Delegate)Field(clSel, "m_dlAction")).Method.Name);
+			string[] aActions = Array.ConvertAll(clMain.m_stSelections.aMenuSelections, clSel => ((Delegate)GameRun.Field(clSel, "m_dlAction")).Method.Name);
 			Assert.Equal(new[] { "StartSinglePlayerMenu", "StartMultiplayerMenu", "StartOptionsMenu", "StartControlsMenu", "StartHowToPlayMenu", "StartCreditsMenu", "ExitGame" }, aActions);
 			Assert.Equal(new[] { "Level Attack High Scores:", "5000", "4000", "3000", "2000", "1000", "500" }, Texts(clMenu));
 
@@ -109,17 +98,17 @@ namespace Hexcentric.Tests
 		[Fact]
 		public void OptionsSavedThroughTheMenuAreReadBackAtTheNextStart()
 		{
-			CMenu clMenu = StartMenu(LoadingTests.StartApp(), false);
+			CMenu clMenu = StartMenu(GameRun.StartApp(), false);
 
 			Press(clMenu, Keys.Down, Keys.Down, Keys.Enter);					// main menu: options
 			Press(clMenu, Keys.Enter);											// arrows on -> off
 			Press(clMenu, Keys.Down, Keys.Enter);								// windowed 800x600 -> 1024x768
 			Press(clMenu, Keys.Down, Keys.Enter, Keys.Enter, Keys.Enter);		// fullscreen 1024x768 -> ... -> 800x600 (wraps)
 			Press(clMenu, Keys.Down, Keys.Enter, Keys.Enter);					// difficulty normal -> hard -> easy (wraps)
-			Assert.Equal(1, LoadingTests.StartApp().m_iDifficultyLevel);		// nothing written before "save"
+			Assert.Equal(1, GameRun.StartApp().m_iDifficultyLevel);				// nothing written before "save"
 			Press(clMenu, Keys.Down, Keys.Enter);								// save
 
-			CAppValues clNext = LoadingTests.StartApp();
+			CAppValues clNext = GameRun.StartApp();
 			Assert.Equal(new System.Drawing.Size(1024, 768), clNext.m_stWindowedRes);
 			Assert.Equal(new System.Drawing.Size(800, 600), clNext.m_stFullScreenRes);
 			Assert.False(clNext.m_bDisplayMovementArrows);
@@ -130,7 +119,7 @@ namespace Hexcentric.Tests
 		[Fact]
 		public void RebindingSwapsAKeyInUseAndDefaultKeysRestoreTheFactorySet()
 		{
-			CAppValues clVals = LoadingTests.StartApp();
+			CAppValues clVals = GameRun.StartApp();
 			int[] aBefore = KeyFile("Keys.txt");
 			CMenu clMenu = StartMenu(clVals, false);
 
@@ -142,7 +131,7 @@ namespace Hexcentric.Tests
 
 			Keys[] aBound = { Keys.Space, Keys.A, Keys.S, Keys.D, Keys.Q, Keys.E, Keys.W, Keys.M };
 			Assert.Equal(Array.ConvertAll(aBound, e => (int)e), KeyFile("Keys.txt"));
-			Assert.Equal(aBound, LoadingTests.StartApp().m_clInput.m_aInputVals);
+			Assert.Equal(aBound, GameRun.StartApp().m_clInput.m_aInputVals);
 
 			Press(clMenu, Keys.Down, Keys.Enter);								// back to the buttons: default keys
 			Assert.Equal(KeyFile("FactoryKeys.txt"), KeyFile("Keys.txt"));
@@ -152,7 +141,7 @@ namespace Hexcentric.Tests
 		[Fact]
 		public void ControlsScreenShowsTheBoundKeysNames()
 		{
-			CMenu clMenu = StartMenu(LoadingTests.StartApp(), false);
+			CMenu clMenu = StartMenu(GameRun.StartApp(), false);
 			Press(clMenu, Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
 			Assert.Equal(new[] { "Up", "Left", "Down", "Right", "Z", "X", "Space", "P" }, Texts(clMenu));
 		}
