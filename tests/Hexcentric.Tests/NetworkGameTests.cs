@@ -86,8 +86,8 @@ namespace Hexcentric.Tests
 			return clAttacked.GValues.Cast<CPAttackedMessage.CEntry>().Where(clE => eType == clE.m_eType).Sum(clE => clE.m_iCount);
 		}
 
-		[Fact]
-		public void BothPlayersGetTheSameSeedThenTheStart()
+		// Each player gets exactly a seed, then the start, and the seeds are equal.
+		private void BothGetTheSameSeedThenTheStart()
 		{
 			List<CBaseNetworkMessage> clHost = WaitFor(m_clHost, EMessageType.PlayerStartGame);
 			List<CBaseNetworkMessage> clJoiner = WaitFor(m_clJoiner, EMessageType.PlayerStartGame);
@@ -96,6 +96,12 @@ namespace Hexcentric.Tests
 			Assert.Equal(aStart, Types(clHost));
 			Assert.Equal(aStart, Types(clJoiner));
 			Assert.Equal(((CSeed)clHost[0]).GSSeed, ((CSeed)clJoiner[0]).GSSeed);
+		}
+
+		[Fact]
+		public void BothPlayersGetTheSameSeedThenTheStart()
+		{
+			BothGetTheSameSeedThenTheStart();
 		}
 
 		[Fact]
@@ -151,13 +157,7 @@ namespace Hexcentric.Tests
 			m_clHost.SendMessage(new CPLostMessage()); // the game is already decided
 			m_clHost.SendMessage(new CPlayerStartMessage());
 			m_clJoiner.SendMessage(new CPlayerStartMessage());
-			List<CBaseNetworkMessage> clHost = WaitFor(m_clHost, EMessageType.PlayerStartGame);
-			List<CBaseNetworkMessage> clJoiner = WaitFor(m_clJoiner, EMessageType.PlayerStartGame);
-
-			EMessageType[] aStart = { EMessageType.RandSeed, EMessageType.PlayerStartGame };
-			Assert.Equal(aStart, Types(clHost));
-			Assert.Equal(aStart, Types(clJoiner));
-			Assert.Equal(((CSeed)clHost[0]).GSSeed, ((CSeed)clJoiner[0]).GSSeed);
+			BothGetTheSameSeedThenTheStart();
 
 			// back in play: one start only, and boards are relayed again
 			m_clJoiner.SendMessage(new CBoardDescrip("0120"));
