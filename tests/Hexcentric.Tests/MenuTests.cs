@@ -127,6 +127,7 @@ namespace Hexcentric.Tests
 			Press(clMenu, Keys.Enter);											// set keys: Up, Left, Down, Right, RotLeft, RotRight, Set, Pause
 			Press(clMenu, Keys.W, Keys.A, Keys.S, Keys.D, Keys.Q, Keys.E, Keys.W);	// Set takes W from Up, Up gets Set's Space
 			Assert.Equal(aBefore, KeyFile("Keys.txt"));						// written after the last key only
+			Assert.Equal("|", Texts(clMenu)[7]);								// the cursor waits beside the last slot
 			Press(clMenu, Keys.M);
 
 			Keys[] aBound = { Keys.Space, Keys.A, Keys.S, Keys.D, Keys.Q, Keys.E, Keys.W, Keys.M };

@@ -93,14 +93,14 @@ namespace Hexcentric.Tests
 				m_clRun = new GameRun(CRunGame.EGameType.ProgressMode, -1);
 				CRunGame clGame = m_clRun.Game();
 				Play();
-				// NewColor -1 and NewArrainge -1 unlock at the start: three colours, the second arrangement
+				// NewColor -1 unlocks at the start: three colours, the first arrangement
 				Assert.Equal(new[] { 0, 1, 2, 9 }, HexData().m_aSegIDs);
-				Assert.Equal(new[] { 0, 1, 0, 1, 0, 1 }, HexData().GArraingment);
+				Assert.Equal(new[] { 0, 0, 0, 1, 1, 1 }, HexData().GArraingment);
 
 				// 22 removed: past NewColor 20 only
 				Link(1, s_aTopRows);
 				Assert.Equal(new[] { 0, 1, 2, 3, 9 }, HexData().m_aSegIDs);
-				Assert.Equal(new[] { 0, 1, 0, 1, 0, 1 }, HexData().GArraingment);
+				Assert.Equal(new[] { 0, 0, 0, 1, 1, 1 }, HexData().GArraingment);
 				Assert.Equal(30f, clGame.GSNPPSpawnTime);
 				Assert.Equal(12f, clGame.GetForcePlacementTime());
 
@@ -141,12 +141,14 @@ namespace Hexcentric.Tests
 			{
 				m_clRun = new GameRun(CRunGame.EGameType.ProgressMode, -1);
 				Play();
-				Link(1, s_aTopRows);
+				Link(0, s_aWholeBoard); // 49 removed: past NewColor 20 and NewArrainge 30
 				Assert.Equal(new[] { 0, 1, 2, 3, 9 }, HexData().m_aSegIDs);
+				Assert.Equal(new[] { 0, 1, 0, 1, 0, 1 }, HexData().GArraingment);
 
 				m_clRun.Press(Keys.Back);
 				Play();
 				Assert.Equal(new[] { 0, 1, 2, 9 }, HexData().m_aSegIDs);
+				Assert.Equal(new[] { 0, 0, 0, 1, 1, 1 }, HexData().GArraingment);
 			}
 		}
 

@@ -1008,7 +1008,7 @@ namespace Hexcentric
 				m_clFont.AddString(clTemp, true);
 			}
 
-			if(CInputValues.EKeyTypes.Menu > (CInputValues.EKeyTypes)m_iUpToControlDisp)
+			if(CInputValues.EKeyTypes.Menu >= (CInputValues.EKeyTypes)m_iUpToControlDisp)
 			{
 				CStringBlock clTemp = new CStringBlock("|", new RectangleF(m_clControlsMenu.m_aExtraPos[m_iUpToControlDisp].X, m_clControlsMenu.m_aExtraPos[m_iUpToControlDisp].Y, 900, 900), CImageFont.EAlign.Left, 32, new ColorValue(1,0,0),true);
 				clTemp = clTemp.GetAdjusted(m_clScaleDims.m_fScale);

@@ -42,6 +42,7 @@ namespace Hexcentric
 
         public override void Render(ref Matrix rTransform, Device clD3D)
         {
+            base.Render(ref rTransform, clD3D);
             m_clSymbolDisp.Render(m_clTransform.Transform * rTransform, clD3D);
         }
 

@@ -36,6 +36,7 @@ namespace Hexcentric
 		public CFramework()
 		{
 			InitializeComponent ();
+			AutoScale = false;
 		}
 
 		protected override void Dispose( bool disposing )
