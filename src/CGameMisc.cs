@@ -25,7 +25,8 @@ namespace Hexcentric
 		RemovePieceCount,
 		EllapsedTime,
 		RemoveTypeCount,
-		RemoveLinkSize
+		RemoveLinkSize,
+		RemoveLinkCount
 	}
 	public enum EObjReqs
 	{

@@ -281,6 +281,10 @@ namespace Hexcentric {
                 string[] s = m_clFile.ReadLine().Split(' ');
                 clCur.SetRequirments(Convert.ToInt32(s[0]), Convert.ToInt32(s[1]), CBaseChallange.StringToReqType(s[2]));
 				clRet = clCur;
+            } else if(EChallangeType.RemoveLinkCount == eType) {
+                RemoveLinkCount clCur = new RemoveLinkCount();
+                clCur.GSLinkReq = Convert.ToInt32(m_clFile.ReadLine());
+				clRet = clCur;
 			} else
 				throw new Exception("Unhandled challange type");
 

@@ -68,6 +68,9 @@ namespace Hexcentric
 
                 case "RemoveLinkSize":
                     return EChallangeType.RemoveLinkSize;
+
+                case "RemoveLinkCount":
+                    return EChallangeType.RemoveLinkCount;
             }
 
             string c_clExceptionOut = "Unhandled type.  Did you mistype " + clString;

@@ -22,6 +22,7 @@ namespace Hexcentric {
         public override void Restart()
         {
             m_iLinksRemoved = 0;
+            m_eState = EChallangeStates.InProgress;
         }
 
         public override void Update(ArrayList clObjs)

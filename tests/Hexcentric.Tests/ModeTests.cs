@@ -160,22 +160,27 @@ namespace Hexcentric.Tests
 				m_clRun = new GameRun(CRunGame.EGameType.ChallengeMode, 1);
 				CRunGame clGame = m_clRun.Game();
 				CChallangeManager clChallanges = (CChallangeManager)GameRun.Field(clGame, "m_clChallangeM");
-				CBaseChallange clLinkSize = clChallanges.GSLinkChallanges[0], clPieces = clChallanges.GSLinkChallanges[1];
+				CBaseChallange clLinkSize = clChallanges.GSLinkChallanges[0], clPieces = clChallanges.GSLinkChallanges[1], clLinks = clChallanges.GSLinkChallanges[2];
 				Play();
 
-				// Level2: remove 3 links of 4 or more pieces, and 40 pieces
+				// Level2: remove 3 links of 4 or more pieces, 40 pieces, and 5 links
 				Link(1, s_aWholeBoard);
 				Assert.Equal("2", clLinkSize.GChallangeLeft);
 				Assert.Equal(EChallangeStates.Completed, clPieces.GState);
+				Assert.Equal("4", clLinks.GChallangeLeft);
 				Assert.Equal("UpdateHandler", m_clRun.Step());
 
 				Link(0, 4, 2, 4, 3);
 				Assert.Equal("2", clLinkSize.GChallangeLeft);
+				Assert.Equal("3", clLinks.GChallangeLeft);
 				Link(0, 3, 2, 4, 2, 4, 3);
 				Assert.Equal("1", clLinkSize.GChallangeLeft);
-				Assert.Equal("UpdateHandler", m_clRun.Step());
 				Link(0, 3, 2, 4, 2, 4, 3);
 				Assert.Equal(EChallangeStates.Completed, clLinkSize.GState);
+				Assert.Equal("1", clLinks.GChallangeLeft);
+				Assert.Equal("UpdateHandler", m_clRun.Step());
+				Link(0, 4, 2, 4, 3);
+				Assert.Equal(EChallangeStates.Completed, clLinks.GState);
 				Assert.Equal("UpdateWin", m_clRun.Step());
 
 				// a key after the win display loads the next level (Level2 is the last: LevelOrders.txt starts over)
@@ -206,6 +211,27 @@ namespace Hexcentric.Tests
 				Assert.Equal("StartOnInput", m_clRun.Step());
 				Play();
 				Assert.Equal(EChallangeStates.Completed, clTime.GState);
+			}
+		}
+
+		[Fact]
+		public void ChallengeLevelPlayedAgainAfterALossCountsItsLinksFromTheStart()
+		{
+			using (new GameFolder())
+			{
+				m_clRun = new GameRun(CRunGame.EGameType.ChallengeMode, 1);
+				CBaseChallange clLinks = ((CChallangeManager)GameRun.Field(m_clRun.Game(), "m_clChallangeM")).GSLinkChallanges[2];
+				Play();
+				for (int i = 0; i < 5; i++)
+					Link(0, 4, 2, 4, 3);
+				Assert.Equal(EChallangeStates.Completed, clLinks.GState);
+
+				FillBoardAndSet();
+				Assert.Equal("UpdateLose", m_clRun.Step());
+				Assert.True(m_clRun.Until(() => "UpdateLose" != m_clRun.Step(), () => m_clRun.m_clInput.AddInput(Keys.Space)));
+				Play();
+				Assert.Equal(EChallangeStates.InProgress, clLinks.GState);
+				Assert.Equal("5", clLinks.GChallangeLeft);
 			}
 		}
 
