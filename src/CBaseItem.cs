@@ -50,7 +50,6 @@ namespace Hexcentric
 #region Constructors and Destructors
 
         /// @brief Construct a new base item with its symbol and expire timer.
-        /// @date 7/26/2005
         public CBaseItem()
         {
 #region Function vars

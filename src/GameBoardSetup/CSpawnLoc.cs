@@ -8,7 +8,7 @@ namespace Hexcentric
 	/// </summary>
 	public class CSpawnLoc
 	{
-		private static Random s_clRand = new Random();
+		private static Random m_clRand = new Random();
 
 		private ESpawnStartTypes m_eStartType = ESpawnStartTypes.FIRST_OPEN;
 		private ArrayList m_clLocs = new ArrayList(); // of SBoardLoc
@@ -62,7 +62,7 @@ namespace Hexcentric
 			if (0 == clFits.Count)
 				return false;
 
-			rFound = (SBoardLoc)clFits[(ESpawnStartTypes.FIRST_OPEN == m_eStartType) ? 0 : s_clRand.Next(clFits.Count)];
+			rFound = (SBoardLoc)clFits[(ESpawnStartTypes.FIRST_OPEN == m_eStartType) ? 0 : m_clRand.Next(clFits.Count)];
 			return true;
 		}
 

@@ -230,7 +230,7 @@ namespace Hexcentric
 
 	public class CLinkReqPieceData : CBaseObjectData
 	{
-		private static Random s_clRand = new Random();
+		private static Random m_clRand = new Random();
 		private ArrayList m_clTexAndVals = null; // DictionaryEntry: link requirement -> symbol texture
 
 		public CLinkReqPieceData() : base(EObjectTypes.LINK_REQ_PIECE) {}
@@ -242,7 +242,7 @@ namespace Hexcentric
 		}
 
 		public DictionaryEntry GRandomValue
-		{ get { return (DictionaryEntry)m_clTexAndVals[s_clRand.Next(m_clTexAndVals.Count)]; } }
+		{ get { return (DictionaryEntry)m_clTexAndVals[m_clRand.Next(m_clTexAndVals.Count)]; } }
 	}
 
 	public class CPlacementReqPieceData : CBaseObjectData

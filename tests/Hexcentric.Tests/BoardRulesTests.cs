@@ -6,8 +6,8 @@ using EState = Hexcentric.CBoardHandler.EHandlerState;
 namespace Hexcentric.Tests
 {
 	/// <summary>
-	/// The rules of play, run on shipped levels: a mode loaded by its CSetupRun*Mode.LoadMode, driven frame by frame
-	/// through UpdateMode/RenderMode with the bound keys passed to CInputObject as CGameApp passes them.
+	/// The rules of play, run on shipped levels: a mode started by CGameApp.StartupGame, driven frame by frame
+	/// through the app's UpdateFrame/RenderFrame with the bound keys handed to its OnKeyDown.
 	/// </summary>
 	public class BoardRulesTests
 	{

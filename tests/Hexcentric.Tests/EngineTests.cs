@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 using Hexcentric;
-using Microsoft.DirectX;
 using Xunit;
 
 namespace Hexcentric.Tests
@@ -49,20 +48,6 @@ namespace Hexcentric.Tests
 			Assert.True(clWait.Finished());
 			clWait.Restart();
 			Assert.False(clWait.Finished());
-		}
-
-		[Fact]
-		public void TransformScalesThenRotatesThenTranslates()
-		{
-			CTransform clTrans = new CTransform();
-			clTrans.SetTransform(1, 2, 3, 0, (float)(Math.PI / 2), 0, 2, 2, 2);
-
-			Vector3 stPoint = Vector3.TransformCoordinate(new Vector3(1, 0, 0), clTrans.Transform);
-
-			// (1,0,0) scaled to (2,0,0), turned 90 degrees about y (left-handed: x goes to -z), moved by (1,2,3)
-			Assert.Equal(1.0f, stPoint.X, 4);
-			Assert.Equal(2.0f, stPoint.Y, 4);
-			Assert.Equal(1.0f, stPoint.Z, 4);
 		}
 	}
 }

@@ -1,115 +1,89 @@
 using System;
-using System.Collections;
-using System.Diagnostics;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using Hexcentric.MiscAppObjs;
-using Microsoft.DirectX.Direct3D;
 using Xunit;
 
 namespace Hexcentric.Tests
 {
 	/// <summary>
-	/// An offline mode set up as CGameApp.StartupGame sets it up, on the app values LoadAppVals reads from the shipped Options,
-	/// and run frame by frame as CGameApp runs it: UpdateMode and RenderMode in the window's size, keys as HandleGameInput passes them.
+	/// The game as Main starts it: new CGameApp(frame), its Initialize, then the frame's device, whose creation starts the
+	/// title menu and whose reset makes the app's sprite. A mode is started by the app's own StartupGame, as UpdateMenu starts it; keys go in through the app's
+	/// OnKeyDown (HandleGameInput, HandleMenuInput), frames through its UpdateFrame and RenderFrame.
 	/// </summary>
 	internal sealed class GameRun
 	{
-		public readonly CAppValues m_clAppVals = StartApp();
-		public readonly CBaseSetupRunMode m_clMode;
-		public readonly CInputObject m_clInput = new CInputObject();
-		private readonly Device m_clD3D = new Device(0, DeviceType.Hardware, null, CreateFlags.SoftwareVertexProcessing, new PresentParameters());
+		public readonly CFramework m_clFrame = new CFramework();
+		public readonly CGameApp m_clApp;
+		public readonly CAppValues m_clAppVals;
 
-		/// <summary> Starts the mode at the menu's level index iLevStart (-1: the mode's first level). </summary>
-		public GameRun(CRunGame.EGameType eType, int iLevStart)
+		public GameRun() : this(true)
 		{
-			string clPath;
-			if (CRunGame.EGameType.ScoreMode == eType)
-			{
-				clPath = m_clAppVals.m_clScoreModePath;
-				m_clMode = new CSetupRunScoreMode();
-				m_clMode.GSAppVals = m_clAppVals;
-			}
-			else if (CRunGame.EGameType.ChallengeMode == eType)
-			{
-				clPath = m_clAppVals.m_clChallengeModePath;
-				m_clMode = new CSetupRunChallangeMode();
-			}
-			else
-			{
-				clPath = m_clAppVals.m_clProgressModePath;
-				m_clMode = new CSetupRunProgressMode();
-				m_clMode.GSAppVals = m_clAppVals;
-			}
-			m_clMode.GSModePath = clPath;
+		}
 
-			CTrackLevels clTrack = new CTrackLevels();
-			clTrack.SPath = clPath;
-			if (-1 != iLevStart)
-				clTrack.SNextLev = iLevStart + 1;
-			m_clMode.SLevelTracker = clTrack;
-			m_clMode.SUseMoveArrows = m_clAppVals.m_bDisplayMovementArrows;
-			m_clMode.GSDifficultyScale = new[] { 0.6f, 1.0f, 1.4f }[Math.Min(m_clAppVals.m_iDifficultyLevel, 2)];
-
-			// CreateInputObj: the first seven keys, bound to buttons 0 3 2 1 4 5 6
-			m_clInput.AddKeysInputTypes(new ArrayList(m_clAppVals.m_clInput.m_aInputVals).GetRange(0, 7), new ArrayList {
-				(int)CInputObject.EInputButtons.b0, (int)CInputObject.EInputButtons.b3, (int)CInputObject.EInputButtons.b2, (int)CInputObject.EInputButtons.b1,
-				(int)CInputObject.EInputButtons.b4, (int)CInputObject.EInputButtons.b5, (int)CInputObject.EInputButtons.b6 });
-			m_clInput.GSAcceptInput = true;
-			m_clMode.SetInputObj(new CSetInputObj { m_clInputObj = m_clInput });
-			CSoundDeviceManager clSound = new CSoundDeviceManager();
-			clSound.Initialize(null);
-			m_clMode.SSoundDeviceManager = clSound;
-
-			m_clMode.LoadMode(m_clD3D);
-			CSpriteManager clSprites = new CSpriteManager();
-			clSprites.CreateSprite(m_clD3D);
-			m_clMode.SetSpriteM(clSprites);
-			m_clMode.DeviceReset(m_clD3D, m_clAppVals.m_stWindowedRes);
+		private GameRun(bool bTitleMenu)
+		{
+			m_clApp = NewApp(m_clFrame);
+			m_clAppVals = (CAppValues)Field(m_clApp, "m_clAppVals");
+			if (bTitleMenu)
+				m_clFrame.DeviceCreated += (CFramework.DeviceDelegate)Delegate.CreateDelegate(typeof(CFramework.DeviceDelegate), m_clApp, Method("OnCreateDevice"));
+			m_clFrame.DeviceReset += (CFramework.DeviceDelegate)Delegate.CreateDelegate(typeof(CFramework.DeviceDelegate), m_clApp, Method("OnResetDevice"));
+			Assert.True((bool)Call("Initialize"));
+			Assert.True(m_clFrame.Initialize(!m_clAppVals.m_bStartFullscreen, m_clAppVals.m_stWindowedRes.Width, m_clAppVals.m_stWindowedRes.Height));
 		}
 
 		/// <summary>
-		/// new CGameApp(frame) as Main makes it, and the CAppValues its LoadAppVals built. The constructor shows a modal
-		/// error box when loading fails, so it runs on its own thread and a box is reported as a failure, not a hang.
+		/// Starts the mode at the menu's level index iLevStart (-1: the mode's first level) as UpdateMenu starts it,
+		/// on an app with no menu and no frame, key or device handlers left, as UpdateMenu leaves it.
 		/// </summary>
-		public static CAppValues StartApp()
+		public GameRun(CRunGame.EGameType eType, int iLevStart, string clMachineIP = null) : this(false)
 		{
-			CAppValues clVals = null;
-			Thread clStart = new Thread(() =>
-			{
-				using (CFramework clFrame = new CFramework())
-					clVals = (CAppValues)Field(new CGameApp(clFrame), "m_clAppVals");
-			});
+			if (null != clMachineIP)
+				m_clAppVals.m_clMachineIP = clMachineIP;
+			Field(m_clApp, "m_eGameType", eType);
+			Call("StartupGame", iLevStart);
+		}
+
+		/// <summary>
+		/// new CGameApp(frame) as Main makes it. The constructor shows a modal error box when loading fails,
+		/// so it runs on its own thread and a box is reported as a failure, not a hang.
+		/// </summary>
+		private static CGameApp NewApp(CFramework clFrame)
+		{
+			CGameApp clApp = null;
+			Thread clStart = new Thread(() => clApp = new CGameApp(clFrame));
 			clStart.IsBackground = true;
 			clStart.SetApartmentState(ApartmentState.STA);
 			clStart.Start();
 			Assert.True(clStart.Join(30000), "new CGameApp(frame) showed its error box");
-			return clVals;
+			return clApp;
 		}
 
-		/// <summary> A key through CGameApp.HandleGameInput: Backspace restarts the level, the pause key pauses, | loads the next. </summary>
+		/// <summary> The CAppValues that a new start of the game reads from the Options folder. </summary>
+		public static CAppValues StartApp()
+		{
+			using (CFramework clFrame = new CFramework())
+				return (CAppValues)Field(NewApp(clFrame), "m_clAppVals");
+		}
+
+		/// <summary> A key as the window hands it to CGameApp.OnKeyDown. </summary>
 		public void Press(Keys eKey)
 		{
-			if (Keys.Back == eKey)
-				m_clMode.RestartMode();
-			else if (m_clAppVals.m_clInput.m_aInputVals[(int)CInputValues.EAction.Pause] == eKey)
-				m_clMode.SwitchPauseMode();
-			else if (Keys.OemPipe == eKey)
-				Game().SetToLoadNext();
-			m_clInput.AddInput(eKey);
+			Call("OnKeyDown", m_clFrame, new KeyEventArgs(eKey));
 		}
 
 		public void Frame()
 		{
-			m_clMode.UpdateMode(m_clD3D, m_clAppVals.m_stWindowedRes);
-			m_clMode.RenderMode(m_clD3D);
+			m_clApp.UpdateFrame(m_clFrame.GDevice);
+			Call("RenderFrame", m_clFrame.GDevice);
 		}
 
 		/// <summary> Frames until bDone holds (true) or iSeconds have passed (false), dlEachFrame before each one. </summary>
 		public bool Until(Func<bool> bDone, Action dlEachFrame = null, int iSeconds = 60)
 		{
-			Stopwatch clClock = Stopwatch.StartNew();
+			System.Diagnostics.Stopwatch clClock = System.Diagnostics.Stopwatch.StartNew();
 			while (!bDone())
 			{
 				if (clClock.Elapsed.TotalSeconds > iSeconds)
@@ -122,9 +96,14 @@ namespace Hexcentric.Tests
 			return true;
 		}
 
+		public CBaseSetupRunMode Mode()
+		{
+			return (CBaseSetupRunMode)Field(m_clApp, "m_clRunMode");
+		}
+
 		public CRunGame Game()
 		{
-			return m_clMode.GetGame();
+			return Mode().GetGame();
 		}
 
 		/// <summary> The name of the game's current update step (StartOnInput, UpdateHandler, UpdateWin, UpdateLose...). </summary>
@@ -143,15 +122,44 @@ namespace Hexcentric.Tests
 			return Handler().GetBoard();
 		}
 
-		public static object Field(object clObj, string clName)
+		private static MethodInfo Method(string clName)
+		{
+			return typeof(CGameApp).GetMethod(clName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+		}
+
+		/// <summary> Calls a method of the app; what it throws comes out as it was thrown. </summary>
+		public object Call(string clName, params object[] aArgs)
+		{
+			try
+			{
+				return Method(clName).Invoke(m_clApp, aArgs);
+			}
+			catch (TargetInvocationException clError)
+			{
+				ExceptionDispatchInfo.Capture(clError.InnerException).Throw();
+				throw;
+			}
+		}
+
+		private static FieldInfo FieldOf(object clObj, string clName)
 		{
 			for (Type clType = clObj.GetType(); null != clType; clType = clType.BaseType)
 			{
 				FieldInfo clField = clType.GetField(clName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 				if (null != clField)
-					return clField.GetValue(clObj);
+					return clField;
 			}
 			throw new MissingFieldException(clObj.GetType().Name, clName);
+		}
+
+		public static object Field(object clObj, string clName)
+		{
+			return FieldOf(clObj, clName).GetValue(clObj);
+		}
+
+		public static void Field(object clObj, string clName, object clValue)
+		{
+			FieldOf(clObj, clName).SetValue(clObj, clValue);
 		}
 	}
 }

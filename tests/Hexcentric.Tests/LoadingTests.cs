@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Hexcentric;
 using Hexcentric.MiscAppObjs;
-using Microsoft.DirectX.Direct3D;
 using Xunit;
 
 namespace Hexcentric.Tests
@@ -12,26 +11,10 @@ namespace Hexcentric.Tests
 		// The level path as CSetupRunScoreMode.LoadMode builds it: mode path + LevelOrders.txt entry + "/".
 		private const string C_LEVEL = "ScoreMode/Level2/";
 
-		private static Device NewDevice()
+		// The piece generator that CSetupRunScoreMode.CreateObjects fills, with the level started as the menu starts it.
+		private static CPieceGenerator LoadObjects()
 		{
-			return new Device(0, DeviceType.Hardware, null, CreateFlags.SoftwareVertexProcessing, new PresentParameters());
-		}
-
-		// The level's object types into a piece generator, as CSetupRunScoreMode.CreateObjects does.
-		private static CPieceGenerator LoadObjects(CScoreModeData clData)
-		{
-			CObjFiles clObjFiles = new CObjFiles();
-			clObjFiles.GSObjDataPath = C_LEVEL;
-			clObjFiles.SetFile("ObjectData.txt");
-			CTextureManager clTexM;
-			CMeshManager clMeshM;
-			clObjFiles.CreateManagers(out clTexM, out clMeshM);
-
-			CPieceGenerator clPieceGen = new CPieceGenerator();
-			Device clD3D = NewDevice();
-			foreach (CObjCount clCount in clData.clObjCounts.m_clCounts)
-				clObjFiles.LoadTypeData(clCount.eType, clD3D, clPieceGen, clTexM, clMeshM);
-			return clPieceGen;
+			return (CPieceGenerator)GameRun.Field(new GameRun(CRunGame.EGameType.ScoreMode, 1).Mode(), "m_clPieceGen");
 		}
 
 		[Fact]
@@ -101,7 +84,7 @@ namespace Hexcentric.Tests
 		{
 			using (new GameFolder())
 			{
-				CPieceGenerator clPieceGen = LoadObjects(new CLoadSetupData().LoadScoreMode(C_LEVEL));
+				CPieceGenerator clPieceGen = LoadObjects();
 
 				// BaseHex.txt from the level's ObjData/
 				CBaseHexData clHex = (CBaseHexData)clPieceGen.GetDataType(EObjectTypes.GAME_PIECE);
@@ -130,15 +113,15 @@ namespace Hexcentric.Tests
 		{
 			using (new GameFolder())
 			{
-				CScoreModeData clData = new CLoadSetupData().LoadScoreMode(C_LEVEL);
-
 				// an object file in neither the level's ObjData/ nor ObjDataFiles/
+				string clSteel = File.ReadAllText("ObjDataFiles/SteelHex.txt");
 				File.Delete("ObjDataFiles/SteelHex.txt");
-				Assert.Throws<FileNotFoundException>(() => LoadObjects(clData));
+				Assert.Throws<FileNotFoundException>(() => LoadObjects());
+				File.WriteAllText("ObjDataFiles/SteelHex.txt", clSteel);
 
 				// a level file: nothing on the way up (LoadMode, CGameApp.StartupGame) catches it
 				File.Delete(C_LEVEL + "SpawnData.txt");
-				Assert.Throws<FileNotFoundException>(() => new CLoadSetupData().LoadScoreMode(C_LEVEL));
+				Assert.Throws<FileNotFoundException>(() => LoadObjects());
 			}
 		}
 

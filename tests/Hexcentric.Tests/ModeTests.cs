@@ -2,14 +2,15 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Hexcentric.Quad;
 using Xunit;
 
 namespace Hexcentric.Tests
 {
 	/// <summary>
-	/// Score, challenge and progress mode on the shipped levels, set up as CGameApp.StartupGame sets them up and run frame by
-	/// frame through UpdateMode/RenderMode on the game's own clock. Keys go in through the CInputObject as
-	/// CGameApp.HandleGameInput passes them; pieces are laid with CBaseBoard.SetPiece, as the spawner lays them.
+	/// Score, challenge, progress and network mode on the shipped levels, started by CGameApp.StartupGame and run frame by
+	/// frame through the app's UpdateFrame/RenderFrame on the game's own clock. Keys go in through the app's OnKeyDown
+	/// (HandleGameInput); pieces are laid with CBaseBoard.SetPiece, as the spawner lays them.
 	/// </summary>
 	public class ModeTests
 	{
@@ -35,6 +36,10 @@ namespace Hexcentric.Tests
 				Link(1, 3, 2, 4, 2, 4, 3);
 				Assert.Equal(30 + 60, clGame.GSTotalScore);
 				Assert.Equal("UpdateHandler", m_clRun.Step());
+
+				// \ skips to the next level
+				m_clRun.Press(Keys.OemPipe);
+				Assert.True(m_clRun.Until(() => m_clRun.Game() != clGame));
 			}
 		}
 
@@ -54,7 +59,7 @@ namespace Hexcentric.Tests
 				Assert.Equal("UpdateWin", m_clRun.Step());
 				Assert.Equal(2310 + 280, clGame.GSTotalScore);
 
-				Assert.True(m_clRun.Until(() => m_clRun.Game() != clGame, () => m_clRun.m_clInput.AddInput(Keys.Space)));
+				Assert.True(m_clRun.Until(() => m_clRun.Game() != clGame, () => m_clRun.Press(Keys.Space)));
 				CScoreMode clNext = (CScoreMode)m_clRun.Game();
 				Assert.Equal("StartOnInput", m_clRun.Step());
 				Play();
@@ -79,7 +84,7 @@ namespace Hexcentric.Tests
 				Assert.Equal(new[] { "5000", "4000", "3000", "2310", "2000", "1000", "", "9000", "7000", "5000", "3000", "1000", "100" },
 					File.ReadAllLines(m_clRun.m_clAppVals.m_clOptionPath + "HighScores.txt"));
 
-				Assert.True(m_clRun.Until(() => "UpdateLose" != m_clRun.Step(), () => m_clRun.m_clInput.AddInput(Keys.Space)));
+				Assert.True(m_clRun.Until(() => "UpdateLose" != m_clRun.Step(), () => m_clRun.Press(Keys.Space)));
 				Assert.Equal("StartOnInput", m_clRun.Step());
 				Assert.Equal(0, clGame.GSTotalScore);
 			}
@@ -128,7 +133,7 @@ namespace Hexcentric.Tests
 				Assert.Equal(new[] { "5000", "4000", "3000", "2000", "1000", "500", "", "9000", "7000", "5000", "3000", "2310", "1000" },
 					File.ReadAllLines(m_clRun.m_clAppVals.m_clOptionPath + "HighScores.txt"));
 
-				Assert.True(m_clRun.Until(() => "UpdateLose" != m_clRun.Step(), () => m_clRun.m_clInput.AddInput(Keys.Space)));
+				Assert.True(m_clRun.Until(() => "UpdateLose" != m_clRun.Step(), () => m_clRun.Press(Keys.Space)));
 				Play();
 				Assert.Equal(0, clGame.GSTotalScore);
 			}
@@ -170,6 +175,14 @@ namespace Hexcentric.Tests
 				Assert.Equal("4", clLinks.GChallangeLeft);
 				Assert.Equal("UpdateHandler", m_clRun.Step());
 
+				// the pause key shows what is left of each challenge, and again resumes
+				m_clRun.Press(Keys.P);
+				m_clRun.Frame();
+				Assert.True((bool)GameRun.Field(clGame, "m_bPaused"));
+				Assert.Equal("Links to make: 4", ((CStringBlock[])GameRun.Field(GameRun.Field(clGame, "m_clDisplayCs"), "m_aLines"))[2].m_clText);
+				m_clRun.Press(Keys.P);
+				Assert.False((bool)GameRun.Field(clGame, "m_bPaused"));
+
 				Link(0, 4, 2, 4, 3);
 				Assert.Equal("2", clLinkSize.GChallangeLeft);
 				Assert.Equal("3", clLinks.GChallangeLeft);
@@ -184,7 +197,7 @@ namespace Hexcentric.Tests
 				Assert.Equal("UpdateWin", m_clRun.Step());
 
 				// a key after the win display loads the next level (Level2 is the last: LevelOrders.txt starts over)
-				Assert.True(m_clRun.Until(() => m_clRun.Game() != clGame, () => m_clRun.m_clInput.AddInput(Keys.Space)));
+				Assert.True(m_clRun.Until(() => m_clRun.Game() != clGame, () => m_clRun.Press(Keys.Space)));
 				Assert.Equal("StartOnInput", m_clRun.Step());
 			}
 		}
@@ -207,7 +220,7 @@ namespace Hexcentric.Tests
 				Assert.True(clClock.ElapsedMilliseconds >= 2000);
 				Assert.Equal(EChallangeStates.Failed, clTime.GState);
 
-				Assert.True(m_clRun.Until(() => "UpdateLose" != m_clRun.Step(), () => m_clRun.m_clInput.AddInput(Keys.Space)));
+				Assert.True(m_clRun.Until(() => "UpdateLose" != m_clRun.Step(), () => m_clRun.Press(Keys.Space)));
 				Assert.Equal("StartOnInput", m_clRun.Step());
 				Play();
 				Assert.Equal(EChallangeStates.Completed, clTime.GState);
@@ -228,7 +241,7 @@ namespace Hexcentric.Tests
 
 				FillBoardAndSet();
 				Assert.Equal("UpdateLose", m_clRun.Step());
-				Assert.True(m_clRun.Until(() => "UpdateLose" != m_clRun.Step(), () => m_clRun.m_clInput.AddInput(Keys.Space)));
+				Assert.True(m_clRun.Until(() => "UpdateLose" != m_clRun.Step(), () => m_clRun.Press(Keys.Space)));
 				Play();
 				Assert.Equal(EChallangeStates.InProgress, clLinks.GState);
 				Assert.Equal("5", clLinks.GChallangeLeft);
@@ -250,6 +263,32 @@ namespace Hexcentric.Tests
 				m_clRun.Board().SetPiece(2, 1, m_clRun.Handler().GSPieceGenerator.GenerateWithSegVal(EObjectTypes.FIRE_ITEM, 0, m_clRun.Handler().GetObjectManager()), true, true);
 				Link(0, 1, 2);
 				Assert.Equal("3", clSteel.GChallangeLeft);
+			}
+		}
+
+		[Fact]
+		public void NetworkGameLaysTheOpponentsAttackOnThisPlayersBoard()
+		{
+			using (new GameFolder())
+			{
+				// this player hosts on loopback; the opponent joins the server on port 8000
+				m_clRun = new GameRun(CRunGame.EGameType.NetworkServerMode, -1, "127.0.0.1");
+				Networking.CGameClient clOpponent = new Networking.CGameClient();
+				try
+				{
+					clOpponent.SetPortIP(8000, "127.0.0.1");
+					clOpponent.StartClient();
+					Assert.True(m_clRun.Until(Settled, null, 10));
+
+					clOpponent.SendMessage(new Networking.CPAttacksMessage(CAttackItem.EAttackTypes.STEEL_DROP, 3));
+					Assert.True(m_clRun.Until(() => 3 == Count(EObjectTypes.STEEL_PIECE), null, 10));
+				}
+				finally
+				{
+					// the players close first, then the server, so that no closed socket waits on the port
+					clOpponent.EndClient();
+					m_clRun.Press(Keys.Escape); // leaves the game and ends the server
+				}
 			}
 		}
 
@@ -300,6 +339,16 @@ namespace Hexcentric.Tests
 			string clStep = m_clRun.Step();
 			return ("UpdateHandler" == clStep && CBoardHandler.EHandlerState.UPDATE_DEFAULT == m_clRun.Handler().GHandlerState) ||
 				"UpdateWin" == clStep || "UpdateLose" == clStep;
+		}
+
+		private int Count(EObjectTypes eType)
+		{
+			int iCount = 0;
+			for (int iR = 0; iR < m_clRun.Board().NumRows; iR++)
+				for (int iC = 0; iC < m_clRun.Board().NumCols; iC++)
+					if (m_clRun.Board().GetSeg(iC, iR).m_bHoldsPiece && eType == m_clRun.Board().GetSeg(iC, iR).m_clSegObj.Type)
+						iCount++;
+			return iCount;
 		}
 
 		private CBaseHexData HexData()
