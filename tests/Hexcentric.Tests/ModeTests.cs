@@ -344,9 +344,10 @@ namespace Hexcentric.Tests
 		private int Count(EObjectTypes eType)
 		{
 			int iCount = 0;
-			for (int iR = 0; iR < m_clRun.Board().NumRows; iR++)
-				for (int iC = 0; iC < m_clRun.Board().NumCols; iC++)
-					if (m_clRun.Board().GetSeg(iC, iR).m_bHoldsPiece && eType == m_clRun.Board().GetSeg(iC, iR).m_clSegObj.Type)
+			CBaseBoard clBoard = m_clRun.Board();
+			for (int iR = 0; iR < clBoard.NumRows; iR++)
+				for (int iC = 0; iC < clBoard.NumCols; iC++)
+					if (clBoard.GetSeg(iC, iR).m_bHoldsPiece && eType == clBoard.GetSeg(iC, iR).m_clSegObj.Type)
 						iCount++;
 			return iCount;
 		}
