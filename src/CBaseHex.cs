@@ -339,10 +339,9 @@ namespace Hexcentric
                float fRot =
                   m_clTransform.RotY + 1.047f;
 
-               if (6.28f < fRot
-                  && 6.2824 > fRot)
+               if (6.282f <= fRot)
                {
-                  fRot = 0.0f;
+                  fRot = (fRot - 6.282f);
                }
 
                m_clTransform.RotY = fRot;

@@ -64,7 +64,7 @@ namespace Hexcentric
             m_clTransform =
                 (CTransform)clCopyMe.m_clTransform.Clone();
 
-            m_clMesh =
+            m_clMesh = (null == clCopyMe.m_clMesh) ? null :
                 (CMesh)clCopyMe.m_clMesh.Clone();
         }
 

@@ -65,64 +65,66 @@ namespace Hexcentric
 
         public void LoadSounds(string clFileName, CSoundManager clSoundM)
         {
-            StreamReader clStream = new StreamReader(clFileName);
-            int iNumSectionsWhich = Convert.ToInt32(clStream.ReadLine());
-            while (iNumSectionsWhich-- > 0)
+            using (StreamReader clStream = new StreamReader(clFileName))
             {
-                string clTypesWhich = clStream.ReadLine();
-                if ("EInputTypes" == clTypesWhich)
+                int iNumSectionsWhich = Convert.ToInt32(clStream.ReadLine());
+                while (iNumSectionsWhich-- > 0)
                 {
-                    string[] aWords;
-                    for (int i = 0; 3 > i; ++i)
+                    string clTypesWhich = clStream.ReadLine();
+                    if ("EInputTypes" == clTypesWhich)
                     {
-                        aWords = clStream.ReadLine().Split(' ');
-                        clSoundM.AddSound(aWords[1]);
-                        if ("MOVE_HEX_RIGHT" == aWords[0])
+                        string[] aWords;
+                        for (int i = 0; 3 > i; ++i)
                         {
-                            AddSound(EInputTypes.MOVE_HEX_RIGHT, clSoundM.GetSoundID(aWords[1]));
-                        }
-                        else if ("ROT_HEX_RIGHT" == aWords[0])
-                        {
-                            AddSound(EInputTypes.ROT_HEX_RIGHT, clSoundM.GetSoundID(aWords[1]));
-                        }
-                        else if ("SET_HEX_PIECE" == aWords[0])
-                        {
-                            AddSound(EInputTypes.SET_HEX_PIECE, clSoundM.GetSoundID(aWords[1]));
-                        }
-                        else 
-                        {
-                            throw (new Exception("Type " + aWords[0] + "not handled, did you mistype?"));
-                        }
+                            aWords = clStream.ReadLine().Split(' ');
+                            clSoundM.AddSound(aWords[1]);
+                            if ("MOVE_HEX_RIGHT" == aWords[0])
+                            {
+                                AddSound(EInputTypes.MOVE_HEX_RIGHT, clSoundM.GetSoundID(aWords[1]));
+                            }
+                            else if ("ROT_HEX_RIGHT" == aWords[0])
+                            {
+                                AddSound(EInputTypes.ROT_HEX_RIGHT, clSoundM.GetSoundID(aWords[1]));
+                            }
+                            else if ("SET_HEX_PIECE" == aWords[0])
+                            {
+                                AddSound(EInputTypes.SET_HEX_PIECE, clSoundM.GetSoundID(aWords[1]));
+                            }
+                            else 
+                            {
+                                throw (new Exception("Type " + aWords[0] + "not handled, did you mistype?"));
+                            }
 
+                        }
                     }
-                }
-                else if ("ERemTypes" == clTypesWhich)
-                {
-                    string[] aWords = clStream.ReadLine().Split(' ');
-                    bool bBreak = false;
-                    do
+                    else if ("ERemTypes" == clTypesWhich)
                     {
-                        clSoundM.AddSound(aWords[1]);
-                        if ("REM_START_BURNING" == aWords[0])
+                        string[] aWords = clStream.ReadLine().Split(' ');
+                        bool bBreak = false;
+                        do
                         {
-                            AddSound(ERemTypes.REM_START_BURNING, clSoundM.GetSoundID(aWords[1]));
-                        }
-                        else if ("REM_START_EXPLODE" == aWords[0])
-                        {
-                            AddSound(ERemTypes.REM_START_EXPLODE, clSoundM.GetSoundID(aWords[1]));
-                        }
-                        else if ("REM_START_FALLING" == aWords[0])
-                        {
-                            AddSound(ERemTypes.REM_START_FALLING, clSoundM.GetSoundID(aWords[1]));
-                        }
-                        else
-                        {
-                            throw (new Exception("Type " + aWords[0] + "not handled, did you mistype?"));
-                        }
+                            clSoundM.AddSound(aWords[1]);
+                            if ("REM_START_BURNING" == aWords[0])
+                            {
+                                AddSound(ERemTypes.REM_START_BURNING, clSoundM.GetSoundID(aWords[1]));
+                            }
+                            else if ("REM_START_EXPLODE" == aWords[0])
+                            {
+                                AddSound(ERemTypes.REM_START_EXPLODE, clSoundM.GetSoundID(aWords[1]));
+                            }
+                            else if ("REM_START_FALLING" == aWords[0])
+                            {
+                                AddSound(ERemTypes.REM_START_FALLING, clSoundM.GetSoundID(aWords[1]));
+                            }
+                            else
+                            {
+                                throw (new Exception("Type " + aWords[0] + "not handled, did you mistype?"));
+                            }
 
-                        aWords = clStream.ReadLine().Split(' ');
-                        bBreak = ("&" == aWords[0]);
-                    } while (!bBreak);
+                            aWords = clStream.ReadLine().Split(' ');
+                            bBreak = ("&" == aWords[0]);
+                        } while (!bBreak);
+                    }
                 }
             }
         }

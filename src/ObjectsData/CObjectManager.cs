@@ -330,14 +330,14 @@ namespace Hexcentric
 			}
 
 			ArrayList clFreeObjects = (ArrayList )m_clFreeObjects[iInd];
-			if( 1 >= clFreeObjects.Count )
+			if( 0 >= clFreeObjects.Count )
 			{
 				return null;
 			}
-			object clRetObject = clFreeObjects[1];
+			object clRetObject = clFreeObjects[0];
 			ArrayList clActiveObjects = (ArrayList )m_clActiveObjects[iInd];
 			clActiveObjects.Add( clRetObject );
-			clFreeObjects.RemoveAt(1);
+			clFreeObjects.RemoveAt(0);
 			return clRetObject;
 		}
 

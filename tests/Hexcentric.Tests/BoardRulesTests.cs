@@ -172,6 +172,56 @@ namespace Hexcentric.Tests
 			}
 		}
 
+		[Fact]
+		public void PieceSpawnedWithNoTransformAppearsAtOnce()
+		{
+			using (new GameFolder())
+			{
+				Play(CRunGame.EGameType.ScoreMode, 0);
+				SBoardLoc stLoc = new SBoardLoc(5, 5);
+				m_clHandler.SpawnPiece(Piece(EObjectTypes.GAME_PIECE, 1), ref stLoc, EControlTransformType.None, false);
+
+				Assert.True(Holds(5, 5), Dump());
+				Assert.True(RunUntil(() => !m_clHandler.IsRunningNPCCSpawn() && EState.UPDATE_DEFAULT == m_clHandler.GHandlerState), Dump());
+			}
+		}
+
+		[Fact]
+		public void GeneratorKeepsSteelSegmentsAndDealsFromASingleColour()
+		{
+			using (new GameFolder())
+			{
+				Play(CRunGame.EGameType.ScoreMode, 0);
+				CPieceGenerator clGen = m_clHandler.GSPieceGenerator;
+				CBaseHex clSteel = Piece(EObjectTypes.STEEL_PIECE, 0);
+				Assert.Equal(((CSteelHexData)clGen.GetDataType(EObjectTypes.STEEL_PIECE)).m_iSegID, clSteel.GetSegType(0));
+
+				// no colour twice, as the network game deals, with one colour to deal from
+				clGen.SReuseColorAllowed = false;
+				clGen.SNumColsToUse = 1;
+				System.Threading.Tasks.Task<CBaseHex> clDeal = System.Threading.Tasks.Task.Run(() => clGen.GenerateRandomHex(m_clHandler.GetObjectManager()));
+				Assert.True(clDeal.Wait(5000), "dealing from one colour hangs");
+				for (int iSeg = 1; iSeg < 6; iSeg++)
+					Assert.Equal(clDeal.Result.GetSegType(0), clDeal.Result.GetSegType(iSeg));
+			}
+		}
+
+		[Fact]
+		public void BoardIsMadeAnewAndThePoolHandsOutItsLastObject()
+		{
+			CBaseBoard clBoard = new CBaseBoard();
+			clBoard.CreateBoard(3, 4);
+			clBoard.CreateBoard(2, 5);
+			Assert.Equal(2, clBoard.NumRows);
+			Assert.Equal(5, clBoard.NumCols);
+
+			CObjectManager clObjM = new CObjectManager();
+			clObjM.AddObjectType(EObjectTypes.PIECE_SEGMENT);
+			clObjM.CreateObjects(EObjectTypes.PIECE_SEGMENT, 1);
+			Assert.NotNull(clObjM.GetPieceSegment());
+			Assert.Null(clObjM.GetPieceSegment());
+		}
+
 		/// <summary> Starts level iLevStart (the menu's index) of a mode through GameRun, starts play with a key and empties the board but for the current piece. </summary>
 		private void Play(CRunGame.EGameType eType, int iLevStart)
 		{

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 using Hexcentric;
+using Microsoft.DirectX;
 using Xunit;
 
 namespace Hexcentric.Tests
@@ -34,6 +35,33 @@ namespace Hexcentric.Tests
 			clInput.GSAcceptAllInput = true;
 			clInput.AddInput(Keys.A);
 			Assert.Equal((int)Keys.A, clInput.GetCurrInput());
+		}
+
+		[Fact]
+		public void RotateModifierTurnsFromItsStartToItsEnd()
+		{
+			CTransform clTransform = new CTransform();
+			CTransformMod clRotate = new CTransformMod();
+			clRotate.SetType(ETransformModType.Rotate);
+			clRotate.Set(new Vector3(0, 1, 0), new Vector3(0, 2, 0), 1.0f);
+
+			clRotate.Update(clTransform, 0.5f);
+			Assert.Equal(1.5f, clTransform.Rotation.Y, 3);
+			clRotate.Update(clTransform, 0.5f);
+			Assert.Equal(2.0f, clTransform.Rotation.Y, 3);
+			Assert.True(clRotate.Finished());
+		}
+
+		[Fact]
+		public void ParticleSystemSpawnsAfterAnotherIsDisposed()
+		{
+			CExplosionParticleData clData = new CExplosionParticleData();
+			clData.m_iNumP = 2;
+			CFlameParticles clFirst = new CFlameParticles(clData);
+			CFlameParticles clSecond = new CFlameParticles(clData);
+			clFirst.Dispose();
+			clSecond.Start();
+			clSecond.Update(0.1f);
 		}
 
 		[Fact]

@@ -37,6 +37,7 @@ namespace Hexcentric
         public void CreateBoard(int iNumR, int iNumC)
         {
             ClearBoard();
+            m_clBoard.Clear();
             m_clBoard.Capacity = iNumR;
             for (int iCurrRow = 0; iCurrRow < iNumR; ++iCurrRow)
             {
@@ -64,15 +65,15 @@ namespace Hexcentric
         {
             for (int iCurrRow = 0; iCurrRow < m_clBoard.Count; ++iCurrRow)
             {
-                if (m_clObjM == null)
-                {
-                    throw (new Exception("Attempted to reinsert an object in CBoard while using a null object manager."));
-                }
                 ArrayList clRow = (ArrayList)m_clBoard[iCurrRow];
                 for (int iCurrCol = 0; iCurrCol < clRow.Count; ++iCurrCol)
                 {
                     if (((CHexBoardSeg)clRow[iCurrCol]).m_clSegObj != null)
                     {
+                        if (m_clObjM == null)
+                        {
+                            throw (new Exception("Attempted to reinsert an object in CBoard while using a null object manager."));
+                        }
                         ((CHexBoardSeg)clRow[iCurrCol]).m_clSegObj.Reinsert(m_clObjM);
                         ((CHexBoardSeg)clRow[iCurrCol]).m_clSegObj = null;
                         ((CHexBoardSeg)clRow[iCurrCol]).m_bHoldsPiece = false;

@@ -12,7 +12,7 @@ namespace Hexcentric
             SparkParticles
         };
 
-        protected static Random m_clRand = new Random();
+        protected Random m_clRand = new Random();
         
         public Vector3 m_clWidth;
         public Vector3 m_clLength;

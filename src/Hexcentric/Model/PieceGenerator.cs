@@ -508,7 +508,7 @@ namespace Hexcentric
 				m_clRand.Next( m_iNumColsUse ),
             };
 			
-            if( m_bReuseColorAllowed == false)
+            if( m_bReuseColorAllowed == false && 1 < m_iNumColsUse)
             {
 				if( 2 == m_iNumColsUse)
 				{
@@ -752,6 +752,7 @@ namespace Hexcentric
             else if (EObjectTypes.STEEL_PIECE == eObjType)
             {
                 clHex = GenerateSteelHex(clObjM);
+                return clHex;
             }
             else
             {
@@ -763,6 +764,11 @@ namespace Hexcentric
                 {
                     throw new Exception("Type not handled. " + eObjType.ToString());
                 }    
+            }
+
+            if (null == clHex)
+            {
+                return null;
             }
 
             //Now lets se the segments
@@ -837,6 +843,11 @@ namespace Hexcentric
                 {
                     throw new Exception("Type not handled. " + eObjType.ToString());
                 }    
+            }
+
+            if (null == clHex)
+            {
+                return null;
             }
 
             //Now lets se the segments

@@ -58,7 +58,7 @@ namespace Hexcentric
 			float fScale = 1.0f;
 			m_fTimePassed += fTimePassed;
 			
-			if ( ( m_fTimePassed + fTimePassed ) > m_fTimeTakes ){
+			if ( m_fTimePassed > m_fTimeTakes ){
 				m_fTimePassed = m_fTimeTakes;
 			}
 			else {
@@ -93,7 +93,9 @@ namespace Hexcentric
 		}
 
 		private void Rotate ( CTransform clTransform , float fScale ){
-			clTransform.RelRot ( fScale * m_stEnd.X, fScale * m_stEnd.Y, fScale * m_stEnd.Z );
+			clTransform.AbsRot ( ( fScale * ( m_stEnd.X - m_stStart.X ) ) + m_stStart.X, 
+								   ( fScale * ( m_stEnd.Y - m_stStart.Y ) ) + m_stStart.Y,
+								   ( fScale * ( m_stEnd.Z - m_stStart.Z ) ) + m_stStart.Z );
 		}
 
 		public bool Finished (){

@@ -413,7 +413,10 @@ namespace Hexcentric
 			bool bFinished = m_dlSpawnPiece.Invoke();
 			if ( bFinished )
 			{
-				m_dlHandleSpawning.Invoke( ref m_stCurrPiece );
+				if ( null != m_dlHandleSpawning )
+				{
+					m_dlHandleSpawning.Invoke( ref m_stCurrPiece );
+				}
 
                 // Can't check for links no more... we need to be updating the hexes here.
                 m_stUpdate = this.GetUpdateState( EHandlerState.UPDATE_CURRENT_PIECE_MOVE );
@@ -903,7 +906,7 @@ namespace Hexcentric
             for( int i = 0; i < m_clPieceSpawnings.Count; i++ )
             {
                 SSRunSpawn stTemp = (SSRunSpawn)m_clPieceSpawnings[i];
-                if ( stTemp.dlSpawnMethod.Invoke( ref stTemp.stLoc ) )
+                if ( null == stTemp.dlSpawnMethod || stTemp.dlSpawnMethod.Invoke( ref stTemp.stLoc ) )
                 {
                     m_clPieceSpawnings.RemoveAt(i);
                     
@@ -974,7 +977,10 @@ namespace Hexcentric
 
             SSRunSpawn stHolder = new SSRunSpawn();
             stHolder.stLoc = rBoardLoc;
-            this.GetSpawnSetupMethod( eSpawnType ).Invoke( ref rBoardLoc );
+            if ( null != this.GetSpawnSetupMethod( eSpawnType ) )
+            {
+                this.GetSpawnSetupMethod( eSpawnType ).Invoke( ref rBoardLoc );
+            }
             stHolder.dlSpawnMethod = this.GetSpawnUpdateMethod( eSpawnType );
 
             // store so we can start after shading.
