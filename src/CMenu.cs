@@ -150,6 +150,10 @@ namespace Hexcentric.Menus
                 m_clBackground.Dispose();
             m_clBackground = null;
 
+            if (m_clTag != null)
+                m_clTag.Dispose();
+            foreach (CExtraSprite sprt in m_clExtraSprites)
+                sprt.m_clSprite.Dispose();
             m_clExtraSprites = null;
             
         }

@@ -36,7 +36,7 @@ namespace Hexcentric.Menus
             m_aDisps = new CBaseSprite[2];
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             if (null != m_aDisps[0])
                 m_aDisps[0].Dispose();
@@ -150,6 +150,15 @@ namespace Hexcentric.Menus
                 SetSprites(m_aSelections[m_iCurrInd * 2 + 1],
                        m_aSelections[m_iCurrInd * 2]);
             }
+        }
+
+        public override void Dispose()
+        {
+            foreach (CBaseSprite v in m_aSelections)
+            {
+                v.Dispose();
+            }
+            base.Dispose();
         }
 
         public override void Resize(Vector2 stDims)

@@ -48,15 +48,16 @@ namespace Hexcentric
 		public void LoadSkybox(string clPathFile,
 			Device clD3D, CMeshManager clMeshM, CTextureManager clTexM)
 		{
-			StreamReader clFile = new StreamReader(clPathFile);
-			string clSetupName = clFile.ReadLine();
+			using (StreamReader clFile = new StreamReader(clPathFile))
+			{
+				string clSetupName = clFile.ReadLine();
 
-			if ("Rotate" == clSetupName)
-				LoadRotatingSkybox(clFile, clD3D, clMeshM, clTexM);
-			else
-				throw new Exception("Setup type not handled.");
+				if ("Rotate" == clSetupName)
+					LoadRotatingSkybox(clFile, clD3D, clMeshM, clTexM);
+				else
+					throw new Exception("Setup type not handled.");
 
-			clFile.Close();
+			}
 		}
 		/*
 		 * load rotating skybox*/
@@ -67,7 +68,7 @@ namespace Hexcentric
 			clFile.ReadLine();
 
 			m_clDispObj.Transform = CLoadSetupData.LoadStandardTransform(clFile);
-			m_bStatic = true;
+			m_bStatic = false;
 
 			clFile.ReadLine();
 			float fTimeToAlign = (float)Convert.ToDouble(clFile.ReadLine());

@@ -9,7 +9,7 @@ namespace Hexcentric
     public class CMeshManager
     {
 
-        private ArrayList m_clStaticMeshes = null; // Holds ALL static objects
+        private ArrayList m_clStaticMeshes = new ArrayList(); // Holds ALL static objects
 
         string m_clTexturePath = null;
 

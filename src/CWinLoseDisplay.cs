@@ -28,17 +28,19 @@ namespace Hexcentric
 		}
 		public void Load(string clPath, CTextureManager clTexM, Device clD3D)
 		{
-			StreamReader clFile = new StreamReader(clPath + "WinLoseData.txt");
+			using (StreamReader clFile = new StreamReader(clPath + "WinLoseData.txt"))
+			{
 
-			clFile.ReadLine();
-			m_fWinTime = (float)Convert.ToDouble(clFile.ReadLine());
-			m_clWinSprite = CSpriteLoader.LoadSprite(clFile, clTexM, clD3D);
-			m_stStoreWinScale = m_clWinSprite.GSTransform.Scaling;
+				clFile.ReadLine();
+				m_fWinTime = (float)Convert.ToDouble(clFile.ReadLine());
+				m_clWinSprite = CSpriteLoader.LoadSprite(clFile, clTexM, clD3D);
+				m_stStoreWinScale = m_clWinSprite.GSTransform.Scaling;
 
-			clFile.ReadLine();
-			m_fLoseTime = (float)Convert.ToDouble(clFile.ReadLine());
-			m_clLoseSprite = CSpriteLoader.LoadSprite(clFile, clTexM, clD3D);
-			m_stStoreLoseScale = m_clLoseSprite.GTransform.Scaling;
+				clFile.ReadLine();
+				m_fLoseTime = (float)Convert.ToDouble(clFile.ReadLine());
+				m_clLoseSprite = CSpriteLoader.LoadSprite(clFile, clTexM, clD3D);
+				m_stStoreLoseScale = m_clLoseSprite.GTransform.Scaling;
+			}
 		}
 		public void Render(Sprite clD3DSprite)
 		{
@@ -78,7 +80,7 @@ namespace Hexcentric
 			else
 			{
 				float scale = 1 - m_clTimeWait.GSTimeLeft / m_clTimeWait.GSTimeWait;
-				m_clLoseSprite.GSTransform.AbsScale(m_stStoreWinScale.X, m_stStoreWinScale.Y * scale, m_stStoreWinScale.Z);
+				m_clLoseSprite.GSTransform.AbsScale(m_stStoreLoseScale.X, m_stStoreLoseScale.Y * scale, m_stStoreLoseScale.Z);
 			}
 			return m_clTimeWait.Finished();
 		}

@@ -117,18 +117,19 @@ namespace Hexcentric.MiscAppObjs
 		 * Load High Scores from file*/
 		public void LoadHighScores()
 		{
-			StreamReader clHS = new StreamReader("Options//HighScores.txt");
+			using (StreamReader clHS = new StreamReader("Options//HighScores.txt"))
+			{
 
-			m_aScoreModeHighScores = new int[6];
-			for (int i=0; i<6; i++)
-				m_aScoreModeHighScores[i] = int.Parse(clHS.ReadLine());
+				m_aScoreModeHighScores = new int[6];
+				for (int i=0; i<6; i++)
+					m_aScoreModeHighScores[i] = int.Parse(clHS.ReadLine());
 
-			clHS.ReadLine();
+				clHS.ReadLine();
 
-			m_aProgressModeHighScores = new int[6];
-			for (int i = 0; i < 6; i++)
-				m_aProgressModeHighScores[i] = int.Parse(clHS.ReadLine());
-			clHS.Close();
+				m_aProgressModeHighScores = new int[6];
+				for (int i = 0; i < 6; i++)
+					m_aProgressModeHighScores[i] = int.Parse(clHS.ReadLine());
+			}
 		}
 		/*
 		 * Save Key Bindings for input*/

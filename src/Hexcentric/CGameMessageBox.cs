@@ -70,68 +70,68 @@ namespace Hexcentric
 			
 			m_clTexM = clTexM;
 
-			System.IO.StreamReader clFile;
-			clFile = new System.IO.StreamReader(m_clPath);
-			
-			m_clStrips = new CSpriteStripData[1];
-			m_clStrips[0] = new CSpriteStripData();
-
-			m_clStrips[0].m_clStrip = new CSpriteStrip();
-			m_clStrips[0].m_clStrip.LoadFromFile(clFile, m_clTexM, clD3D);
-
-			m_clScaleDims = new CScaleDim();
-			m_clScaleDims.m_stDim = m_clStrips[0].m_clStrip.GDims;
-
-			#region load fonts
-			clFile.ReadLine();
-			
-			string clString;
-			clString = clFile.ReadLine();
-			m_clFont = new Quad.CImageFont(clString.Split(' ')[2], (clString = clFile.ReadLine()).Split(' ')[2]);
-			m_clFont.OnCreateDevice(clD3D, clTexM);
-			#endregion
-
-			#region load sound
-			clFile.ReadLine();
-			string cStringStorage;
-
-			clString = clFile.ReadLine();
-			m_clSoundM.AddSound(cStringStorage = clString.Split(' ')[2]);
-			m_iSelectChangeSoundID = m_clSoundM.GetSoundID(cStringStorage);
-			#endregion
-
-			#region move the file pointer to the menu's position
-			clFile.ReadLine();
-
-			string clSearchString;
-			clSearchString = "MenuType = ";
-			clSearchString = clSearchString.Insert(clSearchString.Length, clMessageBox);
-			
-			while ((clString = clFile.ReadLine()) != null)
+			using (System.IO.StreamReader clFile = new System.IO.StreamReader(m_clPath))
 			{
-				if (clSearchString == clString)
+			
+				m_clStrips = new CSpriteStripData[1];
+				m_clStrips[0] = new CSpriteStripData();
+
+				m_clStrips[0].m_clStrip = new CSpriteStrip();
+				m_clStrips[0].m_clStrip.LoadFromFile(clFile, m_clTexM, clD3D);
+
+				m_clScaleDims = new CScaleDim();
+				m_clScaleDims.m_stDim = m_clStrips[0].m_clStrip.GDims;
+
+				#region load fonts
+				clFile.ReadLine();
+			
+				string clString;
+				clString = clFile.ReadLine();
+				m_clFont = new Quad.CImageFont(clString.Split(' ')[2], (clString = clFile.ReadLine()).Split(' ')[2]);
+				m_clFont.OnCreateDevice(clD3D, clTexM);
+				#endregion
+
+				#region load sound
+				clFile.ReadLine();
+				string cStringStorage;
+
+				clString = clFile.ReadLine();
+				m_clSoundM.AddSound(cStringStorage = clString.Split(' ')[2]);
+				m_iSelectChangeSoundID = m_clSoundM.GetSoundID(cStringStorage);
+				#endregion
+
+				#region move the file pointer to the menu's position
+				clFile.ReadLine();
+
+				string clSearchString;
+				clSearchString = "MenuType = ";
+				clSearchString = clSearchString.Insert(clSearchString.Length, clMessageBox);
+			
+				while ((clString = clFile.ReadLine()) != null)
 				{
-					m_clCurrMenu = new Hexcentric.Menus.CMenuScreen();
-					LoadMenu(clD3D, clButtonInterface, clFile);
+					if (clSearchString == clString)
+					{
+						m_clCurrMenu = new Hexcentric.Menus.CMenuScreen();
+						LoadMenu(clD3D, clButtonInterface, clFile);
 
-					clFile.Close();
-					m_clSoundM.EndAll();
+						clFile.Close();
+						m_clSoundM.EndAll();
 
-					m_dlUpdate = new Hexcentric.Menus.CBaseMenu.DUpdateFunction(RunCurrentMenu);
-					m_dlRender = new Hexcentric.Menus.CBaseMenu.DRenderFunction(RenderCurrentMenu);
+						m_dlUpdate = new Hexcentric.Menus.CBaseMenu.DUpdateFunction(RunCurrentMenu);
+						m_dlRender = new Hexcentric.Menus.CBaseMenu.DRenderFunction(RenderCurrentMenu);
 					
-					m_clCurrMenu.m_dlFontSetup();
+						m_clCurrMenu.m_dlFontSetup();
 
-					m_clCurrMenu.m_stSelections.SSelected = 0;
+						m_clCurrMenu.m_stSelections.SSelected = 0;
 
-					m_clInput.ClearStoredInputs();
+						m_clInput.ClearStoredInputs();
 						
-					return;
+						return;
+					}
 				}
-			}
-			#endregion
+				#endregion
 
-			clFile.Close();
+			}
 
 			throw (new System.Exception("Coudn't find message box: " + clMessageBox));
 		}

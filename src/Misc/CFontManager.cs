@@ -41,19 +41,21 @@ namespace Hexcentric
 		public void Load(string clFileName, CTextureManager clTexM, Device clD3D)
 		{
 			m_aChars = null;
-			StreamReader clFile = new StreamReader(clFileName);
-			string clTexFN = clFile.ReadLine();
-			m_iWidth = Convert.ToInt32(clFile.ReadLine());
-			m_iHeight = Convert.ToInt32(clFile.ReadLine());
-			//create enough space
-			m_aChars = new char[Convert.ToInt32(clFile.ReadLine())];
-			//read in the characters on rows
-			for(int i = 0; i < m_aChars.Length; i++)
-				m_aChars[i] = clFile.ReadLine()[0];
+			using (StreamReader clFile = new StreamReader(clFileName))
+			{
+				string clTexFN = clFile.ReadLine();
+				m_iWidth = Convert.ToInt32(clFile.ReadLine());
+				m_iHeight = Convert.ToInt32(clFile.ReadLine());
+				//create enough space
+				m_aChars = new char[Convert.ToInt32(clFile.ReadLine())];
+				//read in the characters on rows
+				for(int i = 0; i < m_aChars.Length; i++)
+					m_aChars[i] = clFile.ReadLine()[0];
 
-			//load in the texture
-			clTexM.AddTexture(clTexFN, clD3D, true);
-			m_clFontStrip = clTexM.GetTexture(clTexFN);
+				//load in the texture
+				clTexM.AddTexture(clTexFN, clD3D, true);
+				m_clFontStrip = clTexM.GetTexture(clTexFN);
+			}
 		}	//END public void Load(string clFileName, CTextureManager clTexM, Device clD3D)
 
 
@@ -92,25 +94,27 @@ namespace Hexcentric
 		public void Load(string clFileName, CTextureManager clTexM, Device clD3D)
 		{
 			m_clVals.Clear();
-			StreamReader	clFile = new StreamReader(clFileName);
-			string			clOneLine = clFile.ReadLine();
-			string[]		clStrVals;
-			STextVal		sTemp;
-
-			while(null != clOneLine)
+			using (StreamReader	clFile = new StreamReader(clFileName))
 			{
-				sTemp = new STextVal();
-				//split the string
-				clStrVals = clOneLine.Split(' ');
-				//add the rest of the values
-				sTemp.cCharVal = Convert.ToChar(clStrVals[0]);
-				clTexM.AddTexture(clStrVals[1], clD3D, true);
-				sTemp.clTexture = clTexM.GetTexture(clStrVals[1]);
-				//no texture id because they will be stored in the texture manager
+				string			clOneLine = clFile.ReadLine();
+				string[]		clStrVals;
+				STextVal		sTemp;
 
-				m_clVals.Add(sTemp);
-				clOneLine = clFile.ReadLine();
-			}	//END while(null != clOneLine)
+				while(null != clOneLine)
+				{
+					sTemp = new STextVal();
+					//split the string
+					clStrVals = clOneLine.Split(' ');
+					//add the rest of the values
+					sTemp.cCharVal = Convert.ToChar(clStrVals[0]);
+					clTexM.AddTexture(clStrVals[1], clD3D, true);
+					sTemp.clTexture = clTexM.GetTexture(clStrVals[1]);
+					//no texture id because they will be stored in the texture manager
+
+					m_clVals.Add(sTemp);
+					clOneLine = clFile.ReadLine();
+				}	//END while(null != clOneLine)
+			}
 		}	//END public void Load(string clFileName, CTextureManager clTexM, Device clD3D)
 
 		/// <summary>

@@ -500,9 +500,9 @@ namespace Microsoft.DirectX.Direct3D
 	}
 
 	/// <summary>
-	/// The Direct3D device. It draws nothing. Reset raises DeviceReset; it is never disposed.
+	/// The Direct3D device. It draws nothing. Reset raises DeviceReset; Dispose raises Disposing.
 	/// </summary>
-	public class Device
+	public class Device : IDisposable
 	{
 		private readonly Transforms m_clTransform = new Transforms();
 		private readonly RenderStates m_clRenderState = new RenderStates();
@@ -510,14 +510,14 @@ namespace Microsoft.DirectX.Direct3D
 		private readonly LightsCollection m_clLights = new LightsCollection();
 		private Material m_stMaterial;
 		private readonly Surface m_clBackBuffer = new Surface();
+		private bool m_bDisposed;
 
-		// DeviceLost, DeviceResizing and Disposing are never raised: the stand-in is never lost, never resizes its buffers
-		// by itself and is never disposed.
+		// DeviceLost and DeviceResizing are never raised: the stand-in is never lost and never resizes its buffers by itself.
 #pragma warning disable 0067
 		public event EventHandler DeviceLost;
 		public event CancelEventHandler DeviceResizing;
-		public event EventHandler Disposing;
 #pragma warning restore 0067
+		public event EventHandler Disposing;
 		public event EventHandler DeviceReset;
 
 		public Device( int iAdapter , DeviceType eDeviceType , Control clRenderWindow , CreateFlags eBehaviorFlags , params PresentParameters[] aPresentationParameters )
@@ -526,7 +526,16 @@ namespace Microsoft.DirectX.Direct3D
 
 		public bool Disposed
 		{
-			get { return false; }
+			get { return m_bDisposed; }
+		}
+
+		public void Dispose()
+		{
+			if( !m_bDisposed && null != Disposing )
+			{
+				Disposing( this , EventArgs.Empty );
+			}
+			m_bDisposed = true;
 		}
 
 		public Transforms Transform

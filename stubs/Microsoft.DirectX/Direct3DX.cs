@@ -20,9 +20,13 @@ namespace Microsoft.DirectX.Direct3D
 	}
 
 	/// <summary>A surface (the back buffer or a texture level): a handle that holds nothing.</summary>
-	public class Surface
+	public class Surface : IDisposable
 	{
 		internal Surface()
+		{
+		}
+
+		public void Dispose()
 		{
 		}
 	}

@@ -65,6 +65,15 @@ namespace Hexcentric.Tests
 		}
 
 		[Fact]
+		public void MeshManagerWithNoMeshFindsNone()
+		{
+			CMeshManager clMeshM = new CMeshManager();
+			SMeshID stID;
+			Assert.False(clMeshM.GetMeshID("Hex.x", out stID));
+			clMeshM.Dispose();
+		}
+
+		[Fact]
 		public void TimeWaitFinishesWhenItsTimeHasPassed()
 		{
 			CTimeWait clWait = new CTimeWait();

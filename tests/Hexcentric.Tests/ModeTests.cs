@@ -30,6 +30,11 @@ namespace Hexcentric.Tests
 				CScoreMode clGame = (CScoreMode)m_clRun.Game();
 				Play();
 
+				// Skybox.txt turns the sky about Y while the level runs
+				CDisplayObj clSky = (CDisplayObj)GameRun.Field(clGame.GSSkybox, "m_clDispObj");
+				float fSkyTurn = clSky.Transform.Rotation.Y;
+				Assert.True(m_clRun.Until(() => fSkyTurn != clSky.Transform.Rotation.Y, null, 5));
+
 				// ScoreDataSetup.txt: Link = 10, BaseLinkMulti = 3 0.5, so n linked pieces score n * 10 * (1 + (n - 3) * 0.5)
 				Link(0, 4, 2, 4, 3);
 				Assert.Equal(30, clGame.GSTotalScore);
@@ -73,6 +78,9 @@ namespace Hexcentric.Tests
 		{
 			using (new GameFolder())
 			{
+				// the lose sprite half the win sprite's size
+				string clWinLose = "ScoreMode/Level1/WinLoseData.txt";
+				File.WriteAllText(clWinLose, File.ReadAllText(clWinLose).Replace("Lose.bmp\nRect = 0 0 0 0\nPosition = 312 284\nScale = 1 1", "Lose.bmp\nRect = 0 0 0 0\nPosition = 312 284\nScale = 0.5 0.5"));
 				m_clRun = new GameRun(CRunGame.EGameType.ScoreMode, -1);
 				CScoreMode clGame = (CScoreMode)m_clRun.Game();
 				Play();
@@ -81,6 +89,10 @@ namespace Hexcentric.Tests
 
 				FillBoardAndSet();
 				Assert.Equal("UpdateLose", m_clRun.Step());
+				m_clRun.Frame();
+				CBaseSprite clLose = (CBaseSprite)GameRun.Field(clGame.GSWinLoseDisplay, "m_clLoseSprite");
+				Microsoft.DirectX.Vector3 stWinScale = (Microsoft.DirectX.Vector3)GameRun.Field(clGame.GSWinLoseDisplay, "m_stStoreWinScale");
+				Assert.Equal(stWinScale.X / 2, clLose.GSTransform.Scaling.X, 3);
 				Assert.Equal(new[] { "5000", "4000", "3000", "2310", "2000", "1000", "", "9000", "7000", "5000", "3000", "1000", "100" },
 					File.ReadAllLines(m_clRun.m_clAppVals.m_clOptionPath + "HighScores.txt"));
 

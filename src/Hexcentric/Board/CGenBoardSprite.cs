@@ -65,6 +65,8 @@ namespace Hexcentric.Board
             RenderBoard(clDataBoard, clBoardDispData, clD3D, clPieceGen, clObjM);
 
 			clD3D.SetRenderTarget(0, c_clBackBuffer);
+			c_clSurface.Dispose();
+			c_clBackBuffer.Dispose();
 
 			return m_clMiniBoard;
 		}

@@ -44,6 +44,13 @@ namespace Hexcentric
 			if( disposing && ( null != m_clComponents ) ){
 				m_clComponents.Dispose ();
 			}
+			if( disposing && ( null != m_clGraphics ) ){
+				m_clGraphics.GDevice.Dispose ();
+			}
+			if( disposing && ( null != m_clSoundDeviceM ) ){
+				m_clSoundDeviceM.Release ();
+				m_clSoundDeviceM = null;
+			}
 
 			base.Dispose( disposing );
 		}
@@ -182,6 +189,7 @@ namespace Hexcentric
 					}
 					catch ( System.Exception ex ){
 						ShowError ( ex.ToString () );
+						return;
 					}
 				}
 			}
