@@ -66,6 +66,7 @@ namespace Hexcentric
 			CSoundManager clTmp = null;
 			m_clSetBoardHandler.m_clBoardHandler.GSBoardSounds =
 				this.LoadBoardSoundM("BoardSounds.txt", m_clSoundDeviceM, out clTmp);
+			m_clSetBoardHandler.m_clBoardHandler.GSSoundM = clTmp;
 
 			m_clSetBoardHandler.m_clBoardHandler.m_clLightPiller = LoadSpawnLight(m_clModePath, clD3D);
 			m_clRunGame.GSShowEndLevelStats = this.LoadEndLevelStatsDisp(clD3D);

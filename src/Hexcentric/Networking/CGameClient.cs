@@ -71,6 +71,8 @@ namespace Hexcentric.Networking
 			}
 			catch(SocketException )
 			{
+				m_bProcessAcceptThread = false;
+				m_clSocket.Close();
 				throw new NetworkException(ENetworkMessage.NoServerFound);
 			}
 			catch(Exception clExcep)
@@ -141,6 +143,7 @@ namespace Hexcentric.Networking
 			}
 			catch(SocketException )
 			{
+				m_clSocket.Close();
 				m_clSocket = null;
 				m_bProcessAcceptThread = false; // SendMessage must not use the null socket
 				m_clMessageProcessor.StoreMessage( CDecodeEncodeMessages.EncodeMessageAsString(new CLostServer()));

@@ -61,20 +61,23 @@ namespace Hexcentric.Networking
 					m_bProcessAcceptThread = false;
 					m_clServerSocket.Close();
 					m_clServerSocket = null;		
-					foreach(CServerClientObj clCurr in m_clActiveClients)
+					lock(m_clActiveClients.SyncRoot)
 					{
-						lock(clCurr)
+						foreach(CServerClientObj clCurr in m_clActiveClients)
 						{
-							if (null != clCurr.GSSocket)
+							lock(clCurr)
 							{
-								clCurr.GSSocket.Close();
-								clCurr.GSSocket = null;
-							}
-							m_clFreeClientObjs.Enqueue(clCurr);
-						}						
-					}
+								if (null != clCurr.GSSocket)
+								{
+									clCurr.GSSocket.Close();
+									clCurr.GSSocket = null;
+								}
+								m_clFreeClientObjs.Enqueue(clCurr);
+							}						
+						}
 
-					m_clActiveClients.Clear();
+						m_clActiveClients.Clear();
+					}
 				}
 			}
 		}
@@ -163,7 +166,9 @@ namespace Hexcentric.Networking
 		{
 			try
 			{
-				m_clActiveClients.Remove(GetClientObj(iID));
+				CServerClientObj clRemoved = GetClientObj(iID);
+				m_clActiveClients.Remove(clRemoved);
+				clRemoved.GSSocket.Close();
 			}
 			catch
 			{
@@ -177,11 +182,14 @@ namespace Hexcentric.Networking
 		}
 		private CServerClientObj GetClientObj(int iID)
 		{
-			foreach(CServerClientObj clCurr in m_clActiveClients)
+			lock(m_clActiveClients.SyncRoot)
 			{
-				if (iID == clCurr.GSClientID)
+				foreach(CServerClientObj clCurr in m_clActiveClients)
 				{
-					return clCurr;
+					if (iID == clCurr.GSClientID)
+					{
+						return clCurr;
+					}
 				}
 			}
 
@@ -196,14 +204,17 @@ namespace Hexcentric.Networking
 			{
 				lock(m_clMessageProcessor)
 				{
-					foreach(CServerClientObj clCurr in m_clActiveClients)
+					lock(m_clActiveClients.SyncRoot)
 					{
-						lock (clCurr)
+						foreach(CServerClientObj clCurr in m_clActiveClients)
 						{
-							CBaseNetworkMessage clCurrMessage = null;
-							while( (clCurrMessage = m_clMessageProcessor.GetNextMessageForClient(clCurr.GSClientID)) != null)
+							lock (clCurr)
 							{
-								clCurr.GSSocket.Send(CDecodeEncodeMessages.EncodeMessage(clCurrMessage));
+								CBaseNetworkMessage clCurrMessage = null;
+								while( (clCurrMessage = m_clMessageProcessor.GetNextMessageForClient(clCurr.GSClientID)) != null)
+								{
+									clCurr.GSSocket.Send(CDecodeEncodeMessages.EncodeMessage(clCurrMessage));
+								}
 							}
 						}
 					}

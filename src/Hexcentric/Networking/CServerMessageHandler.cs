@@ -104,6 +104,7 @@ namespace Hexcentric.Networking
 
 				m_clClient1.m_eState = EClientState.InPlay;
 				m_clClient2.m_eState = EClientState.InPlay;
+				m_dlProcessMessage = new DProcessMessage(this.ProcessMessage);
 
 				// since both clients use the same random number generator we are sending the random seed we used 
 				// here so they are synchronized

@@ -50,6 +50,7 @@ namespace Hexcentric
 
             CSoundManager clNewSoundM = null;
             m_clSetBoardHandler.m_clBoardHandler.GSBoardSounds = LoadBoardSoundM("BoardSounds.txt", m_clSoundDeviceM, out clNewSoundM);
+            m_clSetBoardHandler.m_clBoardHandler.GSSoundM = clNewSoundM;
             m_clSetBoardHandler.m_clBoardHandler.m_clLightPiller = LoadSpawnLight(m_clModePath, clD3D);
             m_clSetBoardHandler.m_clBoardHandler.GSDispMove = LoadShowCanMove(clD3D);
             m_clRunGame.SUseMoveArrows = m_bUseMoveArrows;
