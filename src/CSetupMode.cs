@@ -3,6 +3,7 @@ using System.IO;
 using System.Drawing;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
+using System.Globalization;
 
 namespace Hexcentric
 {
@@ -59,11 +60,12 @@ namespace Hexcentric
         {
             try
             {
-                StreamReader clData = new StreamReader(clPath);
-                CSkybox clSkybox = new CSkybox();
-                clSkybox.LoadSkybox(clPath, clD3D, m_clMeshM, m_clTexM);
-                clData.Close();
-                return clSkybox;
+                using (StreamReader clData = new StreamReader(clPath))
+                {
+                    CSkybox clSkybox = new CSkybox();
+                    clSkybox.LoadSkybox(clPath, clD3D, m_clMeshM, m_clTexM);
+                    return clSkybox;
+                }
             }
             catch
             {return null;}
@@ -116,47 +118,47 @@ namespace Hexcentric
 
         protected CScoreObj LoadScoreObj()
         {
-            StreamReader clStrm = new StreamReader(m_clModePath + 
-                                                    "/ScoreDataSetup.txt");
-            CScoreObj clScoreObj = new CScoreObj();
-            CScoreVals clScoreVals = new CScoreVals();
-            
-            string[] aData;
-
-            string clLine = clStrm.ReadLine();
-            while(null != clLine)
+            using (StreamReader clStrm = new StreamReader(m_clModePath + "/ScoreDataSetup.txt"))
             {
-                aData = clLine.Split(new char[]{' '});
-                if("BurnMulti" ==  aData[0])
-                    clScoreVals.m_iBurnVal = 
-                        System.Convert.ToInt32(aData[2]);
-                else if("Link" == aData[0])
-                    clScoreVals.m_iLink = 
-                        System.Convert.ToInt32(aData[2]);
-                else if("BombVal" == aData[0])
-                    clScoreVals.m_iBombVal = 
-                        System.Convert.ToInt32(aData[2]);
-                else if("SteelVal" == aData[0])
-                    clScoreVals.m_iSteelPieceVal = 
-                        System.Convert.ToInt32(aData[2]);
-                else if("BaseLinkMulti" == aData[0])
+                CScoreObj clScoreObj = new CScoreObj();
+                CScoreVals clScoreVals = new CScoreVals();
+            
+                string[] aData;
+
+                string clLine = clStrm.ReadLine();
+                while(null != clLine)
                 {
-                    clScoreObj.m_iBaseLinkSize = int.Parse(aData[2]);
-                    clScoreObj.m_fMultiPerPieceOverBase = float.Parse(aData[3]);
+                    aData = clLine.Split(new char[]{' '});
+                    if("BurnMulti" ==  aData[0])
+                        clScoreVals.m_iBurnVal = 
+                            System.Convert.ToInt32(aData[2]);
+                    else if("Link" == aData[0])
+                        clScoreVals.m_iLink = 
+                            System.Convert.ToInt32(aData[2]);
+                    else if("BombVal" == aData[0])
+                        clScoreVals.m_iBombVal = 
+                            System.Convert.ToInt32(aData[2]);
+                    else if("SteelVal" == aData[0])
+                        clScoreVals.m_iSteelPieceVal = 
+                            System.Convert.ToInt32(aData[2]);
+                    else if("BaseLinkMulti" == aData[0])
+                    {
+                        clScoreObj.m_iBaseLinkSize = int.Parse(aData[2]);
+                        clScoreObj.m_fMultiPerPieceOverBase = float.Parse(aData[3], CultureInfo.InvariantCulture);
+                    }
+                    else
+                        throw 
+                            new Exception("Type not handled, did you mistype " +
+                                                                aData[0]);
+
+                    clLine = clStrm.ReadLine();
                 }
-                else
-                    throw 
-                        new Exception("Type not handled, did you mistype " +
-                                                            aData[0]);
 
-                clLine = clStrm.ReadLine();
+                //store the score
+                clScoreObj.GSEventMultipliers = clScoreVals;
+
+                return clScoreObj;
             }
-
-            //store the score
-            clScoreObj.GSEventMultipliers = clScoreVals;
-            clStrm.Close();
-
-            return clScoreObj;
         }
 
         // Board rotation per ROTATE_BOARD_* input: yaw (X) for left/right, pitch (Y) for up/down, 5 degrees a step.
@@ -181,28 +183,29 @@ namespace Hexcentric
 
         protected CLightPiller LoadSpawnLight(string clPath, Device clD3D)
         {
-            StreamReader clData = new StreamReader(clPath + 
-                                                "/SpawnLightData.txt");
-            CLightPiller clPile = new CLightPiller();
+            using (StreamReader clData = new StreamReader(clPath + "/SpawnLightData.txt"))
+            {
+                CLightPiller clPile = new CLightPiller();
 
-            string clMesh = clData.ReadLine();
-            string clTexName = clData.ReadLine();
+                string clMesh = clData.ReadLine();
+                string clTexName = clData.ReadLine();
 
-            CDisplayObj clDisp = new CDisplayObj();
-            SMeshID sMesh;
-            m_clMeshM.GetMeshID(clMesh, out sMesh);
-            clDisp.SetMesh(m_clMeshM.GetMesh(ref sMesh));
+                CDisplayObj clDisp = new CDisplayObj();
+                SMeshID sMesh;
+                m_clMeshM.GetMeshID(clMesh, out sMesh);
+                clDisp.SetMesh(m_clMeshM.GetMesh(ref sMesh));
 
-            clPile.m_clDisp = clDisp;
+                clPile.m_clDisp = clDisp;
 
-            clDisp.Transform = 
-                CLoadSetupData.LoadStandardTransform(clData);
+                clDisp.Transform = 
+                    CLoadSetupData.LoadStandardTransform(clData);
 
-            m_clTexM.AddTexture(clTexName, clD3D, false);
-            clDisp.SetTexture(0, m_clTexM.GetTexture(clTexName));
+                m_clTexM.AddTexture(clTexName, clD3D, false);
+                clDisp.SetTexture(0, m_clTexM.GetTexture(clTexName));
 
-            clPile.GSTimeWait = new CTimeWait();
-            return clPile;
+                clPile.GSTimeWait = new CTimeWait();
+                return clPile;
+            }
         }
 
         protected Hexcentric.Board.CShowCanMove LoadShowCanMove( Device clD3D)

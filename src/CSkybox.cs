@@ -3,6 +3,7 @@ using System.IO;
 
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
+using System.Globalization;
 
 
 
@@ -71,13 +72,13 @@ namespace Hexcentric
 			m_bStatic = false;
 
 			clFile.ReadLine();
-			float fTimeToAlign = (float)Convert.ToDouble(clFile.ReadLine());
+			float fTimeToAlign = (float)Convert.ToDouble(clFile.ReadLine(), CultureInfo.InvariantCulture);
 			bool bRepeat = ("1" == clFile.ReadLine());
 			string clFinalVal = clFile.ReadLine();
 			string[] clSVal = clFinalVal.Split(' ');
 			m_stTimedTrans.Set(fTimeToAlign, bRepeat,
-				new Vector3((float)Convert.ToDouble(clSVal[0]),
-					(float)Convert.ToDouble(clSVal[1]), (float)Convert.ToDouble(clSVal[2])));
+				new Vector3((float)Convert.ToDouble(clSVal[0], CultureInfo.InvariantCulture),
+					(float)Convert.ToDouble(clSVal[1], CultureInfo.InvariantCulture), (float)Convert.ToDouble(clSVal[2], CultureInfo.InvariantCulture)));
 		}
 		public void Render(Matrix clMat, Device clD3D)
 		{

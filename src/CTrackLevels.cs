@@ -11,18 +11,20 @@ namespace Hexcentric
 		{ m_iNextLev = 0; }
 		public void GetNextLev(out int oLevInd, out string oLevel)
 		{
-			StreamReader clFile = new StreamReader(m_clPath + "LevelOrders.txt");
-			if (0 == m_iNextLev)
-				m_iNextLev = 1;  //send first level.
-
-			for (int i=m_iNextLev; i>1; i--)
-				clFile.ReadLine();
-			oLevel = clFile.ReadLine();
-			oLevInd = m_iNextLev++;
-			if (null == oLevel)
+			using (StreamReader clFile = new StreamReader(m_clPath + "LevelOrders.txt"))
 			{
-				Reset();
-				GetNextLev(out oLevInd, out oLevel);
+				if (0 == m_iNextLev)
+					m_iNextLev = 1;  //send first level.
+
+				for (int i=m_iNextLev; i>1; i--)
+					clFile.ReadLine();
+				oLevel = clFile.ReadLine();
+				oLevInd = m_iNextLev++;
+				if (null == oLevel)
+				{
+					Reset();
+					GetNextLev(out oLevInd, out oLevel);
+				}
 			}
 		}
 		public void Reset()

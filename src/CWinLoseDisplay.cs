@@ -3,6 +3,7 @@ using System.IO;
 
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
+using System.Globalization;
 
 
 
@@ -32,12 +33,12 @@ namespace Hexcentric
 			{
 
 				clFile.ReadLine();
-				m_fWinTime = (float)Convert.ToDouble(clFile.ReadLine());
+				m_fWinTime = (float)Convert.ToDouble(clFile.ReadLine(), CultureInfo.InvariantCulture);
 				m_clWinSprite = CSpriteLoader.LoadSprite(clFile, clTexM, clD3D);
 				m_stStoreWinScale = m_clWinSprite.GSTransform.Scaling;
 
 				clFile.ReadLine();
-				m_fLoseTime = (float)Convert.ToDouble(clFile.ReadLine());
+				m_fLoseTime = (float)Convert.ToDouble(clFile.ReadLine(), CultureInfo.InvariantCulture);
 				m_clLoseSprite = CSpriteLoader.LoadSprite(clFile, clTexM, clD3D);
 				m_stStoreLoseScale = m_clLoseSprite.GTransform.Scaling;
 			}

@@ -5,6 +5,7 @@ namespace Hexcentric {
 	using Hexcentric.Menus;
 	using Microsoft.DirectX.Direct3D;
 	using Hexcentric.Quad;
+	using System.Globalization;
 
 	public partial class CLoadSetupData {
 		private StreamReader m_clFile = null;
@@ -49,7 +50,7 @@ namespace Hexcentric {
 			m_clFile.ReadLine();
 			((CScoreModeData)m_clModeData).m_clNPPSpawnLocData = LoadSpawnLoc();
 			m_clFile.ReadLine();
-			((CScoreModeData)m_clModeData).m_fNPPWait = (float)Convert.ToDouble(m_clFile.ReadLine().Split(' ')[2]);
+			((CScoreModeData)m_clModeData).m_fNPPWait = (float)Convert.ToDouble(m_clFile.ReadLine().Split(' ')[2], CultureInfo.InvariantCulture);
 			m_clFile.Close();
 
             //Removal Data
@@ -61,7 +62,7 @@ namespace Hexcentric {
 			m_clFile = new StreamReader(clFolder + "/GameData.txt");
 			((CScoreModeData)m_clModeData).m_clChallanges = LoadChallanges();
 			m_clFile.ReadLine();
-			((CScoreModeData)m_clModeData).m_fForcePlaceTime = (float)Convert.ToDouble(m_clFile.ReadLine().Split(' ')[2]);
+			((CScoreModeData)m_clModeData).m_fForcePlaceTime = (float)Convert.ToDouble(m_clFile.ReadLine().Split(' ')[2], CultureInfo.InvariantCulture);
 			m_clFile.ReadLine();
 			((CScoreModeData)m_clModeData).m_iNumStorePieces = Convert.ToInt32(m_clFile.ReadLine());
 			m_clFile.Close();
@@ -102,15 +103,15 @@ namespace Hexcentric {
 
 			//position
 			string[] aPos = m_clFile.ReadLine().Split(' ');
-			Microsoft.DirectX.Vector3 pos = new Microsoft.DirectX.Vector3((float)Convert.ToDouble(aPos[0]), (float)Convert.ToDouble(aPos[1]), (float)Convert.ToDouble(aPos[2]));
+			Microsoft.DirectX.Vector3 pos = new Microsoft.DirectX.Vector3((float)Convert.ToDouble(aPos[0], CultureInfo.InvariantCulture), (float)Convert.ToDouble(aPos[1], CultureInfo.InvariantCulture), (float)Convert.ToDouble(aPos[2], CultureInfo.InvariantCulture));
 
 			//rotation
 			string[] aRot = m_clFile.ReadLine().Split(' ');
-			Microsoft.DirectX.Vector3 rot = new Microsoft.DirectX.Vector3((float)Convert.ToDouble(aRot[0]), (float)Convert.ToDouble(aRot[1]), (float)Convert.ToDouble(aRot[2]));
+			Microsoft.DirectX.Vector3 rot = new Microsoft.DirectX.Vector3((float)Convert.ToDouble(aRot[0], CultureInfo.InvariantCulture), (float)Convert.ToDouble(aRot[1], CultureInfo.InvariantCulture), (float)Convert.ToDouble(aRot[2], CultureInfo.InvariantCulture));
 
 			//scale
 			string[] aScale = m_clFile.ReadLine().Split(' ');
-			Microsoft.DirectX.Vector3 scale = new Microsoft.DirectX.Vector3((float)Convert.ToDouble(aScale[0]), (float)Convert.ToDouble(aScale[1]), (float)Convert.ToDouble(aScale[2]));
+			Microsoft.DirectX.Vector3 scale = new Microsoft.DirectX.Vector3((float)Convert.ToDouble(aScale[0], CultureInfo.InvariantCulture), (float)Convert.ToDouble(aScale[1], CultureInfo.InvariantCulture), (float)Convert.ToDouble(aScale[2], CultureInfo.InvariantCulture));
 
 			//set the transform and return
 			clRet.SetTransform(pos.X, pos.Y, pos.Z, rot.X, rot.Y, rot.Z, scale.X, scale.Y, scale.Z);
@@ -123,15 +124,15 @@ namespace Hexcentric {
 
 			//position
 			string[] aPos = clFile.ReadLine().Split(' ');
-			Microsoft.DirectX.Vector3 pos = new Microsoft.DirectX.Vector3((float)Convert.ToDouble(aPos[0]), (float)Convert.ToDouble(aPos[1]), (float)Convert.ToDouble(aPos[2]));
+			Microsoft.DirectX.Vector3 pos = new Microsoft.DirectX.Vector3((float)Convert.ToDouble(aPos[0], CultureInfo.InvariantCulture), (float)Convert.ToDouble(aPos[1], CultureInfo.InvariantCulture), (float)Convert.ToDouble(aPos[2], CultureInfo.InvariantCulture));
 
 			//rotation
 			string[] aRot = clFile.ReadLine().Split(' ');
-			Microsoft.DirectX.Vector3 rot = new Microsoft.DirectX.Vector3((float)Convert.ToDouble(aRot[0]), (float)Convert.ToDouble(aRot[1]), (float)Convert.ToDouble(aRot[2]));
+			Microsoft.DirectX.Vector3 rot = new Microsoft.DirectX.Vector3((float)Convert.ToDouble(aRot[0], CultureInfo.InvariantCulture), (float)Convert.ToDouble(aRot[1], CultureInfo.InvariantCulture), (float)Convert.ToDouble(aRot[2], CultureInfo.InvariantCulture));
 
 			//scale
 			string[] aScale = clFile.ReadLine().Split(' ');
-			Microsoft.DirectX.Vector3 scale = new Microsoft.DirectX.Vector3((float)Convert.ToDouble(aScale[0]), (float)Convert.ToDouble(aScale[1]), (float)Convert.ToDouble(aScale[2]));
+			Microsoft.DirectX.Vector3 scale = new Microsoft.DirectX.Vector3((float)Convert.ToDouble(aScale[0], CultureInfo.InvariantCulture), (float)Convert.ToDouble(aScale[1], CultureInfo.InvariantCulture), (float)Convert.ToDouble(aScale[2], CultureInfo.InvariantCulture));
 
 			//set the transform and return
 			clRet.SetTransform(pos.X, pos.Y, pos.Z, rot.X, rot.Y, rot.Z, scale.X, scale.Y, scale.Z);
@@ -264,7 +265,7 @@ namespace Hexcentric {
 				clRet = clCur;
 			} else if(EChallangeType.EllapsedTime == eType) {
 				CTimeChallange clCur = new CTimeChallange();
-				clCur.SEndTime = (float)Convert.ToDouble(m_clFile.ReadLine());
+				clCur.SEndTime = (float)Convert.ToDouble(m_clFile.ReadLine(), CultureInfo.InvariantCulture);
 				clRet = clCur;
 			} else if(EChallangeType.RemoveTypeCount == eType) {
 				CRemoveTypeCount clCur = new CRemoveTypeCount();
@@ -294,8 +295,8 @@ namespace Hexcentric {
 
 		public SInsertData LoadInsertData() {
 			SInsertData stData = new SInsertData();
-			stData.fDist = (float)Convert.ToDouble(m_clFile.ReadLine());
-			stData.fTime = (float)Convert.ToDouble(m_clFile.ReadLine());
+			stData.fDist = (float)Convert.ToDouble(m_clFile.ReadLine(), CultureInfo.InvariantCulture);
+			stData.fTime = (float)Convert.ToDouble(m_clFile.ReadLine(), CultureInfo.InvariantCulture);
 			return stData;
 		}
 
@@ -304,20 +305,28 @@ namespace Hexcentric {
 			EControlTransformType eType = CCreateTransformMod.ControlTransformTypeOfString(m_clFile.ReadLine());
 			if (EControlTransformType.ControlMove == eType) {
 				CSetMove clMove = new CSetMove();
-				float fMagnitude = (float)Convert.ToDecimal(m_clFile.ReadLine());
+				float fMagnitude = (float)Convert.ToDecimal(m_clFile.ReadLine(), CultureInfo.InvariantCulture);
 				string[] s = m_clFile.ReadLine().Split(' ');
-				Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0]), (float)Convert.ToDecimal(s[1]), (float)Convert.ToDecimal(s[2]));
+				Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[2], CultureInfo.InvariantCulture));
 				clMove.Set(ref v1, fMagnitude);
 
 				return clMove;
 			} else if (EControlTransformType.ControlScale == eType) {
 				CSetScale clRet = new CSetScale();
-				float fMagnitude = (float)Convert.ToDecimal(m_clFile.ReadLine());
+				float fMagnitude = (float)Convert.ToDecimal(m_clFile.ReadLine(), CultureInfo.InvariantCulture);
 				string[] s = m_clFile.ReadLine().Split(' ');
-				Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0]), (float)Convert.ToDecimal(s[1]), (float)Convert.ToDecimal(s[2]));
+				Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[2], CultureInfo.InvariantCulture));
 				clRet.Set(ref v1, fMagnitude);
 
                 return clRet;
+			} else if (EControlTransformType.ControlRotate == eType) {
+				CSetRotate clRet = new CSetRotate();
+				float fMagnitude = (float)Convert.ToDecimal(m_clFile.ReadLine(), CultureInfo.InvariantCulture);
+				string[] s = m_clFile.ReadLine().Split(' ');
+				Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[2], CultureInfo.InvariantCulture));
+				clRet.Set(ref v1, fMagnitude);
+
+				return clRet;
 			} else
 				return null;
 		}
@@ -327,25 +336,25 @@ namespace Hexcentric {
             EControlTransformType eType = CCreateTransformMod.ControlTransformTypeOfString(clFile.ReadLine());
             if (EControlTransformType.ControlMove == eType) {
                 CSetMove clMove = new CSetMove();
-                float fMagnitude = (float)Convert.ToDecimal(clFile.ReadLine());
+                float fMagnitude = (float)Convert.ToDecimal(clFile.ReadLine(), CultureInfo.InvariantCulture);
                 string[] s = clFile.ReadLine().Split(' ');
-                Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0]), (float)Convert.ToDecimal(s[1]), (float)Convert.ToDecimal(s[2]));
+                Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[2], CultureInfo.InvariantCulture));
                 clMove.Set(ref v1, fMagnitude);
 
                 return clMove;
             } else if (EControlTransformType.ControlScale == eType) {
                 CSetScale clRet = new CSetScale();
-                float fMagnitude = (float)Convert.ToDecimal(clFile.ReadLine());
+                float fMagnitude = (float)Convert.ToDecimal(clFile.ReadLine(), CultureInfo.InvariantCulture);
                 string[] s = clFile.ReadLine().Split(' ');
-                Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0]), (float)Convert.ToDecimal(s[1]), (float)Convert.ToDecimal(s[2]));
+                Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[2], CultureInfo.InvariantCulture));
                 clRet.Set(ref v1, fMagnitude);
 
                 return clRet;
             } if (EControlTransformType.ControlRotate == eType) {
                 CSetRotate clRet = new CSetRotate();
-                float fMagnitude = (float)Convert.ToDecimal(clFile.ReadLine());
+                float fMagnitude = (float)Convert.ToDecimal(clFile.ReadLine(), CultureInfo.InvariantCulture);
                 string[] s = clFile.ReadLine().Split(' ');
-                Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0]), (float)Convert.ToDecimal(s[1]), (float)Convert.ToDecimal(s[2]));
+                Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[2], CultureInfo.InvariantCulture));
                 clRet.Set(ref v1, fMagnitude);
 
                 return clRet;

@@ -1,6 +1,7 @@
 namespace Hexcentric {
 	using System;
 	using Microsoft.DirectX;
+	using System.Globalization;
 
 	public partial class CLoadSetupData {
 		// Body of one ParticleData.txt block (after its "System = TYPE" line): 6 lines
@@ -15,12 +16,12 @@ namespace Hexcentric {
 			else
 				clRet = new CExplosionParticleData();
 
-			clRet.m_fMinV = (float)Convert.ToDouble(m_clFile.ReadLine().Split(' ')[2]);
-			clRet.m_fMaxV = (float)Convert.ToDouble(m_clFile.ReadLine().Split(' ')[2]);
+			clRet.m_fMinV = (float)Convert.ToDouble(m_clFile.ReadLine().Split(' ')[2], CultureInfo.InvariantCulture);
+			clRet.m_fMaxV = (float)Convert.ToDouble(m_clFile.ReadLine().Split(' ')[2], CultureInfo.InvariantCulture);
 			Vector3[] aVecs = new Vector3[3];
 			for(int i = 0; i < 3; ++i) {
 				string[] aLine = m_clFile.ReadLine().Split(' ');
-				aVecs[i] = new Vector3((float)Convert.ToDouble(aLine[2]), (float)Convert.ToDouble(aLine[3]), (float)Convert.ToDouble(aLine[4]));
+				aVecs[i] = new Vector3((float)Convert.ToDouble(aLine[2], CultureInfo.InvariantCulture), (float)Convert.ToDouble(aLine[3], CultureInfo.InvariantCulture), (float)Convert.ToDouble(aLine[4], CultureInfo.InvariantCulture));
 			}
 			clRet.m_stLength = aVecs[0];
 			clRet.m_stWidth = aVecs[1];

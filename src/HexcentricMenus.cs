@@ -6,6 +6,7 @@ namespace Hexcentric.Menus
     using Hexcentric.Quad;
     using Microsoft.DirectX;
     using Microsoft.DirectX.Direct3D;
+    using System.Globalization;
 
     public class CBaseMenu
     {
@@ -127,7 +128,7 @@ namespace Hexcentric.Menus
             for (int i = 0; i < clMenu.m_aExtraPos.Length; ++i)
             {
                 string[] aPos = clFile.ReadLine().Split(' ');
-                clMenu.m_aExtraPos[i] = new Vector2(Convert.ToSingle(aPos[2]), Convert.ToSingle(aPos[3]));
+                clMenu.m_aExtraPos[i] = new Vector2(Convert.ToSingle(aPos[2], CultureInfo.InvariantCulture), Convert.ToSingle(aPos[3], CultureInfo.InvariantCulture));
             }
 
             string clFont = clFile.ReadLine().Split(' ')[2];

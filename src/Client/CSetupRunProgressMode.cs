@@ -7,6 +7,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
 using Hexcentric.Quad;
+using System.Globalization;
 
 namespace Hexcentric
 {
@@ -65,6 +66,7 @@ namespace Hexcentric
 			CSoundManager clTmpSoundM = null;
 			m_clSetBoardHandler.m_clBoardHandler.GSBoardSounds = this.LoadBoardSoundM("BoardSounds.txt", 
 				m_clSoundDeviceM, out clTmpSoundM);
+			m_clSetBoardHandler.m_clBoardHandler.GSSoundM = clTmpSoundM;
 
 			m_clSetBoardHandler.m_clBoardHandler.m_clLightPiller = LoadSpawnLight(m_clModePath, clD3D);
 			m_clSetBoardHandler.m_clBoardHandler.GSDispMove = LoadShowCanMove(clD3D);
@@ -200,82 +202,84 @@ namespace Hexcentric
 			CDetUnlocking clEvent = new CDetUnlocking();
 
 			// now read the levels unlock data
-			StreamReader srRead = new StreamReader(this.m_clModePath + "//UnlockData.txt");
-			string clLine;
-
-			ArrayList clNewColorCounts = new ArrayList();
-			ArrayList clNewArrainging = new ArrayList();
-			ArrayList clNPPSpawnTriggers = new ArrayList();
-			ArrayList clForcePlacementTriggers = new ArrayList();
-
-			// first of all load the game piece texture and mesh, then pass them to the
-			// locked base hex data
-			CLoadBaseHexData clLoadBaseData = new CLoadBaseHexData();
-			clLoadBaseData.LoadDataFile(srRead);
-
-			CLockedBaseHexData clLockedData = new CLockedBaseHexData();
-			clLockedData.SetObjDefaults(clLoadBaseData, clD3D, m_clMeshM, m_clTexM);
-
-			while ((clLine = srRead.ReadLine()) != null)
+			using (StreamReader srRead = new StreamReader(this.m_clModePath + "//UnlockData.txt"))
 			{
-				if ("" == clLine)
+				string clLine;
+
+				ArrayList clNewColorCounts = new ArrayList();
+				ArrayList clNewArrainging = new ArrayList();
+				ArrayList clNPPSpawnTriggers = new ArrayList();
+				ArrayList clForcePlacementTriggers = new ArrayList();
+
+				// first of all load the game piece texture and mesh, then pass them to the
+				// locked base hex data
+				CLoadBaseHexData clLoadBaseData = new CLoadBaseHexData();
+				clLoadBaseData.LoadDataFile(srRead);
+
+				CLockedBaseHexData clLockedData = new CLockedBaseHexData();
+				clLockedData.SetObjDefaults(clLoadBaseData, clD3D, m_clMeshM, m_clTexM);
+
+				while ((clLine = srRead.ReadLine()) != null)
 				{
-					// this is an empty linne
-					continue;
+					if ("" == clLine)
+					{
+						// this is an empty linne
+						continue;
+					}
+
+					// split the string by a space
+					string[] aclResults2 = clLine.Split(' ');
+
+					if ("NewColor" == aclResults2[0])
+					{
+						clNewColorCounts.Add(int.Parse(aclResults2[2]));
+					}
+					else if ("NewArrainge" == aclResults2[0])
+					{
+						clNewArrainging.Add(int.Parse(aclResults2[2]));
+					}
+					else if ("SetNPPTime" == aclResults2[0])
+					{
+						// this is the multi part one, NoAtEvent Time
+
+						clNPPSpawnTriggers.Add(
+							new CDetUnlocking.STrigger(int.Parse(aclResults2[2]), float.Parse(aclResults2[3], CultureInfo.InvariantCulture)));
+					}
+					else if ("NewForcePlaceTime" == aclResults2[0])
+					{
+						clForcePlacementTriggers.Add(
+							new CDetUnlocking.STrigger(int.Parse(aclResults2[2]), float.Parse(aclResults2[3], CultureInfo.InvariantCulture)));
+					}
+					else
+					{
+						throw new Exception("Invalid unlock type " + aclResults2[0]);
+					}
 				}
 
-				// split the string by a space
-				string[] aclResults2 = clLine.Split(' ');
+				if (0 != clNewColorCounts.Count)
+				{
+					// add these to the unlocking, for this mode
+					clEvent.SetColorCounts(clNewColorCounts);
+				}
 
-				if ("NewColor" == aclResults2[0])
+				if (0 != clNewArrainging.Count)
 				{
-					clNewColorCounts.Add(int.Parse(aclResults2[2]));
+					clEvent.SetArraingmentCounts(clNewArrainging);
 				}
-				else if ("NewArrainge" == aclResults2[0])
-				{
-					clNewArrainging.Add(int.Parse(aclResults2[2]));
-				}
-				else if ("SetNPPTime" == aclResults2[0])
-				{
-					// this is the multi part one, NoAtEvent Time
 
-					clNPPSpawnTriggers.Add(
-						new CDetUnlocking.STrigger(int.Parse(aclResults2[2]), float.Parse(aclResults2[3])));
-				}
-				else if ("NewForcePlaceTime" == aclResults2[0])
+				if (0 != clNPPSpawnTriggers.Count)
 				{
-					clForcePlacementTriggers.Add(
-						new CDetUnlocking.STrigger(int.Parse(aclResults2[2]), float.Parse(aclResults2[3])));
+					clEvent.SetNPPTriggers(clNPPSpawnTriggers);
 				}
-				else
+
+				if (0 != clForcePlacementTriggers.Count)
 				{
-					throw new Exception("Invalid unlock type " + aclResults2[0]);
+					clEvent.SetForcePlaceTriggers(clForcePlacementTriggers);
 				}
+
+				clEvent.SLockedData = clLockedData;
+				return clEvent;
 			}
-
-			if (0 != clNewColorCounts.Count)
-			{
-				// add these to the unlocking, for this mode
-				clEvent.SetColorCounts(clNewColorCounts);
-			}
-
-			if (0 != clNewArrainging.Count)
-			{
-				clEvent.SetArraingmentCounts(clNewArrainging);
-			}
-
-			if (0 != clNPPSpawnTriggers.Count)
-			{
-				clEvent.SetNPPTriggers(clNPPSpawnTriggers);
-			}
-
-			if (0 != clForcePlacementTriggers.Count)
-			{
-				clEvent.SetForcePlaceTriggers(clForcePlacementTriggers);
-			}
-
-			clEvent.SLockedData = clLockedData;
-			return clEvent;
 		}
 
 		private void SetSpawning()

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 
 using Microsoft.DirectX;
+using System.Globalization;
 
 namespace Hexcentric
 {
@@ -23,7 +24,7 @@ namespace Hexcentric
 		{ return Convert.ToInt32(Val(clFile)); }
 
 		protected static float FVal(StreamReader clFile)
-		{ return (float)Convert.ToDouble(Val(clFile)); }
+		{ return (float)Convert.ToDouble(Val(clFile), CultureInfo.InvariantCulture); }
 
 		protected static void LoadValFiles(StreamReader clFile, out int[] aVals, out string[] aFiles)
 		{
@@ -48,9 +49,10 @@ namespace Hexcentric
 
 		public void LoadDataFile(string clPath)
 		{
-			StreamReader clFile = new StreamReader(clPath);
-			LoadDataFile(clFile);
-			clFile.Close();
+			using (StreamReader clFile = new StreamReader(clPath))
+			{
+				LoadDataFile(clFile);
+			}
 		}
 
 		public void LoadDataFile(StreamReader clFile)
@@ -167,7 +169,7 @@ namespace Hexcentric
 			m_clTexture = Val(clFile);
 			m_fDispP = FVal(clFile);
 			string[] s = clFile.ReadLine().Split(' ');
-			m_stDistDraw = new Vector3((float)Convert.ToDouble(s[2]), (float)Convert.ToDouble(s[3]), (float)Convert.ToDouble(s[4]));
+			m_stDistDraw = new Vector3((float)Convert.ToDouble(s[2], CultureInfo.InvariantCulture), (float)Convert.ToDouble(s[3], CultureInfo.InvariantCulture), (float)Convert.ToDouble(s[4], CultureInfo.InvariantCulture));
 			m_fFuseTime = FVal(clFile);
 			m_clTransform = CLoadSetupData.LoadStandardTransform(clFile);
 		}

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
+using System.Globalization;
 
 namespace Hexcentric.Quad
 {
@@ -61,9 +62,9 @@ namespace Hexcentric.Quad
 			clScaleDim.m_stDim = new Size(Convert.ToInt32(s[2]), Convert.ToInt32(s[3]));
 
 			s = clFile.ReadLine().Split(' ');
-			float fX = Convert.ToSingle(s[2]);
-			float fSize = Convert.ToSingle(s[4]);
-			clFirstLine = new CStringBlock("", new RectangleF(fX, Convert.ToSingle(s[3]), clScaleDim.m_stDim.Width - 2 * fX, fSize),
+			float fX = Convert.ToSingle(s[2], CultureInfo.InvariantCulture);
+			float fSize = Convert.ToSingle(s[4], CultureInfo.InvariantCulture);
+			clFirstLine = new CStringBlock("", new RectangleF(fX, Convert.ToSingle(s[3], CultureInfo.InvariantCulture), clScaleDim.m_stDim.Width - 2 * fX, fSize),
 				EAlign.Left, fSize, new ColorValue(255, 255, 255), true);
 			return clFont;
 		}

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
+using System.Globalization;
 
 namespace Hexcentric
 {
@@ -34,10 +35,10 @@ namespace Hexcentric
 
 			CBaseSprite clSprite = new CBaseSprite();
 			clSprite.GSTexture = clTex;
-			clSprite.GSTransform.SetTransform(Convert.ToSingle(aPos[2]), Convert.ToSingle(aPos[3]), 0,
+			clSprite.GSTransform.SetTransform(Convert.ToSingle(aPos[2], CultureInfo.InvariantCulture), Convert.ToSingle(aPos[3], CultureInfo.InvariantCulture), 0,
 				0, 0, 0,
-				Convert.ToSingle(aScale[2]), Convert.ToSingle(aScale[3]), 1);
-			clSprite.GSTransform.GSDim = new Vector2(Convert.ToSingle(aDims[2]), Convert.ToSingle(aDims[3]));
+				Convert.ToSingle(aScale[2], CultureInfo.InvariantCulture), Convert.ToSingle(aScale[3], CultureInfo.InvariantCulture), 1);
+			clSprite.GSTransform.GSDim = new Vector2(Convert.ToSingle(aDims[2], CultureInfo.InvariantCulture), Convert.ToSingle(aDims[3], CultureInfo.InvariantCulture));
 
 			return clSprite;
 		}

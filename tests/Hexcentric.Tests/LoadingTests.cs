@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Hexcentric;
 using Hexcentric.MiscAppObjs;
 using Xunit;
@@ -17,11 +19,30 @@ namespace Hexcentric.Tests
 			return (CPieceGenerator)GameRun.Field(new GameRun(CRunGame.EGameType.ScoreMode, 1).Mode(), "m_clPieceGen");
 		}
 
+		/// <summary> A system whose decimal separator is a comma (de-DE), on this thread until disposed. </summary>
+		private sealed class CommaDecimals : IDisposable
+		{
+			private readonly CultureInfo m_clOld = Thread.CurrentThread.CurrentCulture;
+
+			public CommaDecimals()
+			{
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			}
+
+			public void Dispose()
+			{
+				Thread.CurrentThread.CurrentCulture = m_clOld;
+			}
+		}
+
 		[Fact]
 		public void ScoreLevelLoadsBoardAmountsSpawnRulesAndChallengesFromItsFiles()
 		{
 			using (new GameFolder())
+			using (new CommaDecimals())
 			{
+				// a removal that turns the piece
+				File.WriteAllText(C_LEVEL + "RemovalData.txt", File.ReadAllText(C_LEVEL + "RemovalData.txt").Replace("Burning\nControlScale", "Burning\nControlRotate"));
 				CScoreModeData clData = new CLoadSetupData().LoadScoreMode(C_LEVEL);
 
 				// BoardData.txt: 7x7 board, 5 initial segments (descriptions 0 = NONE, 1 = GAME_PIECE all segments 3)
@@ -64,6 +85,7 @@ namespace Hexcentric.Tests
 
 				// RemovalData.txt, GameData.txt (a link challenge and a timed one, in file order), ParticleData.txt
 				Assert.IsType<CSetMove>(clData.m_clRemovalSetups.GetRemObj(ERemovalEventTypes.Falling));
+				Assert.IsType<CSetRotate>(clData.m_clRemovalSetups.GetRemObj(ERemovalEventTypes.Burning));
 				Assert.IsType<CSetScale>(clData.m_clRemovalSetups.GetRemObj(ERemovalEventTypes.Melting));
 				CRemovePieceCount clLink = Assert.IsType<CRemovePieceCount>(Assert.Single(clData.m_clChallanges.GSLinkChallanges));
 				Assert.Equal(60, clLink.GSPieceReq);
@@ -83,6 +105,7 @@ namespace Hexcentric.Tests
 		public void LevelObjectFilesLoadIntoThePieceGeneratorFromTheLevelOrTheDefaultFolder()
 		{
 			using (new GameFolder())
+			using (new CommaDecimals())
 			{
 				CPieceGenerator clPieceGen = LoadObjects();
 

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
+using System.Globalization;
 
 
 namespace Hexcentric.Board
@@ -37,9 +38,9 @@ namespace Hexcentric.Board
 				string[] c_aScale = c_clFile.ReadLine().Split(' ');
 				string[] c_aDims = c_clFile.ReadLine().Split(' ');
 				m_clMiniBoard = new CBaseSprite();
-				m_clMiniBoard.GSTransform.SetTransform(Convert.ToSingle(c_aPos[2]), Convert.ToSingle(c_aPos[3]), 0, 0, 0, 0,
-					Convert.ToSingle(c_aScale[2]), Convert.ToSingle(c_aScale[3]), 1);
-				m_clMiniBoard.GSTransform.GSDim = new Vector2(Convert.ToSingle(c_aDims[2]), Convert.ToSingle(c_aDims[3]));
+				m_clMiniBoard.GSTransform.SetTransform(Convert.ToSingle(c_aPos[2], CultureInfo.InvariantCulture), Convert.ToSingle(c_aPos[3], CultureInfo.InvariantCulture), 0, 0, 0, 0,
+					Convert.ToSingle(c_aScale[2], CultureInfo.InvariantCulture), Convert.ToSingle(c_aScale[3], CultureInfo.InvariantCulture), 1);
+				m_clMiniBoard.GSTransform.GSDim = new Vector2(Convert.ToSingle(c_aDims[2], CultureInfo.InvariantCulture), Convert.ToSingle(c_aDims[3], CultureInfo.InvariantCulture));
 
 				m_clTransform = CLoadSetupData.LoadStandardTransform(c_clFile);
 			}

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
+using System.Globalization;
 
 namespace Hexcentric.Reactions
 {
@@ -37,7 +38,7 @@ namespace Hexcentric.Reactions
 			{
 				clFile.ReadLine();
 				m_aEvents[i] = new CReaction();
-				m_aEvents[i].m_fTime = Convert.ToSingle(clFile.ReadLine().Split(' ')[2]);
+				m_aEvents[i].m_fTime = Convert.ToSingle(clFile.ReadLine().Split(' ')[2], CultureInfo.InvariantCulture);
 				m_aEvents[i].m_clSprite = CSpriteLoader.LoadSprite(clFile, clTexM, clD3D);
 			}
 

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using Microsoft.DirectX.Direct3D;
 using Hexcentric.Quad;
+using System.Globalization;
 
 namespace Hexcentric
 {
@@ -87,7 +88,7 @@ namespace Hexcentric
 			{
 				m_clFont = CImageFont.LoadPage(clFile, clD3D, clTexM, out m_clBack, m_clScaleDim, out m_clFirstLine);
 
-				m_clLineWait.GSTimeWait = Convert.ToSingle(clFile.ReadLine().Split(' ')[2]);
+				m_clLineWait.GSTimeWait = Convert.ToSingle(clFile.ReadLine().Split(' ')[2], CultureInfo.InvariantCulture);
 
 				int iNum = Convert.ToInt32(clFile.ReadLine().Split(' ')[2]);
 				m_aTypes = new ETypeToDraw[iNum];

@@ -5,6 +5,7 @@ using System.IO;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using Hexcentric.Quad;
+using System.Globalization;
 
 namespace Hexcentric
 {
@@ -73,12 +74,12 @@ namespace Hexcentric
 				m_iCompleteBarW = ((CStaticTexture)m_clCompleteBar.GSTexture).m_stDRect.Width;
 				m_iPlaceBarW = ((CStaticTexture)m_clPlaceBar.GSTexture).m_stDRect.Width;
 
-				m_fFlashTime = Convert.ToSingle( clIn.ReadLine().Split( ' ' )[ 2 ] );
+				m_fFlashTime = Convert.ToSingle( clIn.ReadLine().Split( ' ' )[ 2 ], CultureInfo.InvariantCulture );
 
 				s = clIn.ReadLine().Split( ' ' );
-				m_stPiecePos = new Vector3( Convert.ToSingle( s[ 2 ] ), Convert.ToSingle( s[ 3 ] ), Convert.ToSingle( s[ 4 ] ) );
-				m_stPieceStep = new Vector3( Convert.ToSingle( s[ 5 ] ), Convert.ToSingle( s[ 6 ] ), Convert.ToSingle( s[ 7 ] ) );
-				m_fPieceScale = Convert.ToSingle( s[ 8 ] );
+				m_stPiecePos = new Vector3( Convert.ToSingle( s[ 2 ], CultureInfo.InvariantCulture ), Convert.ToSingle( s[ 3 ], CultureInfo.InvariantCulture ), Convert.ToSingle( s[ 4 ], CultureInfo.InvariantCulture ) );
+				m_stPieceStep = new Vector3( Convert.ToSingle( s[ 5 ], CultureInfo.InvariantCulture ), Convert.ToSingle( s[ 6 ], CultureInfo.InvariantCulture ), Convert.ToSingle( s[ 7 ], CultureInfo.InvariantCulture ) );
+				m_fPieceScale = Convert.ToSingle( s[ 8 ], CultureInfo.InvariantCulture );
 			}
 		}
 
@@ -86,8 +87,8 @@ namespace Hexcentric
 		private static CStringBlock LoadText( string clLine, string clText )
 		{
 			string[] s = clLine.Split( ' ' );
-			return new CStringBlock( clText, new RectangleF( Convert.ToSingle( s[ 2 ] ), Convert.ToSingle( s[ 3 ] ), 0, 0 ),
-			                         CImageFont.EAlign.Left, Convert.ToSingle( s[ 4 ] ), new ColorValue( 255, 255, 255 ), true );
+			return new CStringBlock( clText, new RectangleF( Convert.ToSingle( s[ 2 ], CultureInfo.InvariantCulture ), Convert.ToSingle( s[ 3 ], CultureInfo.InvariantCulture ), 0, 0 ),
+			                         CImageFont.EAlign.Left, Convert.ToSingle( s[ 4 ], CultureInfo.InvariantCulture ), new ColorValue( 255, 255, 255 ), true );
 		}
 
 		/// <summary>
