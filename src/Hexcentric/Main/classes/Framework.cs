@@ -44,8 +44,8 @@ namespace Hexcentric
 			if( disposing && ( null != m_clComponents ) ){
 				m_clComponents.Dispose ();
 			}
-			if( disposing && ( null != m_clGraphics ) ){
-				m_clGraphics.GDevice.Dispose ();
+			if( disposing && ( null != GDevice ) ){
+				GDevice.Dispose ();
 			}
 			if( disposing && ( null != m_clSoundDeviceM ) ){
 				m_clSoundDeviceM.Release ();

@@ -977,9 +977,10 @@ namespace Hexcentric
 
             SSRunSpawn stHolder = new SSRunSpawn();
             stHolder.stLoc = rBoardLoc;
-            if ( null != this.GetSpawnSetupMethod( eSpawnType ) )
+            DHandleSpawning dlSetup = this.GetSpawnSetupMethod( eSpawnType );
+            if ( null != dlSetup )
             {
-                this.GetSpawnSetupMethod( eSpawnType ).Invoke( ref rBoardLoc );
+                dlSetup.Invoke( ref rBoardLoc );
             }
             stHolder.dlSpawnMethod = this.GetSpawnUpdateMethod( eSpawnType );
 
