@@ -172,7 +172,7 @@ namespace Hexcentric
 
         protected void NPPSpawnInitObjs()
         {
-            // Generate no plastic piece objects that were specified for setup.
+            // Generate non-player piece objects that were specified for setup.
             if ( null == m_clInitLayout )
                 return;
 
@@ -208,7 +208,7 @@ namespace Hexcentric
 
 
         /// <summary>
-        /// If there is a generator assigned, will generate a no plastic piece to spawn in inside
+        /// If there is a generator assigned, will generate a non-player piece to spawn in inside
         /// the underlying board handler.
         /// </summary>
         /// <returns>Returns TRUE if a state change was necessary due to the event, otherwise returns FALSE.</returns>
@@ -245,7 +245,7 @@ namespace Hexcentric
 
 
         /// <summary>
-        /// If there is a generator assigned, will generate a no plastic piece to spawn in inside
+        /// If there is a generator assigned, will generate a non-player piece to spawn in inside
         /// the underlying board handler using the specified segment values.
         /// </summary>
         /// <returns>Returns TRUE if a state change was necessary due to the event, otherwise returns FALSE.</returns>
@@ -272,7 +272,7 @@ namespace Hexcentric
 
         /// <summary>
         /// Will be assigned as the current update method if it is time to spawn in another
-        /// no plastic piece.
+        /// non-player piece.
         /// </summary>
         protected bool UpdateNPPSpawn()
         {
@@ -283,7 +283,7 @@ namespace Hexcentric
                 m_clStatsDisplayM.GSShowFlash = true;
 
             if ( true == m_clDetTimedSpawn.Update() )
-            {   // time to generate a new no plastic piece.
+            {   // time to generate a new non-player piece.
                 m_clStatsDisplayM.GSShowFlash = false;
                 EObjectTypes eObjType;
                 EControlTransformType eSpawnType;
@@ -303,7 +303,7 @@ namespace Hexcentric
 
         /// <summary>
         /// Will be assigned as the current update method if it is waiting for a 
-        /// generator to finish spawning in no plastic pieces.
+        /// generator to finish spawning in non-player pieces.
         /// </summary>
         protected void WaitWhileNPPSpawns()
         {
