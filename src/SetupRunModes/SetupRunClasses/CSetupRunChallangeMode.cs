@@ -19,8 +19,8 @@ namespace Hexcentric
         public override void LoadMode(Device clD3D)
         {
             string clLevPath;
-            int i;
-            m_clLevelTracker.GetNextLev(out i, out clLevPath);
+            int iLevID;
+            m_clLevelTracker.GetNextLev(out iLevID, out clLevPath);
             clLevPath = m_clModePath + clLevPath + "/";
 
             CLoadSetupData clLoader = new CLoadSetupData();
@@ -30,11 +30,11 @@ namespace Hexcentric
             CreateBoard();
             CreateObjects(clD3D, clLevPath);
             CreateBoardHandler();
-            CreateScoreMode();
+            CreateChallangeMode();
 
             m_clRunGame.GSSkybox = LoadSkybox(clLevPath + "Skybox.txt", clD3D);
             m_clRunGame.GSWinLoseDisplay = LoadWinLose(clLevPath, clD3D);
-            m_clRunGame.GSLevelDesc = LoadLevelDesc(m_clModePath, clLevPath, i, clD3D);
+            m_clRunGame.GSLevelDesc = LoadLevelDesc(m_clModePath, clLevPath, iLevID, clD3D);
             m_clRunGame.SetWithSetObj(m_clSetInput);
             m_clSetBoardHandler.m_clBoardHandler.m_clLightPiller = LoadSpawnLight(m_clModePath, clD3D);
             m_clSetBoardHandler.m_clBoardHandler.GSDispMove = LoadShowCanMove(clD3D);
@@ -68,10 +68,10 @@ namespace Hexcentric
 
             m_clObjsToCreate = new CObjsToCreate();
 
-            foreach (CObjCount X in m_clModeData.clObjCounts.m_clCounts)
+            foreach (CObjCount clCount in m_clModeData.clObjCounts.m_clCounts)
             {
-                m_clObjFiles.LoadTypeData(X.eType, clD3D, m_clPieceGen, m_clTexM, m_clMeshM);
-                m_clObjsToCreate.AddObjects(X.eType, X.iCount, false);
+                m_clObjFiles.LoadTypeData(clCount.eType, clD3D, m_clPieceGen, m_clTexM, m_clMeshM);
+                m_clObjsToCreate.AddObjects(clCount.eType, clCount.iCount, false);
             }
 
             LoadStatsDisplayM(clD3D, clPath + "StatsSetup.txt");
@@ -118,7 +118,7 @@ namespace Hexcentric
             m_clSetBoardHandler.m_clBoardHandler.GSSoundM = clNewSoundM;
         }
 
-        private void CreateScoreMode()
+        private void CreateChallangeMode()
         {
             m_clRunGame = new CChallangeMode();
             m_clRunGame.SetWithSetObj(m_clSetBoardHandler);
