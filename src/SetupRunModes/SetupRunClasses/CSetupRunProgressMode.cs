@@ -228,31 +228,31 @@ namespace Hexcentric
 					}
 
 					// split the string by a space
-					string[] aclResults2 = clLine.Split(' ');
+					string[] aData = clLine.Split(' ');
 
-					if ("NewColor" == aclResults2[0])
+					if ("NewColor" == aData[0])
 					{
-						clNewColorCounts.Add(int.Parse(aclResults2[2]));
+						clNewColorCounts.Add(int.Parse(aData[2]));
 					}
-					else if ("NewArrainge" == aclResults2[0])
+					else if ("NewArrainge" == aData[0])
 					{
-						clNewArrainging.Add(int.Parse(aclResults2[2]));
+						clNewArrainging.Add(int.Parse(aData[2]));
 					}
-					else if ("SetNPPTime" == aclResults2[0])
+					else if ("SetNPPTime" == aData[0])
 					{
 						// this is the multi part one, NoAtEvent Time
 
 						clNPPSpawnTriggers.Add(
-							new CDetUnlocking.STrigger(int.Parse(aclResults2[2]), float.Parse(aclResults2[3], CultureInfo.InvariantCulture)));
+							new CDetUnlocking.STrigger(int.Parse(aData[2]), float.Parse(aData[3], CultureInfo.InvariantCulture)));
 					}
-					else if ("NewForcePlaceTime" == aclResults2[0])
+					else if ("NewForcePlaceTime" == aData[0])
 					{
 						clForcePlacementTriggers.Add(
-							new CDetUnlocking.STrigger(int.Parse(aclResults2[2]), float.Parse(aclResults2[3], CultureInfo.InvariantCulture)));
+							new CDetUnlocking.STrigger(int.Parse(aData[2]), float.Parse(aData[3], CultureInfo.InvariantCulture)));
 					}
 					else
 					{
-						throw new Exception("Invalid unlock type " + aclResults2[0]);
+						throw new Exception("Invalid unlock type " + aData[0]);
 					}
 				}
 
