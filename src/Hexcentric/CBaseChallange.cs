@@ -51,8 +51,7 @@ namespace Hexcentric
                     return EObjReqs.LinkRemEvents;
             }
 
-            string c_clExceptionOut = "Unhandled type.  Did you mistype " + clString;
-            throw new System.Exception(c_clExceptionOut);
+            throw new System.Exception("Unhandled type.  Did you mistype " + clString);
         }
 
         static public EChallangeType StringToEChallangeType(String clString) {
@@ -73,8 +72,7 @@ namespace Hexcentric
                     return EChallangeType.RemoveLinkCount;
             }
 
-            string c_clExceptionOut = "Unhandled type.  Did you mistype " + clString;
-            throw new System.Exception(c_clExceptionOut);
+            throw new System.Exception("Unhandled type.  Did you mistype " + clString);
         }
 
         static public EReqType StringToReqType(String clString) {
@@ -89,8 +87,7 @@ namespace Hexcentric
                     return EReqType.LessThanOrEqual;
             }
 
-            string c_clExceptionOut = "Unhandled type.  Did you mistype " + clString;
-            throw new System.Exception(c_clExceptionOut);
+            throw new System.Exception("Unhandled type.  Did you mistype " + clString);
         }
 	}
 }

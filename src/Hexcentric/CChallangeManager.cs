@@ -64,8 +64,7 @@ namespace Hexcentric
                 case "None":
                     return EUpdateType.None;
             }
-            string c_clExceptionOut = "Unhandled type.  Did you mistype " + clString;
-            throw new Exception(c_clExceptionOut);
+            throw new Exception("Unhandled type.  Did you mistype " + clString);
         }
 
         public void RestartAll() {

@@ -191,8 +191,7 @@ namespace Hexcentric
 			m_clRunGame.GSSpriteManager = m_clSpriteM;
 			m_clRunGame.SetTimedSpawn(m_clSetDetTimedSpawn);
 
-			CDetUnlocking clUnlock = LoadEventUnlocker(clD3D);
-			m_clRunGame.SHandleUnlocking = clUnlock;
+			m_clRunGame.SHandleUnlocking = LoadEventUnlocker(clD3D);
 			m_clRunGame.StartGame();
 		}
 
