@@ -153,7 +153,7 @@ namespace Hexcentric {
 				stToSetup.m_clHexD.m_eHexTypeID = CBaseObj.ObjTypeOfString(aLine[1]);
 
 				if(8 == aLine.Length) {
-					stToSetup.m_clHexD.m_aSegments = new int[6] { Convert.ToInt32(aLine[2]), Convert.ToInt32(aLine[3]), Convert.ToInt32(aLine[4]),
+					stToSetup.m_clHexD.m_aSegments = new int[CHexcentricConstants.C_FULL_AROUND_HEX] { Convert.ToInt32(aLine[2]), Convert.ToInt32(aLine[3]), Convert.ToInt32(aLine[4]),
 															Convert.ToInt32(aLine[5]), Convert.ToInt32(aLine[6]), Convert.ToInt32(aLine[7]) };
 				} else if(3 == aLine.Length) {
 					stToSetup.m_clHexD.m_aSegments = new int[1] { Convert.ToInt32(aLine[2]) };
