@@ -160,7 +160,7 @@ namespace Hexcentric
 
             // Set the forced placement time left.
             m_clStatsDisplayM.SetPlaceTime( (int)( m_clForcePlace.GSTimeLeft + 0.5 ),
-                                            (float) m_clForcePlace.GSTimeLeft / m_clForcePlace.GSTimeWait );
+                                            m_clForcePlace.GSTimeLeft / m_clForcePlace.GSTimeWait );
         }
 
         private void UpdatePause()
