@@ -61,7 +61,7 @@ namespace Hexcentric
 			
 			if ((null != c_clSegCheck) && (true == c_clSegCheck.m_bHoldsPiece)) {
 				Int32 c_iSeg = GetSegTouching(iSegCheck);
-				if (((CBaseHex)(c_clSegCheck.m_clSegObj)).GetSegType(c_iSeg) == ((CBaseHex)(c_clSegPiece.m_clSegObj)).GetSegType(iSegCheck)) {
+				if (c_clSegCheck.m_clSegObj.GetSegType(c_iSeg) == c_clSegPiece.m_clSegObj.GetSegType(iSegCheck)) {
 					return true;
 				}
 			}
@@ -79,7 +79,7 @@ namespace Hexcentric
 			
 			if ((null != c_clSegCheck) && (true == c_clSegCheck.m_bHoldsPiece)) {
 				Int32 c_iSeg = GetSegTouching(iSegCheck);
-				if (((CBaseHex)(c_clSegCheck.m_clSegObj)).GetSegType(c_iSeg) == ((CBaseHex)(c_clSegPiece.m_clSegObj)).GetSegType(iSegCheck)) {
+				if (c_clSegCheck.m_clSegObj.GetSegType(c_iSeg) == c_clSegPiece.m_clSegObj.GetSegType(iSegCheck)) {
 					return true;
 				}
 			}
@@ -97,7 +97,7 @@ namespace Hexcentric
 
             if ((null != c_clSegCheck) && (true == c_clSegCheck.m_bHoldsPiece)) {
                 Int32 c_iSeg = GetSegTouching(iSegCheck);
-                rTouchingVal = ((CBaseHex)(c_clSegCheck.m_clSegObj)).GetSegType(c_iSeg);
+                rTouchingVal = c_clSegCheck.m_clSegObj.GetSegType(c_iSeg);
                 return true;
             }
             return false;
@@ -107,7 +107,7 @@ namespace Hexcentric
 
 			bool c_bReturnTest = false;
 
-            CBaseHex c_clHex = (CBaseHex)m_clBoardCheck.GetSegContent(ref rPiecePos);
+            CBaseHex c_clHex = m_clBoardCheck.GetSegContent(ref rPiecePos);
             
             Int32 c_iSType = c_clHex.GetSegType(iSegCheck);
             Int32 c_iNumLinked = 0;
@@ -140,7 +140,7 @@ namespace Hexcentric
                             c_clHex.SetLinkState(iSegCheck, c_iSType);
                             c_bReturnTest = true;
                         }
-                        else if ((true == ((CBaseHex)(m_clBoardCheck.GetSegContent(ref c_stPos))).HasLinkState(c_iSType))) {
+                        else if ((true == m_clBoardCheck.GetSegContent(ref c_stPos).HasLinkState(c_iSType))) {
                             // Spot not empty or starting point, but still on chain
                             c_clHex.SetLinkState(c_iLoopsThrough, c_iSType);
                             c_clHex.SetLinkState(iSegCheck, c_iSType);
@@ -175,7 +175,7 @@ namespace Hexcentric
             do {
                 CHexBoardSeg c_clSeg = clBoardCheck.GetSeg(stIter.iC, stIter.iR);
                 if (null != c_clSeg) {
-                    if ((null != c_clSeg.m_clSegObj) && (true == ((CBaseHex)(c_clSeg.m_clSegObj)).HasAnyLink())) {
+                    if ((null != c_clSeg.m_clSegObj) && (true == c_clSeg.m_clSegObj.HasAnyLink())) {
                         clEffects.m_iNumPieces++;
 
                         EObjectTypes c_eRemType = c_clSeg.m_clSegObj.Type;

@@ -190,7 +190,7 @@ namespace Hexcentric
                     CHexBoardSeg clSeg = GetSeg(iCurrCol, iCurrRow);
                     if (clSeg.m_bHoldsPiece == true)
                     {
-                        ((CBaseHex)(clSeg.m_clSegObj)).ResetLinks();
+                        clSeg.m_clSegObj.ResetLinks();
                         clSeg.m_eRem = ERemTypes.REM_NONE;
                     }
                 }
@@ -207,7 +207,7 @@ namespace Hexcentric
                     clSeg.ResetLinkStarts();
                     if (clSeg.m_bHoldsPiece == true)
                     {
-                        ((CBaseHex)(clSeg.m_clSegObj)).ResetLinks();
+                        clSeg.m_clSegObj.ResetLinks();
                     }
                 }
             }
@@ -229,7 +229,7 @@ namespace Hexcentric
                     CHexBoardSeg clSeg = GetSeg(iCurrCol, iCurrRow);
                     if (clSeg != null && clSeg.m_clSegObj != null)
                     {
-                        ((CBaseHex)(clSeg.m_clSegObj)).Render(ref clMatrix, clD3D);
+                        clSeg.m_clSegObj.Render(ref clMatrix, clD3D);
                     }
                 }
             }
@@ -280,7 +280,7 @@ namespace Hexcentric
             CHexBoardSeg clBoardSeg = GetSeg(iC, iR);
             if (clBoardSeg != null && clBoardSeg.m_clSegObj != null)
             {
-                ((CBaseHex)(clBoardSeg.m_clSegObj)).RotateHex(bRight);
+                clBoardSeg.m_clSegObj.RotateHex(bRight);
                 return true;
             }
             return false;
@@ -502,11 +502,11 @@ namespace Hexcentric
 
             if (CBaseBoard.ETraversalMethod.RowLRTB == eType)
             {
-                return ((CBaseBoard.DBoardTraverse)NextIndexStandard);
+                return NextIndexStandard;
             }
             else if (CBaseBoard.ETraversalMethod.ColLRTB == eType)
             {
-                return ((CBaseBoard.DBoardTraverse)NextIndexColumn);
+                return NextIndexColumn;
             }
             throw (new Exception("Never set to use the enum " + eType.ToString()));
         }

@@ -537,7 +537,7 @@ namespace Hexcentric
                             if ( ERemTypes.REM_FALLING != clSeg.m_eRem )
                             {
                                 m_clParticleMs.RenderFlame( clSeg.m_clSegObj.GSParticleManagerID,
-                                                            ref vTrans, ((CFireItem)(object)clSeg.m_clSegObj).GScaledDispP, clD3D );
+                                                            ref vTrans, ((CFireItem)clSeg.m_clSegObj).GScaledDispP, clD3D );
                             }
                         }
                         else if ( EObjectTypes.BOMB_ITEM == eType )
