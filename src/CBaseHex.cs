@@ -100,9 +100,9 @@ namespace Hexcentric
             m_iParticleManagerID = -1;
 
             /** @brief SegTypes is parallel to segs */
-            m_iSegTypes = new int[6] { -1, -1, -1, -1, -1, -1 };
+            m_iSegTypes = new int[CHexcentricConstants.C_FULL_AROUND_HEX] { -1, -1, -1, -1, -1, -1 };
 
-            m_iLinks = new int[6] { -1, -1, -1, -1, -1, -1 };
+            m_iLinks = new int[CHexcentricConstants.C_FULL_AROUND_HEX] { -1, -1, -1, -1, -1, -1 };
 
             m_eObjType = EObjectTypes.GAME_PIECE;
 
@@ -120,7 +120,7 @@ namespace Hexcentric
 #region Function vars
 #endregion
 #region Operations
-            for (int i = 0; 6 > i; i++)
+            for (int i = 0; CHexcentricConstants.C_FULL_AROUND_HEX > i; i++)
             {
                m_iSegTypes[i] = -1;
             }
@@ -273,7 +273,7 @@ namespace Hexcentric
 #endregion
 #region Operations
             CopyRotInds(clCopyMe);
-            for (int i = 0; i < 6; ++i)
+            for (int i = 0; i < CHexcentricConstants.C_FULL_AROUND_HEX; ++i)
             {
                m_clDisp.SetTexture(i, clCopyMe.m_clDisp.GetTexure(i));
             }
@@ -366,7 +366,7 @@ namespace Hexcentric
 #region Function vars
 #endregion
 #region Operations
-            for (int i = 0; i < 6; ++i)
+            for (int i = 0; i < CHexcentricConstants.C_FULL_AROUND_HEX; ++i)
             {
                m_iLinks[i] = (-1);
             }
@@ -474,7 +474,7 @@ namespace Hexcentric
                returnValue = false;
 #endregion
 #region Operations
-            for (uint iIndex = 0x0; iIndex < 0x6; ++iIndex)
+            for (uint iIndex = 0x0; iIndex < CHexcentricConstants.C_FULL_AROUND_HEX; ++iIndex)
             {
                if (iLink == m_iLinks[iIndex])
                {
@@ -530,7 +530,7 @@ namespace Hexcentric
                returnValue = false;
 #endregion
 #region Operations
-            for (int iIndex = 0x0; iIndex < 0x6; ++iIndex)
+            for (int iIndex = 0x0; iIndex < CHexcentricConstants.C_FULL_AROUND_HEX; ++iIndex)
             {
                if (m_iLinks[iIndex] > (-1))
                {

@@ -47,7 +47,7 @@ namespace Hexcentric
 #region Function vars
 #endregion
 #region Operations
-            for (int i = 0; i < 6; ++i)
+            for (int i = 0; i < CHexcentricConstants.C_FULL_AROUND_HEX; ++i)
             {
                SetSeg(i, clTexture, iSegVal);
             }

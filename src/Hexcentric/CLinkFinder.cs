@@ -27,7 +27,7 @@ namespace Hexcentric
 
 			bool c_bRetTest = false;
 
-			for(int c_iSegCheck = 0; c_iSegCheck < 6; c_iSegCheck++) {
+			for(int c_iSegCheck = 0; c_iSegCheck < CHexcentricConstants.C_FULL_AROUND_HEX; c_iSegCheck++) {
 				m_iCurrStartSeg = c_iSegCheck;
 				if (true == CheckForLink(c_iSegCheck, ref m_stStartPos)) {
 					c_bRetTest = true;
@@ -45,7 +45,7 @@ namespace Hexcentric
 		static public Int32 GetSegTouching(int iSeg) {
 			Int32 c_iSeg = iSeg + 3;
 
-			if (5 < c_iSeg) { c_iSeg -= 6; }
+			if (5 < c_iSeg) { c_iSeg -= CHexcentricConstants.C_FULL_AROUND_HEX; }
 
 			return c_iSeg;
 		}
@@ -114,7 +114,7 @@ namespace Hexcentric
 
 			for(Int32 c_iLoopsThrough = iSegCheck + 1; iSegCheck != c_iLoopsThrough; c_iLoopsThrough++) {
 			
-				if (6 == c_iLoopsThrough) { c_iLoopsThrough = 0; }
+				if (CHexcentricConstants.C_FULL_AROUND_HEX == c_iLoopsThrough) { c_iLoopsThrough = 0; }
 
                 if (iSegCheck == 0 && c_iLoopsThrough == 0) {
                     c_iLoopsThrough = -1;

@@ -96,7 +96,7 @@ namespace Hexcentric
                 {
                     iSeg++;
 
-                    if (6 <= iSeg)
+                    if (CHexcentricConstants.C_FULL_AROUND_HEX <= iSeg)
                     {
                         iSeg = 0;
                     }
@@ -309,7 +309,7 @@ namespace Hexcentric
             clPiece.GetBaseTransform().Copy(clData.m_clTransform);
 
             //Set up the segments
-            for (int iSeg = 0; iSeg < 6; ++iSeg)
+            for (int iSeg = 0; iSeg < CHexcentricConstants.C_FULL_AROUND_HEX; ++iSeg)
             {
                 clPiece.SetSeg(iSeg, clPlaceData.m_clSegTexture, clPlaceData.m_iSegID);
             }
@@ -617,7 +617,7 @@ namespace Hexcentric
                 }
             }
 
-            for (int iIndex = 0; iIndex < 6; iIndex++)
+            for (int iIndex = 0; iIndex < CHexcentricConstants.C_FULL_AROUND_HEX; iIndex++)
             {
                 clHexSet.SetSeg(iIndex,
 					clBaseData.m_aTextures[aSets[iIndex]],
@@ -645,7 +645,7 @@ namespace Hexcentric
             clPiece.m_clDisp.SetMesh(clObjM.GSMeshManager.GetMesh(ref clBaseData.m_stMeshID));
             clPiece.GetBaseTransform().Copy(clBaseData.m_clTransform);
 
-            for (int iSeg = 0; iSeg < 6; ++iSeg)
+            for (int iSeg = 0; iSeg < CHexcentricConstants.C_FULL_AROUND_HEX; ++iSeg)
             {
                 clPiece.SetSeg(iSeg, clBaseData.m_aTextures[clBaseData.m_aSegIDs.Length - 1],
                     clBaseData.m_aSegIDs[clBaseData.m_aSegIDs.Length - 1]);
@@ -678,7 +678,7 @@ namespace Hexcentric
 
             clPiece.GSLinkable = false;
             clPiece.m_clDisp.SetMesh(clObjM.GSMeshManager.GetMesh(ref clBaseData.m_stMeshID));
-            for (int iSeg = 0; iSeg < 6; ++iSeg)
+            for (int iSeg = 0; iSeg < CHexcentricConstants.C_FULL_AROUND_HEX; ++iSeg)
             {
                 clPiece.SetSeg(iSeg, clSteelData.m_clTexture, clSteelData.m_iSegID);
             }
@@ -776,7 +776,7 @@ namespace Hexcentric
             {
                 if (clData.m_aSegIDs[iSeg] == iSegVal)
                 {
-                    for (int iIndex = 0; iIndex < 6; iIndex++)
+                    for (int iIndex = 0; iIndex < CHexcentricConstants.C_FULL_AROUND_HEX; iIndex++)
                     {
                         clHex.SetSeg(iIndex, clData.m_aTextures[iSeg], clData.m_aSegIDs[iSeg]);
                     }
@@ -851,7 +851,7 @@ namespace Hexcentric
             }
 
             //Now lets se the segments
-            for (int iSeg = 0; iSeg < 6; ++iSeg)
+            for (int iSeg = 0; iSeg < CHexcentricConstants.C_FULL_AROUND_HEX; ++iSeg)
             {
                 clHex.SetSeg(iSeg, clData.m_aTextures[clData.GetIndForSegVal(aSegVal[iSeg])], aSegVal[iSeg]);
             }
