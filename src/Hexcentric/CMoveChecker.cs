@@ -80,12 +80,12 @@ namespace Hexcentric
         public void SetMoveRules(uint uiRules) {
             m_uiRules = uiRules;
 
-            if (1u == (m_uiRules & 1u)) {
+            if ((uint)EGameTypeFlags.STANDARD_RULES == (m_uiRules & (uint)EGameTypeFlags.STANDARD_RULES)) {
                 m_aMoveFuncs[(int)EInputTypes.MOVE_HEX_UP] = new DMoveCheck(MoveUp);
                 m_aMoveFuncs[(int)EInputTypes.MOVE_HEX_RIGHT] = new DMoveCheck(MoveRight);
                 m_aMoveFuncs[(int)EInputTypes.MOVE_HEX_DOWN] = new DMoveCheck(MoveDown);
                 m_aMoveFuncs[(int)EInputTypes.MOVE_HEX_LEFT] = new DMoveCheck(MoveLeft);
-            } else if (2u == (m_uiRules & 2u)) {
+            } else if ((uint)EGameTypeFlags.MOVE_PAST_ALL == (m_uiRules & (uint)EGameTypeFlags.MOVE_PAST_ALL)) {
                 m_aMoveFuncs[(int)EInputTypes.MOVE_HEX_UP] = new DMoveCheck(MoveUpOver);
                 m_aMoveFuncs[(int)EInputTypes.MOVE_HEX_RIGHT] = new DMoveCheck(MoveRightOver);
                 m_aMoveFuncs[(int)EInputTypes.MOVE_HEX_DOWN] = new DMoveCheck(MoveDownOver);
