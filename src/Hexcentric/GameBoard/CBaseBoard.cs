@@ -325,7 +325,6 @@ namespace Hexcentric
             {
                 return false;
             }
-            int iNumCols = NumCols;
             int iNumRows = NumRows;
             if (rIndex.iC < NumCols - 1)
             {
@@ -349,7 +348,6 @@ namespace Hexcentric
                 return false;
             }
             int iNumCols = NumCols;
-            int iNumRows = NumRows;
             if (rIndex.iR < NumRows - 1)
             {
                 ++rIndex.iR;

@@ -500,7 +500,6 @@ namespace Hexcentric
         /// <returns></returns>
         private int[] GenColors()
         {
-            CBaseHexData clBaseData = (CBaseHexData)GetDataType(EObjectTypes.GAME_PIECE);
             int[] aColorInds = new int[]
             {
 				m_clRand.Next( m_iNumColsUse ),
