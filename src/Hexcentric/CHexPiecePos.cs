@@ -20,19 +20,19 @@ namespace Hexcentric
             float c_fA = m_fPieceWidth;
             float c_fH = (float)(Math.Sqrt(c_fA * c_fA - (c_fA / 2.0f) * (c_fA / 2.0f)));
             
-            float c_iSegY = iR * c_fH * 2.0f;
+            float c_fSegY = iR * c_fH * 2.0f;
             
-            float c_iSegX = iC * (c_fA * (3.0f / 2.0f));
+            float c_fSegX = iC * (c_fA * (3.0f / 2.0f));
 
             Vector3 c_stRet = rBoardTopLeft;
-            c_stRet.Z += c_iSegX;
+            c_stRet.Z += c_fSegX;
             
 
             if (0 != iC % 2){
-                c_stRet.X -= c_iSegY;
+                c_stRet.X -= c_fSegY;
                 c_stRet.X += c_fH;
             } else {
-                c_stRet.X -= c_iSegY;
+                c_stRet.X -= c_fSegY;
             }
 
             return c_stRet;
