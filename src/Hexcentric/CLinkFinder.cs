@@ -27,7 +27,7 @@ namespace Hexcentric
 
 			bool c_bRetTest = false;
 
-			for(int c_iSegCheck = 0; c_iSegCheck < 6; c_iSegCheck++) {
+			for(int c_iSegCheck = 0; c_iSegCheck < CHexcentricConstants.C_FULL_AROUND_HEX; c_iSegCheck++) {
 				m_iCurrStartSeg = c_iSegCheck;
 				if (true == CheckForLink(c_iSegCheck, ref m_stStartPos)) {
 					c_bRetTest = true;
@@ -45,7 +45,7 @@ namespace Hexcentric
 		static public Int32 GetSegTouching(int iSeg) {
 			Int32 c_iSeg = iSeg + 3;
 
-			if (5 < c_iSeg) { c_iSeg -= 6; }
+			if (5 < c_iSeg) { c_iSeg -= CHexcentricConstants.C_FULL_AROUND_HEX; }
 
 			return c_iSeg;
 		}
@@ -61,7 +61,7 @@ namespace Hexcentric
 			
 			if ((null != c_clSegCheck) && (true == c_clSegCheck.m_bHoldsPiece)) {
 				Int32 c_iSeg = GetSegTouching(iSegCheck);
-				if (((CBaseHex)(c_clSegCheck.m_clSegObj)).GetSegType(c_iSeg) == ((CBaseHex)(c_clSegPiece.m_clSegObj)).GetSegType(iSegCheck)) {
+				if (c_clSegCheck.m_clSegObj.GetSegType(c_iSeg) == c_clSegPiece.m_clSegObj.GetSegType(iSegCheck)) {
 					return true;
 				}
 			}
@@ -79,7 +79,7 @@ namespace Hexcentric
 			
 			if ((null != c_clSegCheck) && (true == c_clSegCheck.m_bHoldsPiece)) {
 				Int32 c_iSeg = GetSegTouching(iSegCheck);
-				if (((CBaseHex)(c_clSegCheck.m_clSegObj)).GetSegType(c_iSeg) == ((CBaseHex)(c_clSegPiece.m_clSegObj)).GetSegType(iSegCheck)) {
+				if (c_clSegCheck.m_clSegObj.GetSegType(c_iSeg) == c_clSegPiece.m_clSegObj.GetSegType(iSegCheck)) {
 					return true;
 				}
 			}
@@ -97,7 +97,7 @@ namespace Hexcentric
 
             if ((null != c_clSegCheck) && (true == c_clSegCheck.m_bHoldsPiece)) {
                 Int32 c_iSeg = GetSegTouching(iSegCheck);
-                rTouchingVal = ((CBaseHex)(c_clSegCheck.m_clSegObj)).GetSegType(c_iSeg);
+                rTouchingVal = c_clSegCheck.m_clSegObj.GetSegType(c_iSeg);
                 return true;
             }
             return false;
@@ -107,14 +107,14 @@ namespace Hexcentric
 
 			bool c_bReturnTest = false;
 
-            CBaseHex c_clHex = (CBaseHex)m_clBoardCheck.GetSegContent(ref rPiecePos);
+            CBaseHex c_clHex = m_clBoardCheck.GetSegContent(ref rPiecePos);
             
             Int32 c_iSType = c_clHex.GetSegType(iSegCheck);
             Int32 c_iNumLinked = 0;
 
 			for(Int32 c_iLoopsThrough = iSegCheck + 1; iSegCheck != c_iLoopsThrough; c_iLoopsThrough++) {
 			
-				if (6 == c_iLoopsThrough) { c_iLoopsThrough = 0; }
+				if (CHexcentricConstants.C_FULL_AROUND_HEX == c_iLoopsThrough) { c_iLoopsThrough = 0; }
 
                 if (iSegCheck == 0 && c_iLoopsThrough == 0) {
                     c_iLoopsThrough = -1;
@@ -140,7 +140,7 @@ namespace Hexcentric
                             c_clHex.SetLinkState(iSegCheck, c_iSType);
                             c_bReturnTest = true;
                         }
-                        else if ((true == ((CBaseHex)(m_clBoardCheck.GetSegContent(ref c_stPos))).HasLinkState(c_iSType))) {
+                        else if ((true == m_clBoardCheck.GetSegContent(ref c_stPos).HasLinkState(c_iSType))) {
                             // Spot not empty or starting point, but still on chain
                             c_clHex.SetLinkState(c_iLoopsThrough, c_iSType);
                             c_clHex.SetLinkState(iSegCheck, c_iSType);
@@ -175,7 +175,7 @@ namespace Hexcentric
             do {
                 CHexBoardSeg c_clSeg = clBoardCheck.GetSeg(stIter.iC, stIter.iR);
                 if (null != c_clSeg) {
-                    if ((null != c_clSeg.m_clSegObj) && (true == ((CBaseHex)(c_clSeg.m_clSegObj)).HasAnyLink())) {
+                    if ((null != c_clSeg.m_clSegObj) && (true == c_clSeg.m_clSegObj.HasAnyLink())) {
                         clEffects.m_iNumPieces++;
 
                         EObjectTypes c_eRemType = c_clSeg.m_clSegObj.Type;
