@@ -8,7 +8,7 @@ using Microsoft.DirectX.Direct3D;
 
 #region Doc
 
-/* CMenu.cs
+/* CMenuScreen.cs
  * This object will represent a single menu.
  * Menu : Root -> RootMenu[] -> Selection[] -> Button.
  * Each root has sets of menus.  A menu is a set of selections.  Selections are buttons that 
