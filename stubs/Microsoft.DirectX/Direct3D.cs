@@ -310,7 +310,7 @@ namespace Microsoft.DirectX.Direct3D
 	}
 
 	/// <summary>The render states the game sets, with Direct3D's defaults.</summary>
-	public class RenderStates
+	public class RenderStateManager
 	{
 		private bool m_bLighting = true;
 		private Color m_stAmbient = Color.FromArgb( 0 , 0 , 0 , 0 );
@@ -320,7 +320,7 @@ namespace Microsoft.DirectX.Direct3D
 		private Blend m_eDestinationBlend;
 		private int m_iTextureFactor = -1;
 
-		internal RenderStates()
+		internal RenderStateManager()
 		{
 		}
 
@@ -368,14 +368,14 @@ namespace Microsoft.DirectX.Direct3D
 	}
 
 	/// <summary>The texture stage states the game sets, for one stage.</summary>
-	public class TextureState
+	public class TextureStateManager
 	{
 		private TextureOperation m_eColorOperation = TextureOperation.Modulate;
 		private TextureArgument m_eColorArgument1 = TextureArgument.TextureColor;
 		private TextureArgument m_eColorArgument2 = TextureArgument.Diffuse;
 		private TextureArgument m_eAlphaArgument1 = TextureArgument.TextureColor;
 
-		internal TextureState()
+		internal TextureStateManager()
 		{
 		}
 
@@ -407,16 +407,16 @@ namespace Microsoft.DirectX.Direct3D
 	/// <summary>The 8 texture stages.</summary>
 	public class TextureStateManagerCollection
 	{
-		private readonly TextureState[] m_aStages = new TextureState[ 8 ];
+		private readonly TextureStateManager[] m_aStages = new TextureStateManager[ 8 ];
 
 		internal TextureStateManagerCollection()
 		{
 			for( int i = 0; i < m_aStages.Length; i++ ) {
-				m_aStages[ i ] = new TextureState();
+				m_aStages[ i ] = new TextureStateManager();
 			}
 		}
 
-		public TextureState this[ int iStage ]
+		public TextureStateManager this[ int iStage ]
 		{
 			get { return m_aStages[ iStage ]; }
 		}
@@ -505,7 +505,7 @@ namespace Microsoft.DirectX.Direct3D
 	public class Device : IDisposable
 	{
 		private readonly Transforms m_clTransform = new Transforms();
-		private readonly RenderStates m_clRenderState = new RenderStates();
+		private readonly RenderStateManager m_clRenderState = new RenderStateManager();
 		private readonly TextureStateManagerCollection m_clTextureState = new TextureStateManagerCollection();
 		private readonly LightsCollection m_clLights = new LightsCollection();
 		private Material m_stMaterial;
@@ -543,7 +543,7 @@ namespace Microsoft.DirectX.Direct3D
 			get { return m_clTransform; }
 		}
 
-		public RenderStates RenderState
+		public RenderStateManager RenderState
 		{
 			get { return m_clRenderState; }
 		}

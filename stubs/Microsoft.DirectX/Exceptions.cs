@@ -1,16 +1,17 @@
 // Plain stand-in for Managed DirectX 1.1, written from the game's call sites: it draws and plays nothing.
-// This file holds the exception types that the game catches. DirectXException sits in Microsoft.DirectX.Direct3D
-// with the others: Hexcentric/Main/classes/D3DWrapper.cs catches it with only `using Microsoft.DirectX.Direct3D;`,
-// and Hexcentric/Board/CGenBoardSprite.cs, the other catcher, imports both namespaces.
+// This file holds the exception types that the game catches.
 using System;
 
-namespace Microsoft.DirectX.Direct3D
+namespace Microsoft.DirectX
 {
 	/// <summary>Base of the DirectX errors.</summary>
 	public class DirectXException : Exception
 	{
 	}
+}
 
+namespace Microsoft.DirectX.Direct3D
+{
 	/// <summary>A Direct3D error.</summary>
 	public class GraphicsException : DirectXException
 	{
