@@ -57,7 +57,7 @@ namespace Hexcentric {
 
 				m_clTrackLevels = new CTrackLevels( );
 
-				LoadTempStartupJunk( );
+				LoadServerIP( );
 			}	catch( Exception ex ) {
 				System.Windows.Forms.MessageBox.Show( ex.ToString( ) , "Error" );
 			}	catch {
@@ -65,17 +65,16 @@ namespace Hexcentric {
 			}
 		}
 
-		private void LoadTempStartupJunk( ) {
-			StreamReader IpAddress = null;
-			IpAddress = new StreamReader( m_clAppVals.m_clOptionPath + "ServerIPData.txt" );
-			m_clAppVals.m_clServerIP = IpAddress.ReadLine( ).Split( new char[ ] {' '} )[ 2 ];
-			IpAddress.Close( );
+		private void LoadServerIP( ) {
+			StreamReader clFile = new StreamReader( m_clAppVals.m_clOptionPath + "ServerIPData.txt" );
+			m_clAppVals.m_clServerIP = clFile.ReadLine( ).Split( new char[ ] {' '} )[ 2 ];
+			clFile.Close( );
 		}
 
 		private void SaveServerIP( ) {
-			StreamWriter IpAddress = new StreamWriter( m_clAppVals.m_clOptionPath + "ServerIPData.txt" );
-			IpAddress.WriteLine( "ServerIP = " + m_clAppVals.m_clServerIP );
-			IpAddress.Close( );
+			StreamWriter clFile = new StreamWriter( m_clAppVals.m_clOptionPath + "ServerIPData.txt" );
+			clFile.WriteLine( "ServerIP = " + m_clAppVals.m_clServerIP );
+			clFile.Close( );
 		}
 
 		public System.Drawing.Size GWindowedRes{
