@@ -211,7 +211,7 @@ namespace Hexcentric {
 
 		//When game is running
 		void HandleGameInput( KeyEventArgs clEvent ) {
-			bool bOfflineMode = ( CRunGame.EGameType.NetworkServerMode == m_eGameType || CRunGame.EGameType.NetworkClientMode == m_eGameType );
+			bool bNetworkMode = ( CRunGame.EGameType.NetworkServerMode == m_eGameType || CRunGame.EGameType.NetworkClientMode == m_eGameType );
 			if( Keys.Escape == clEvent.KeyCode ) {
 				if( ( m_clNetworkMessageDisp != null ) && ( false == m_clNetworkMessageDisp.GRunning ) ) {
 					return;
@@ -232,11 +232,11 @@ namespace Hexcentric {
 				StartupMenu( m_clFramework.GDevice , false );
 				return;
 			}
-			if( Keys.Back == clEvent.KeyCode && ( false == bOfflineMode ) ) {
+			if( Keys.Back == clEvent.KeyCode && ( false == bNetworkMode ) ) {
 				m_clRunMode.RestartMode( );
-			}	else if( clEvent.KeyCode == m_clAppVals.m_clInput.m_aInputVals[ ( int )CInputValues.EAction.Pause ] && ( false == bOfflineMode ) ) {
+			}	else if( clEvent.KeyCode == m_clAppVals.m_clInput.m_aInputVals[ ( int )CInputValues.EAction.Pause ] && ( false == bNetworkMode ) ) {
 				m_clRunMode.SwitchPauseMode( );
-			}	else if( Keys.OemPipe == clEvent.KeyCode && ( false == bOfflineMode ) ) {
+			}	else if( Keys.OemPipe == clEvent.KeyCode && ( false == bNetworkMode ) ) {
 				m_clRunMode.GetGame( ).SetToLoadNext( );
 			}
 			m_clInput.AddInput( clEvent.KeyCode );
@@ -730,15 +730,15 @@ namespace Hexcentric {
 		private string GetIP( ) {
 			string hostname = Dns.GetHostName( );//Getting host name
 			IPHostEntry host=Dns.GetHostByName(hostname);//Getting IP host entry using host name 
-			string strHostName = "";
+			string clIP = "";
 
 			foreach (IPAddress ip  in host.AddressList) //For each IP address  
 			{ 
-				strHostName  = ip.ToString();//Writing IP values 
-				return strHostName;
+				clIP  = ip.ToString();//Writing IP values 
+				return clIP;
 
 			}
-			return strHostName;
+			return clIP;
 		}
 
 		Device GetDevice( ) {
