@@ -20,11 +20,11 @@ namespace Hexcentric
 
         public void Dispose()
         {
-            IEnumerator material = m_clStaticMeshes.GetEnumerator();
+            IEnumerator mesh = m_clStaticMeshes.GetEnumerator();
 
-           while(material.MoveNext())
+           while(mesh.MoveNext())
             {
-                ((CStaticMesh)material.Current).Dispose();
+                ((CStaticMesh)mesh.Current).Dispose();
             }
 
            m_clStaticMeshes = null;

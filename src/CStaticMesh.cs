@@ -11,7 +11,7 @@ namespace Hexcentric
 {
     public class CStaticMesh : IDisposable
     {
-        private ArrayList m_clTextureInds = null;
+        private ArrayList m_clTextures = null;
         private ArrayList m_clTextureFiles = null;
 
         private Material[] m_aMaterials = null;
@@ -25,7 +25,7 @@ namespace Hexcentric
         public void Dispose()
         {
             m_clTextureFiles = null;
-            m_clTextureInds = null;
+            m_clTextures = null;
             m_aMaterials = null;
 
             if (null != m_clMeshData)
@@ -47,7 +47,7 @@ namespace Hexcentric
 
             m_aMaterials = new Material[stMeshMaterials.Length];
             m_clTextureFiles = new ArrayList();
-            m_clTextureInds = new ArrayList();
+            m_clTextures = new ArrayList();
 
             for (int i = 0; i < stMeshMaterials.Length; i++)
             {
@@ -58,7 +58,7 @@ namespace Hexcentric
                 // Set the texture
                 clTexManager.AddTexture(stMeshMaterials[i].TextureFilename, clD3D, true);
                 m_clTextureFiles.Add(stMeshMaterials[i].TextureFilename);
-                m_clTextureInds.Add(clTexManager.GetTexture(stMeshMaterials[i].TextureFilename));
+                m_clTextures.Add(clTexManager.GetTexture(stMeshMaterials[i].TextureFilename));
             }
 
             m_clFileName = Path.GetFileName(clFileName);
@@ -76,7 +76,7 @@ namespace Hexcentric
             else
             {
                 CMesh clMesh = new CMesh();
-                clMesh.Set(m_clTextureInds, m_aMaterials, m_clMeshData);
+                clMesh.Set(m_clTextures, m_aMaterials, m_clMeshData);
                 return clMesh;
             }
         }

@@ -22,10 +22,10 @@ namespace Hexcentric
             Set(clCopyMe.m_clTextures, clCopyMe.m_aMaterials, clCopyMe.m_clMeshData);
         }
 
-		public void Set(ArrayList clTextureInds, Material[] aMaterials, Mesh clMesh)
+		public void Set(ArrayList clTextures, Material[] aMaterials, Mesh clMesh)
 		{
             m_aMaterials = (Microsoft.DirectX.Direct3D.Material[])aMaterials.Clone();
-            m_clTextures = (System.Collections.ArrayList)clTextureInds.Clone();
+            m_clTextures = (System.Collections.ArrayList)clTextures.Clone();
 			m_clMeshData = clMesh;
 		}
 
