@@ -34,18 +34,18 @@ namespace Hexcentric.MiscAppObjs
 
 		public void SetKey(EKeyTypes eType, Keys eValue)
 		{
-			int eTypeVal = (int)eType;
+			int iType = (int)eType;
 
 			for (int i = 0; i < m_aInputVals.Length; i++)
 			{
 				if (eValue == m_aInputVals[i])
 				{
-					m_aInputVals[i] = m_aInputVals[eTypeVal];
-					m_aInputVals[eTypeVal] = eValue;
+					m_aInputVals[i] = m_aInputVals[iType];
+					m_aInputVals[iType] = eValue;
 					return;
 				}
 			}
-			m_aInputVals[eTypeVal] = eValue;
+			m_aInputVals[iType] = eValue;
 		}
     }
 }

@@ -93,11 +93,11 @@ namespace Hexcentric
 
 				#region load sound
 				clFile.ReadLine();
-				string cStringStorage;
+				string clSoundName;
 
 				clString = clFile.ReadLine();
-				m_clSoundM.AddSound(cStringStorage = clString.Split(' ')[2]);
-				m_iSelectChangeSoundID = m_clSoundM.GetSoundID(cStringStorage);
+				m_clSoundM.AddSound(clSoundName = clString.Split(' ')[2]);
+				m_iSelectChangeSoundID = m_clSoundM.GetSoundID(clSoundName);
 				#endregion
 
 				#region move the file pointer to the menu's position

@@ -732,7 +732,7 @@ namespace Hexcentric
 		}
 		
 
-		public void AcceptIPAddress(Keys eInput, CSoundManager m_clSoundM)
+		public void AcceptIPAddress(Keys eInput, CSoundManager clSoundM)
 		{
 			if((48 <= (int)eInput && 57 >= (int)eInput))
 			{
@@ -770,7 +770,7 @@ namespace Hexcentric
 			SetupMultiPlayerDisps();
 		}
 
-		public void SetControl(Keys eInput, CSoundManager m_clSoundM)
+		public void SetControl(Keys eInput, CSoundManager clSoundM)
 		{
 			m_clAppVals.m_clInput.SetKey((CInputValues.EKeyTypes)m_iUpToControlDisp, eInput);
 			SetControl(eInput);
