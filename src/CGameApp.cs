@@ -689,7 +689,7 @@ namespace Hexcentric {
 			clD3D.RenderState.FillMode = m_clFramework.FillMode;
 
 			if( null != m_clMenu ) {
-				m_clMenu.Resize( new Vector2( m_clFramework.DisplaySize.Width , ( float )m_clFramework.DisplaySize.Height ) );	
+				m_clMenu.Resize( new Vector2( m_clFramework.DisplaySize.Width , m_clFramework.DisplaySize.Height ) );	
 			}
 		}
 

@@ -74,8 +74,7 @@ namespace Hexcentric
 			clFile.ReadLine();
 			float fTimeToAlign = (float)Convert.ToDouble(clFile.ReadLine(), CultureInfo.InvariantCulture);
 			bool bRepeat = ("1" == clFile.ReadLine());
-			string clFinalVal = clFile.ReadLine();
-			string[] clSVal = clFinalVal.Split(' ');
+			string[] clSVal = clFile.ReadLine().Split(' ');
 			m_stTimedTrans.Set(fTimeToAlign, bRepeat,
 				new Vector3((float)Convert.ToDouble(clSVal[0], CultureInfo.InvariantCulture),
 					(float)Convert.ToDouble(clSVal[1], CultureInfo.InvariantCulture), (float)Convert.ToDouble(clSVal[2], CultureInfo.InvariantCulture)));

@@ -738,7 +738,7 @@ namespace Hexcentric
 			{
 				//Remove the ending | on the server IP
 				m_clAppVals.m_clServerIP = m_clAppVals.m_clServerIP.Remove(m_clAppVals.m_clServerIP.Length - 1, 1);
-				m_clAppVals.m_clServerIP += (char)(int)eInput;
+				m_clAppVals.m_clServerIP += (char)eInput;
 				m_clAppVals.m_clServerIP += "|";
 			}
 			else if(Keys.OemPeriod == eInput)
@@ -1214,8 +1214,6 @@ namespace Hexcentric
 
 		private object GetButtonAction(String clAction)
 		{
-			CMenuSelection stSelection = new CMenuSelection();
-
 			if("StartScoreMode" == clAction)
 			{
 				return new DMenuFunction(StartScoreMode);
@@ -1376,8 +1374,6 @@ namespace Hexcentric
 
 		private object GetFontSetup(String clFuncName)
 		{
-			CMenuSelection stSelection = new CMenuSelection();
-
 			if("SetupFontControlsDisp" == clFuncName)
 			{
 				return new DFontSetupFunction(SetupFontControlsDisp);

@@ -126,7 +126,7 @@ namespace Hexcentric
 			{
 				if(sVal.cCharVal == cCharVal)
 				{
-					rTex = (CTexture)(sVal.clTexture);
+					rTex = sVal.clTexture;
 					return true;
 				}	//END if(sVal.cCharVal)
 			}	//END foreach(STextVal sVal in m_clVals)
@@ -141,7 +141,7 @@ namespace Hexcentric
 			foreach(STextVal sVal in m_clVals)
 			{
 				if(sVal.cCharVal == cCharVal)
-					return (CTexture)(sVal.clTexture);
+					return sVal.clTexture;
 			}	//END foreach(STextVal sVal in m_clVals)
 			return null;
 		}	//END public CTexture GetTexture(char cCharVal)

@@ -113,8 +113,8 @@ namespace Hexcentric
 		{
 			if (null != m_clTransform)
 			{
-				m_clTransform.Resize(new Microsoft.DirectX.Vector2((float)stDim.Width,
-					(float)stDim.Height));
+				m_clTransform.Resize(new Microsoft.DirectX.Vector2(stDim.Width,
+					stDim.Height));
 			}
 		}
 
