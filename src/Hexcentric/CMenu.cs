@@ -734,7 +734,7 @@ namespace Hexcentric
 
 		public void AcceptIPAddress(Keys eInput, CSoundManager clSoundM)
 		{
-			if((48 <= (int)eInput && 57 >= (int)eInput))
+			if((Keys.D0 <= eInput && Keys.D9 >= eInput))
 			{
 				//Remove the ending | on the server IP
 				m_clAppVals.m_clServerIP = m_clAppVals.m_clServerIP.Remove(m_clAppVals.m_clServerIP.Length - 1, 1);
