@@ -13,7 +13,7 @@ namespace Hexcentric.Quad
 		public CImageFont.EAlign m_eAlign;
 		public float m_fSize;
 		public ColorValue m_stColor;
-		private bool m_bFlag;	// every caller passes true and nothing in src/ shows its meaning: kept only for the copies
+		private bool m_bFlag;	// unused: every caller passes true; the copies keep it
 
 		public CStringBlock(string clText, RectangleF stRect, CImageFont.EAlign eAlign, float fSize, ColorValue stColor, bool bFlag)
 		{

@@ -2,7 +2,7 @@ namespace Hexcentric
 {
 	/// <summary>
 	/// A sprite texture with frames: CBaseSprite.Render draws its current frame.
-	/// Nothing in src/ builds one or gives it frames, so it has no current frame.
+	/// Nothing builds one or gives it frames, so it has no current frame.
 	/// </summary>
 	public class CAnimatedTexture : CBaseTexture
 	{

@@ -33,7 +33,7 @@ namespace Hexcentric
 		/// </summary>
 		public void AddTexture(string clFileName, Device clD3D, bool bFlag)
 		{
-			// bFlag: no caller in src/ shows what it means (true from fonts, skybox, meshes; false from CSetupMode), so it is accepted and unused.
+			// bFlag is unused (true from fonts, skybox, meshes; false from CSetupMode).
 			if (String.IsNullOrEmpty(clFileName) || m_clTextures.ContainsKey(clFileName))
 			{
 				return;
