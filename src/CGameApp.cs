@@ -590,7 +590,7 @@ namespace Hexcentric {
 		}
 
 		//Functions for starting, ending, or resetting the menus
-		void StartMenuOnInputInput( KeyEventArgs clEvent ) {
+		void StartMenuOnInput( KeyEventArgs clEvent ) {
 			if( Keys.Escape == clEvent.KeyCode || clEvent.KeyCode == m_clAppVals.m_clInput.m_aInputVals[ ( int )CInputValues.EAction.Action7 ] ) {
 				m_clRunMode.DeviceDestroyed( );
 				m_clRunMode = null;

@@ -63,19 +63,19 @@ namespace Hexcentric
 		{
 			m_clPP = new PresentParameters ();
 
-			Format fFormat = ( m_bWindowed )? m_clDisplayMode.Format : Format.X8R8G8B8;
+			Format eFormat = ( m_bWindowed )? m_clDisplayMode.Format : Format.X8R8G8B8;
 
-			if ( Manager.CheckDeviceFormat ( 0, DeviceType.Hardware, fFormat, 
+			if ( Manager.CheckDeviceFormat ( 0, DeviceType.Hardware, eFormat, 
 											 Usage.DepthStencil, ResourceType.Surface, DepthFormat.D24S8 ) ){
 				m_clPP.AutoDepthStencilFormat = DepthFormat.D24S8;
 			} else {
 				// try another depth buffer format
-				if ( Manager.CheckDeviceFormat ( 0, DeviceType.Hardware, fFormat, 
+				if ( Manager.CheckDeviceFormat ( 0, DeviceType.Hardware, eFormat, 
 												 Usage.DepthStencil, ResourceType.Surface, DepthFormat.D24X8 ) ){
 					m_clPP.AutoDepthStencilFormat = DepthFormat.D24X8;
 				}
 				else {
-					if ( Manager.CheckDeviceFormat ( 0, DeviceType.Hardware, fFormat, 
+					if ( Manager.CheckDeviceFormat ( 0, DeviceType.Hardware, eFormat, 
 													 Usage.DepthStencil, ResourceType.Surface, DepthFormat.D16 ) ){
 						m_clPP.AutoDepthStencilFormat = DepthFormat.D16;
 					} else {
@@ -86,7 +86,7 @@ namespace Hexcentric
 
 			m_clPP.BackBufferWidth			= ( m_bWindowed )? 0 : m_stBufferDim.Width;
 			m_clPP.BackBufferHeight			= ( m_bWindowed )? 0 : m_stBufferDim.Height;
-			m_clPP.BackBufferFormat			= fFormat;
+			m_clPP.BackBufferFormat			= eFormat;
 			m_clPP.BackBufferCount			= 1;
 			m_clPP.MultiSample				= MultiSampleType.None;
 			m_clPP.MultiSampleQuality		= 0;
