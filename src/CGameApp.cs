@@ -57,7 +57,7 @@ namespace Hexcentric {
 
 				m_clTrackLevels = new CTrackLevels( );
 
-				LoadTempStartupJunk( );
+				LoadServerIP( );
 			}	catch( Exception ex ) {
 				System.Windows.Forms.MessageBox.Show( ex.ToString( ) , "Error" );
 			}	catch {
@@ -65,17 +65,16 @@ namespace Hexcentric {
 			}
 		}
 
-		private void LoadTempStartupJunk( ) {
-			StreamReader IpAddress = null;
-			IpAddress = new StreamReader( m_clAppVals.m_clOptionPath + "ServerIPData.txt" );
-			m_clAppVals.m_clServerIP = IpAddress.ReadLine( ).Split( new char[ ] {' '} )[ 2 ];
-			IpAddress.Close( );
+		private void LoadServerIP( ) {
+			StreamReader clFile = new StreamReader( m_clAppVals.m_clOptionPath + "ServerIPData.txt" );
+			m_clAppVals.m_clServerIP = clFile.ReadLine( ).Split( new char[ ] {' '} )[ 2 ];
+			clFile.Close( );
 		}
 
 		private void SaveServerIP( ) {
-			StreamWriter IpAddress = new StreamWriter( m_clAppVals.m_clOptionPath + "ServerIPData.txt" );
-			IpAddress.WriteLine( "ServerIP = " + m_clAppVals.m_clServerIP );
-			IpAddress.Close( );
+			StreamWriter clFile = new StreamWriter( m_clAppVals.m_clOptionPath + "ServerIPData.txt" );
+			clFile.WriteLine( "ServerIP = " + m_clAppVals.m_clServerIP );
+			clFile.Close( );
 		}
 
 		public System.Drawing.Size GWindowedRes{
@@ -212,7 +211,7 @@ namespace Hexcentric {
 
 		//When game is running
 		void HandleGameInput( KeyEventArgs clEvent ) {
-			bool bOfflineMode = ( CRunGame.EGameType.NetworkServerMode == m_eGameType || CRunGame.EGameType.NetworkClientMode == m_eGameType );
+			bool bNetworkMode = ( CRunGame.EGameType.NetworkServerMode == m_eGameType || CRunGame.EGameType.NetworkClientMode == m_eGameType );
 			if( Keys.Escape == clEvent.KeyCode ) {
 				if( ( m_clNetworkMessageDisp != null ) && ( false == m_clNetworkMessageDisp.GRunning ) ) {
 					return;
@@ -233,11 +232,11 @@ namespace Hexcentric {
 				StartupMenu( m_clFramework.GDevice , false );
 				return;
 			}
-			if( Keys.Back == clEvent.KeyCode && ( false == bOfflineMode ) ) {
+			if( Keys.Back == clEvent.KeyCode && ( false == bNetworkMode ) ) {
 				m_clRunMode.RestartMode( );
-			}	else if( clEvent.KeyCode == m_clAppVals.m_clInput.m_aInputVals[ ( int )CInputValues.EAction.Pause ] && ( false == bOfflineMode ) ) {
+			}	else if( clEvent.KeyCode == m_clAppVals.m_clInput.m_aInputVals[ ( int )CInputValues.EAction.Pause ] && ( false == bNetworkMode ) ) {
 				m_clRunMode.SwitchPauseMode( );
-			}	else if( Keys.OemPipe == clEvent.KeyCode && ( false == bOfflineMode ) ) {
+			}	else if( Keys.OemPipe == clEvent.KeyCode && ( false == bNetworkMode ) ) {
 				m_clRunMode.GetGame( ).SetToLoadNext( );
 			}
 			m_clInput.AddInput( clEvent.KeyCode );
@@ -591,7 +590,7 @@ namespace Hexcentric {
 		}
 
 		//Functions for starting, ending, or resetting the menus
-		void StartMenuOnInputInput( KeyEventArgs clEvent ) {
+		void StartMenuOnInput( KeyEventArgs clEvent ) {
 			if( Keys.Escape == clEvent.KeyCode || clEvent.KeyCode == m_clAppVals.m_clInput.m_aInputVals[ ( int )CInputValues.EAction.Action7 ] ) {
 				m_clRunMode.DeviceDestroyed( );
 				m_clRunMode = null;
@@ -690,7 +689,7 @@ namespace Hexcentric {
 			clD3D.RenderState.FillMode = m_clFramework.FillMode;
 
 			if( null != m_clMenu ) {
-				m_clMenu.Resize( new Vector2( m_clFramework.DisplaySize.Width , ( float )m_clFramework.DisplaySize.Height ) );	
+				m_clMenu.Resize( new Vector2( m_clFramework.DisplaySize.Width , m_clFramework.DisplaySize.Height ) );	
 			}
 		}
 
@@ -731,15 +730,15 @@ namespace Hexcentric {
 		private string GetIP( ) {
 			string hostname = Dns.GetHostName( );//Getting host name
 			IPHostEntry host=Dns.GetHostByName(hostname);//Getting IP host entry using host name 
-			string strHostName = "";
+			string clIP = "";
 
 			foreach (IPAddress ip  in host.AddressList) //For each IP address  
 			{ 
-				strHostName  = ip.ToString();//Writing IP values 
-				return strHostName;
+				clIP  = ip.ToString();//Writing IP values 
+				return clIP;
 
 			}
-			return strHostName;
+			return clIP;
 		}
 
 		Device GetDevice( ) {

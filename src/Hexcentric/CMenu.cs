@@ -732,13 +732,13 @@ namespace Hexcentric
 		}
 		
 
-		public void AcceptIPAddress(Keys eInput, CSoundManager m_clSoundM)
+		public void AcceptIPAddress(Keys eInput, CSoundManager clSoundM)
 		{
-			if((48 <= (int)eInput && 57 >= (int)eInput))
+			if((Keys.D0 <= eInput && Keys.D9 >= eInput))
 			{
 				//Remove the ending | on the server IP
 				m_clAppVals.m_clServerIP = m_clAppVals.m_clServerIP.Remove(m_clAppVals.m_clServerIP.Length - 1, 1);
-				m_clAppVals.m_clServerIP += (char)(int)eInput;
+				m_clAppVals.m_clServerIP += (char)eInput;
 				m_clAppVals.m_clServerIP += "|";
 			}
 			else if(Keys.OemPeriod == eInput)
@@ -770,7 +770,7 @@ namespace Hexcentric
 			SetupMultiPlayerDisps();
 		}
 
-		public void SetControl(Keys eInput, CSoundManager m_clSoundM)
+		public void SetControl(Keys eInput, CSoundManager clSoundM)
 		{
 			m_clAppVals.m_clInput.SetKey((CInputValues.EKeyTypes)m_iUpToControlDisp, eInput);
 			SetControl(eInput);
@@ -1214,8 +1214,6 @@ namespace Hexcentric
 
 		private object GetButtonAction(String clAction)
 		{
-			CMenuSelection stSelection = new CMenuSelection();
-
 			if("StartScoreMode" == clAction)
 			{
 				return new DMenuFunction(StartScoreMode);
@@ -1376,8 +1374,6 @@ namespace Hexcentric
 
 		private object GetFontSetup(String clFuncName)
 		{
-			CMenuSelection stSelection = new CMenuSelection();
-
 			if("SetupFontControlsDisp" == clFuncName)
 			{
 				return new DFontSetupFunction(SetupFontControlsDisp);
