@@ -133,8 +133,7 @@ namespace Hexcentric.Networking
 			CSockPack clPack = (CSockPack)clObj.AsyncState;
 			try
 			{
-				CSockPack    clSockPack		= (CSockPack) clObj.AsyncState;
-				Socket clClientSocket = clSockPack.m_clClient.GSSocket;
+				Socket clClientSocket = clPack.m_clClient.GSSocket;
 
 				if (null == clClientSocket) return;
 				
@@ -147,11 +146,11 @@ namespace Hexcentric.Networking
 					UTF8Encoding encoding	 = new UTF8Encoding();
 					Decoder clUTF8Decode	 = encoding.GetDecoder();
 					// for the size of the message above we are putting it into a clArray
-					clUTF8Decode.GetChars(clSockPack.m_aData, 0, iTotalMessages, clArray, 0);
+					clUTF8Decode.GetChars(clPack.m_aData, 0, iTotalMessages, clArray, 0);
 				
 					String clMessages		 = new String(clArray);
 				
-					m_clMessageProcessor.AddMessage(clMessages, clSockPack.m_clClient.GSClientID);
+					m_clMessageProcessor.AddMessage(clMessages, clPack.m_clClient.GSClientID);
 
 					WaitForClientData(clPack.m_clClient.GSClientID);
 			
