@@ -250,10 +250,7 @@ namespace Hexcentric.Networking
 								return; // must have disconnected while in message queue
 							}
 
-							CClientMessages clPlayer = GetOpponent(iRecievedFrom);
-							if (null == clPlayer) return; // they disconnected
-
-							clPlayer.m_clMessages.Add( clPlayer.m_clAttackDeterminer.GetAttackResult((CPAttacksMessage)clCurrMessage) );
+							clOpponent.m_clMessages.Add( clOpponent.m_clAttackDeterminer.GetAttackResult((CPAttacksMessage)clCurrMessage) );
 							break;
 						}
 						case EMessageType.PlayerDisconnected:
