@@ -243,9 +243,9 @@ namespace Hexcentric.Networking
 							break;
 						case EMessageType.PlayerAttacks:
 						{
-							CClientMessages clReciever = GetClient(iRecievedFrom);
+							CClientMessages clSender = GetClient(iRecievedFrom);
 							CClientMessages clOpponent = GetOpponent(iRecievedFrom);
-							if (null == clReciever || null == clOpponent)
+							if (null == clSender || null == clOpponent)
 							{
 								return; // must have disconnected while in message queue
 							}
@@ -261,16 +261,16 @@ namespace Hexcentric.Networking
 							CClientMessages clOpponent = GetOpponent(iRecievedFrom);
 							if (null != clOpponent)
 							{
-								int iReactTime = ((CReactionData)clCurrMessage).m_iData;
-								if (30 > iReactTime)
+								int iFillPercent = ((CReactionData)clCurrMessage).m_iData;
+								if (30 > iFillPercent)
 								{
 									clOpponent.m_clMessages.Add( new CReactionData(0) );
 								}
-								else if (55 > iReactTime)
+								else if (55 > iFillPercent)
 								{
 									clOpponent.m_clMessages.Add( new CReactionData(1) );
 								}
-								else if (80 > iReactTime)
+								else if (80 > iFillPercent)
 								{
 									clOpponent.m_clMessages.Add( new CReactionData(2) );
 								}
@@ -301,13 +301,13 @@ namespace Hexcentric.Networking
 
 		private void HandleClientDisconnect(int iClientID)
 		{
-			CClientMessages clMessages = GetOpponent(iClientID);
+			CClientMessages clOpponent = GetOpponent(iClientID);
 			RemoveClient(iClientID);
 
-			if (null != clMessages)
+			if (null != clOpponent)
 			{
-				clMessages.m_clMessages.Clear();
-				clMessages.m_clMessages.Insert(0, new CPDisconnected());
+				clOpponent.m_clMessages.Clear();
+				clOpponent.m_clMessages.Insert(0, new CPDisconnected());
 			}
 		}
 
