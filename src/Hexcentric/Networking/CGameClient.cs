@@ -102,9 +102,9 @@ namespace Hexcentric.Networking
 		{
 			try
 			{
-				CSockPack clSocketPage    = new CSockPack();
-				clSocketPage.m_clSocket   = m_clSocket;
-				m_clSocket.BeginReceive (clSocketPage.m_aData, 0, clSocketPage.m_aData.Length, SocketFlags.None, m_dlDataRecievedCallback, clSocketPage);
+				CSockPack clSocketPack    = new CSockPack();
+				clSocketPack.m_clSocket   = m_clSocket;
+				m_clSocket.BeginReceive (clSocketPack.m_aData, 0, clSocketPack.m_aData.Length, SocketFlags.None, m_dlDataRecievedCallback, clSocketPack);
 			}
 			catch (SocketException clExcep)
 			{
@@ -118,15 +118,15 @@ namespace Hexcentric.Networking
 			try
 			{
 				CSockPack    clSockPack		= (CSockPack) clObj.AsyncState;
-				int			 iTotalMessages = clSockPack.m_clSocket.EndReceive(clObj);
-				if (0 == iTotalMessages) throw new SocketException((int)SocketError.ConnectionReset); // closed by the server: lost connection
+				int			 iBytesReceived = clSockPack.m_clSocket.EndReceive(clObj);
+				if (0 == iBytesReceived) throw new SocketException((int)SocketError.ConnectionReset); // closed by the server: lost connection
 
-				char[] clArray			 = new char[iTotalMessages+1];
+				char[] clArray			 = new char[iBytesReceived+1];
 				UTF8Encoding encoding	 = new UTF8Encoding();
 				Decoder clUTF8Decode	 = encoding.GetDecoder();
 				
 				// for the size of the message above we are putting it into a clArray
-				clUTF8Decode.GetChars(clSockPack.m_aData, 0, iTotalMessages, clArray, 0);
+				clUTF8Decode.GetChars(clSockPack.m_aData, 0, iBytesReceived, clArray, 0);
 				String clMessages		 = new String(clArray);
 				
 				lock(m_clMessageProcessor)

@@ -118,8 +118,8 @@ namespace Hexcentric.Networking
 		{
 			try
 			{
-				CSockPack clSocketPage  = new CSockPack(GetClientObj(iClientID));
-				clSocketPage.m_clClient.GSSocket.BeginReceive (clSocketPage.m_aData, 0, clSocketPage.m_aData.Length, SocketFlags.None, m_clDataRecievedCallback, clSocketPage);
+				CSockPack clSocketPack  = new CSockPack(GetClientObj(iClientID));
+				clSocketPack.m_clClient.GSSocket.BeginReceive (clSocketPack.m_aData, 0, clSocketPack.m_aData.Length, SocketFlags.None, m_clDataRecievedCallback, clSocketPack);
 			}
 			catch (SocketException clExcep)
 			{
@@ -139,14 +139,14 @@ namespace Hexcentric.Networking
 				
 				lock(clClientSocket)
 				{
-					int iTotalMessages = clClientSocket.EndReceive(clObj);
-					if (0 == iTotalMessages) throw new SocketException((int)SocketError.ConnectionReset); // closed by the client: lost connection
+					int iBytesReceived = clClientSocket.EndReceive(clObj);
+					if (0 == iBytesReceived) throw new SocketException((int)SocketError.ConnectionReset); // closed by the client: lost connection
 
-					char[] clArray			 = new char[iTotalMessages+1];
+					char[] clArray			 = new char[iBytesReceived+1];
 					UTF8Encoding encoding	 = new UTF8Encoding();
 					Decoder clUTF8Decode	 = encoding.GetDecoder();
 					// for the size of the message above we are putting it into a clArray
-					clUTF8Decode.GetChars(clPack.m_aData, 0, iTotalMessages, clArray, 0);
+					clUTF8Decode.GetChars(clPack.m_aData, 0, iBytesReceived, clArray, 0);
 				
 					String clMessages		 = new String(clArray);
 				
