@@ -90,7 +90,7 @@ namespace Hexcentric.Networking
             if (0 == m_clMessages.Count)
                 return null;
 
-            CBaseNetworkMessage clMessage = (CBaseNetworkMessage)m_clMessages[0];
+            CBaseNetworkMessage clMessage = m_clMessages[0];
             m_clMessages.RemoveAt(0);
 
             return clMessage;

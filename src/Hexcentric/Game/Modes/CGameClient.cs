@@ -770,7 +770,7 @@ namespace Hexcentric
          m_clGenBoard.Resize( stDim );
 
          // Update the reaction responses
-         m_clReactions.Resize( new Vector2( (float)stDim.Width, (float)stDim.Height ) );
+         m_clReactions.Resize( new Vector2( stDim.Width, stDim.Height ) );
 
          // Resize all other items
          base.Resize( stDim );
