@@ -25,7 +25,7 @@ namespace Hexcentric
             m_clServerIP = clIP;
 
             if (m_clRunGame != null)
-                m_clRunGame.SetNetworkPathIP(iPort, clIP);
+                m_clRunGame.SetNetworkPortIP(iPort, clIP);
         }
 
         public override void LoadMode(Device clD3D)
@@ -148,7 +148,7 @@ namespace Hexcentric
         {
             m_clRunGame = new CGameClient();
             SetNetworkMessageDispObj(m_clNetworkMessageDisp);
-            m_clRunGame.SetNetworkPathIP(m_iServerPort, m_clServerIP);
+            m_clRunGame.SetNetworkPortIP(m_iServerPort, m_clServerIP);
 
             m_clRunGame.SetWithSetObj(m_clSetBoardHandler);
 

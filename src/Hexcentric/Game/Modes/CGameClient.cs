@@ -57,7 +57,7 @@ namespace Hexcentric
             Quad.CImageFont.EAlign.Left, 42.0f, new ColorValue(0,0,0), true ); 
       }
 
-      public void SetNetworkPathIP( int iPort, String clIP )
+      public void SetNetworkPortIP( int iPort, String clIP )
       {
          m_clNetworkClient.SetPortIP( iPort, clIP );
       }
