@@ -118,8 +118,8 @@ namespace Hexcentric.Networking
 		{
 			try
 			{
-				CSockPack clSocketPage  = new CSockPack(GetClientObj(iClientID));
-				clSocketPage.m_clClient.GSSocket.BeginReceive (clSocketPage.m_aData, 0, clSocketPage.m_aData.Length, SocketFlags.None, m_clDataRecievedCallback, clSocketPage);
+				CSockPack clSocketPack  = new CSockPack(GetClientObj(iClientID));
+				clSocketPack.m_clClient.GSSocket.BeginReceive (clSocketPack.m_aData, 0, clSocketPack.m_aData.Length, SocketFlags.None, m_clDataRecievedCallback, clSocketPack);
 			}
 			catch (SocketException clExcep)
 			{
@@ -133,25 +133,24 @@ namespace Hexcentric.Networking
 			CSockPack clPack = (CSockPack)clObj.AsyncState;
 			try
 			{
-				CSockPack    clSockPack		= (CSockPack) clObj.AsyncState;
-				Socket clClientSocket = clSockPack.m_clClient.GSSocket;
+				Socket clClientSocket = clPack.m_clClient.GSSocket;
 
 				if (null == clClientSocket) return;
 				
 				lock(clClientSocket)
 				{
-					int iTotalMessages = clClientSocket.EndReceive(clObj);
-					if (0 == iTotalMessages) throw new SocketException((int)SocketError.ConnectionReset); // closed by the client: lost connection
+					int iBytesReceived = clClientSocket.EndReceive(clObj);
+					if (0 == iBytesReceived) throw new SocketException((int)SocketError.ConnectionReset); // closed by the client: lost connection
 
-					char[] clArray			 = new char[iTotalMessages+1];
+					char[] clArray			 = new char[iBytesReceived+1];
 					UTF8Encoding encoding	 = new UTF8Encoding();
 					Decoder clUTF8Decode	 = encoding.GetDecoder();
 					// for the size of the message above we are putting it into a clArray
-					clUTF8Decode.GetChars(clSockPack.m_aData, 0, iTotalMessages, clArray, 0);
+					clUTF8Decode.GetChars(clPack.m_aData, 0, iBytesReceived, clArray, 0);
 				
 					String clMessages		 = new String(clArray);
 				
-					m_clMessageProcessor.AddMessage(clMessages, clSockPack.m_clClient.GSClientID);
+					m_clMessageProcessor.AddMessage(clMessages, clPack.m_clClient.GSClientID);
 
 					WaitForClientData(clPack.m_clClient.GSClientID);
 			

@@ -57,7 +57,7 @@ namespace Hexcentric
             Quad.CImageFont.EAlign.Left, 42.0f, new ColorValue(0,0,0), true ); 
       }
 
-      public void SetNetworkPathIP( int iPort, String clIP )
+      public void SetNetworkPortIP( int iPort, String clIP )
       {
          m_clNetworkClient.SetPortIP( iPort, clIP );
       }
@@ -770,7 +770,7 @@ namespace Hexcentric
          m_clGenBoard.Resize( stDim );
 
          // Update the reaction responses
-         m_clReactions.Resize( new Vector2( (float)stDim.Width, (float)stDim.Height ) );
+         m_clReactions.Resize( new Vector2( stDim.Width, stDim.Height ) );
 
          // Resize all other items
          base.Resize( stDim );
