@@ -189,11 +189,11 @@ namespace Hexcentric
 #region Function vars
 #endregion
 #region Operations
-            m_iSegTypes[0x0] = iType0;
-            m_iSegTypes[0x1] = iType1;
-            m_iSegTypes[0x2] = iType2;
-            m_iSegTypes[0x3] = iType3;
-            m_iSegTypes[0x4] = iType4;
+            m_iSegTypes[0] = iType0;
+            m_iSegTypes[1] = iType1;
+            m_iSegTypes[2] = iType2;
+            m_iSegTypes[3] = iType3;
+            m_iSegTypes[4] = iType4;
             m_iSegTypes[5] = iType5;
 #endregion
 
@@ -214,32 +214,32 @@ namespace Hexcentric
             {
                m_iSegTypes[iSegInd] = iType;
 
-               if (0x0 == iSegInd)
+               if (0 == iSegInd)
                {
                   m_clDisp.SetTexture(5, clTexture);
                }
                else
                {
 
-                  if (0x1 == iSegInd)
+                  if (1 == iSegInd)
                   {
                      m_clDisp.SetTexture(1, clTexture);
                   }
                   else
                   {
-                     if (0x2 == iSegInd)
+                     if (2 == iSegInd)
                      {
                         m_clDisp.SetTexture(0, clTexture);
                      }
                      else
                      {
-                        if (0x3 == iSegInd)
+                        if (3 == iSegInd)
                         {
                            m_clDisp.SetTexture(3, clTexture);
                         }
                         else
                         {
-                           if (0x4 == iSegInd)
+                           if (4 == iSegInd)
                            {
                               m_clDisp.SetTexture(4, clTexture);
                            }
@@ -330,7 +330,7 @@ namespace Hexcentric
                   m_iSegTypes[iIndex] = m_iSegTypes[(iIndex + -1)];
                }
 
-               m_iSegTypes[0x0] =
+               m_iSegTypes[0] =
                   iTemp;
             }
             else
@@ -347,10 +347,10 @@ namespace Hexcentric
                m_clTransform.RotY = fRot;
 
                //rotate the segment type index offsets
-               int iTemp = m_iSegTypes[0x0];
-               for (int iIndex = 0x0; 5 > iIndex; iIndex++)
+               int iTemp = m_iSegTypes[0];
+               for (int iIndex = 0; 5 > iIndex; iIndex++)
                {
-                  m_iSegTypes[iIndex] = m_iSegTypes[(iIndex + 0x1)];
+                  m_iSegTypes[iIndex] = m_iSegTypes[(iIndex + 1)];
                }
 
                m_iSegTypes[5] = iTemp;
@@ -384,13 +384,13 @@ namespace Hexcentric
                returnValue = 0;
 #endregion
 #region Operations
-            if ((0x0 > iSegIndex) || (5 < iSegIndex))
+            if ((0 > iSegIndex) || (5 < iSegIndex))
             {
                returnValue = (-1);
             }
             else
             {
-               if ((0x0 <= iSegIndex)
+               if ((0 <= iSegIndex)
                   && (5 >= iSegIndex))
                {
                   returnValue = m_iSegTypes[iSegIndex];
@@ -412,7 +412,7 @@ namespace Hexcentric
                returnValue = 0;
 #endregion
 #region Operations
-            if ((0x0 > iSegIndex) || (5 < iSegIndex))
+            if ((0 > iSegIndex) || (5 < iSegIndex))
             {
                throw new Exception("Invalid segment index given.");
             }
@@ -453,7 +453,7 @@ namespace Hexcentric
 #region Function vars
 #endregion
 #region Operations
-            if ((0x0 > iSegIndex) || (5 < iSegIndex))
+            if ((0 > iSegIndex) || (5 < iSegIndex))
             {
                throw new Exception("Invalid segment index given.");
             }
@@ -474,7 +474,7 @@ namespace Hexcentric
                returnValue = false;
 #endregion
 #region Operations
-            for (uint iIndex = 0x0; iIndex < CHexcentricConstants.C_FULL_AROUND_HEX; ++iIndex)
+            for (uint iIndex = 0; iIndex < CHexcentricConstants.C_FULL_AROUND_HEX; ++iIndex)
             {
                if (iLink == m_iLinks[iIndex])
                {
@@ -530,7 +530,7 @@ namespace Hexcentric
                returnValue = false;
 #endregion
 #region Operations
-            for (int iIndex = 0x0; iIndex < CHexcentricConstants.C_FULL_AROUND_HEX; ++iIndex)
+            for (int iIndex = 0; iIndex < CHexcentricConstants.C_FULL_AROUND_HEX; ++iIndex)
             {
                if (m_iLinks[iIndex] > (-1))
                {

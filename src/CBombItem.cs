@@ -157,7 +157,7 @@ namespace Hexcentric
                = ERemTypes.REM_START_EXPLODE;
             returnValue = true;
 
-            for (int iSide = 0x0; iSide < CHexcentricConstants.C_FULL_AROUND_HEX; iSide++)
+            for (int iSide = 0; iSide < CHexcentricConstants.C_FULL_AROUND_HEX; iSide++)
             {
                CHexBoardSeg poSeg = clBoard.GetSegTouching(iSide, ref rBombLoc);
 

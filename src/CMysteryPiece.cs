@@ -56,7 +56,7 @@ namespace Hexcentric
 #endregion
 #region Operations
             CopyRotInds(clCopyMe);
-            for (int iIndex = 0x0; iIndex < CHexcentricConstants.C_FULL_AROUND_HEX; ++iIndex)
+            for (int iIndex = 0; iIndex < CHexcentricConstants.C_FULL_AROUND_HEX; ++iIndex)
             {
                m_clSegTexs[iIndex] = clCopyMe.m_clDisp.GetTexure(iIndex);
             }
@@ -71,7 +71,7 @@ namespace Hexcentric
 #region Function vars
 #endregion
 #region Operations
-            for (int iIndex = 0x0; iIndex < CHexcentricConstants.C_FULL_AROUND_HEX; ++iIndex)
+            for (int iIndex = 0; iIndex < CHexcentricConstants.C_FULL_AROUND_HEX; ++iIndex)
             {
                m_clSegTexs[iIndex] = m_clDisp.GetTexure(iIndex);
                 m_clDisp.SetTexture(iIndex, clTex);
@@ -89,7 +89,7 @@ namespace Hexcentric
 #region Function vars
 #endregion
 #region Operations
-            for (int iIndex = 0x0; iIndex < CHexcentricConstants.C_FULL_AROUND_HEX; ++iIndex)
+            for (int iIndex = 0; iIndex < CHexcentricConstants.C_FULL_AROUND_HEX; ++iIndex)
             {
                m_clDisp.SetTexture(iIndex, m_clSegTexs[iIndex]);
             }
