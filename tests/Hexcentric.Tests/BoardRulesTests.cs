@@ -182,7 +182,7 @@ namespace Hexcentric.Tests
 				m_clHandler.SpawnPiece(Piece(EObjectTypes.GAME_PIECE, 1), ref stLoc, EControlTransformType.None, false);
 
 				Assert.True(Holds(5, 5), Dump());
-				Assert.True(RunUntil(() => !m_clHandler.IsRunningNPCCSpawn() && EState.UPDATE_DEFAULT == m_clHandler.GHandlerState), Dump());
+				Assert.True(RunUntil(() => !m_clHandler.IsRunningNPPSpawn() && EState.UPDATE_DEFAULT == m_clHandler.GHandlerState), Dump());
 			}
 		}
 

@@ -885,10 +885,10 @@ namespace Hexcentric
 
 		#region Update NonPlayerPieceSpawnings
         /// <summary>
-        /// Method to tell if the NPPC board state is currently running.
+        /// Method to tell if the NPP board state is currently running.
         /// </summary>
         /// <returns> State </returns>
-        public bool IsRunningNPCCSpawn()
+        public bool IsRunningNPPSpawn()
         {
             return ( m_clPieceSpawnings.Count > 0 );
         }

@@ -311,7 +311,7 @@ namespace Hexcentric
             {
                 m_clBoardHandler.Update();
 
-                if ( false == m_clBoardHandler.IsRunningNPCCSpawn() )
+                if ( false == m_clBoardHandler.IsRunningNPPSpawn() )
                 {
                     m_dlCurrUpdate = (CRunGame.DUpdateFunction) m_clUpdateStates.Pop();
 
