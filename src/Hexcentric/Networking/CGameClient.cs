@@ -29,7 +29,7 @@ namespace Hexcentric.Networking
 		}
 		#endregion
 		#region ClientMemberVariables
-		private bool m_bProcessAcceptThread;
+		private bool m_bSocketOpen;
 		private int m_iServerPort;
 		private string m_clServerIP = null;
 		private System.Net.Sockets.Socket m_clSocket = null;
@@ -45,7 +45,7 @@ namespace Hexcentric.Networking
 			m_clMessageProcessor = new CClientMessageHandler();
 
 			m_iServerPort = -1;
-			m_bProcessAcceptThread = false;
+			m_bSocketOpen = false;
 			m_bInUse = false;
 		}
 
@@ -55,7 +55,7 @@ namespace Hexcentric.Networking
 		{
 			try
 			{
-				m_bProcessAcceptThread = true;
+				m_bSocketOpen = true;
 				m_clSocket = new Socket(
 					System.Net.Sockets.AddressFamily.InterNetwork,
 					System.Net.Sockets.SocketType.Stream,
@@ -71,7 +71,7 @@ namespace Hexcentric.Networking
 			}
 			catch(SocketException )
 			{
-				m_bProcessAcceptThread = false;
+				m_bSocketOpen = false;
 				m_clSocket.Close();
 				throw new NetworkException(ENetworkMessage.NoServerFound);
 			}
@@ -91,7 +91,7 @@ namespace Hexcentric.Networking
 			
 			lock(m_clSocket)
 			{
-				m_bProcessAcceptThread = false;
+				m_bSocketOpen = false;
 			}
 			
 			m_clSocket.Close();
@@ -113,7 +113,7 @@ namespace Hexcentric.Networking
 		}
 		private void OnDataReceived(IAsyncResult clObj)
 		{
-			if ((null == m_clSocket) || !m_bProcessAcceptThread) return;
+			if ((null == m_clSocket) || !m_bSocketOpen) return;
 
 			try
 			{
@@ -145,7 +145,7 @@ namespace Hexcentric.Networking
 			{
 				m_clSocket.Close();
 				m_clSocket = null;
-				m_bProcessAcceptThread = false; // SendMessage must not use the null socket
+				m_bSocketOpen = false; // SendMessage must not use the null socket
 				m_clMessageProcessor.StoreMessage( CDecodeEncodeMessages.EncodeMessageAsString(new CLostServer()));
 			}
 		}
@@ -162,7 +162,7 @@ namespace Hexcentric.Networking
 		}
 		public void SendMessage( CBaseNetworkMessage clMessage)
 		{
-			if (!m_bProcessAcceptThread) return;
+			if (!m_bSocketOpen) return;
 			
 			m_clSocket.Send(CDecodeEncodeMessages.EncodeMessage(clMessage));
 		}
