@@ -28,11 +28,11 @@ namespace Hexcentric
             float fAmt = m_fEndShade * (fTimePassed / m_clTimeWait.GSTimeWait);
             for (int i = 0; i < clMesh.Materials.Length; ++i)
             {
-                ColorValue r = clMesh.Materials[i].DiffuseColor;
-                r.Red -= fAmt;
-                r.Green -= fAmt;
-                r.Blue -= fAmt;
-                clMesh.Materials[i].DiffuseColor = r;
+                ColorValue stColor = clMesh.Materials[i].DiffuseColor;
+                stColor.Red -= fAmt;
+                stColor.Green -= fAmt;
+                stColor.Blue -= fAmt;
+                clMesh.Materials[i].DiffuseColor = stColor;
             }
         }
 

@@ -401,9 +401,9 @@ namespace Hexcentric
 			int iTimes = 4;
 			for( int i = (int )m_clObjCounts[iType]; (iTimes+(int )m_clObjCounts[iType]) > i; ++i )
 			{				
-				CBaseHex Obj = CreateType( eType );
-				Obj.Index = i;
-				clFreeVals.Add( Obj );
+				CBaseHex clObj = CreateType( eType );
+				clObj.Index = i;
+				clFreeVals.Add( clObj );
 			}
 			m_clObjCounts[iType] = (int )m_clObjCounts[iType] +iTimes;
 		}

@@ -2063,30 +2063,30 @@ namespace Hexcentric
 			SBoardLoc stLoc = new SBoardLoc( 0, 0 );
 			do
 			{
-				CHexBoardSeg stSeg = m_clBoard.GetSeg( stLoc.iC, stLoc.iR );
-                if ( null != stSeg && null != stSeg.m_clSegObj )
+				CHexBoardSeg clSeg = m_clBoard.GetSeg( stLoc.iC, stLoc.iR );
+                if ( null != clSeg && null != clSeg.m_clSegObj )
 				{
-					if ( ERemTypes.REM_START_FALLING == stSeg.m_eRem )
+					if ( ERemTypes.REM_START_FALLING == clSeg.m_eRem )
 					{
-                        m_clStoreRemovals.IncRemovedTypeCount( stSeg.m_clSegObj.Type );
+                        m_clStoreRemovals.IncRemovedTypeCount( clSeg.m_clSegObj.Type );
 					}
-                    else if ( ERemTypes.REM_START_EXPLODE == stSeg.m_eRem )
+                    else if ( ERemTypes.REM_START_EXPLODE == clSeg.m_eRem )
                     {
                         m_clStoreRemovals.m_iNumPiecesRemovedByExplosion++;
-                        m_clStoreRemovals.IncRemovedTypeCount( stSeg.m_clSegObj.Type );
+                        m_clStoreRemovals.IncRemovedTypeCount( clSeg.m_clSegObj.Type );
                     }
-					else if ( ERemTypes.REM_START_BURNING == stSeg.m_eRem )
+					else if ( ERemTypes.REM_START_BURNING == clSeg.m_eRem )
 					{
                         m_clStoreRemovals.m_iNumPiecesRemovedByFire++;
-                        m_clStoreRemovals.IncRemovedTypeCount( stSeg.m_clSegObj.Type );
+                        m_clStoreRemovals.IncRemovedTypeCount( clSeg.m_clSegObj.Type );
 					}
-					else if ( ERemTypes.REM_START_MELTING == stSeg.m_eRem )
+					else if ( ERemTypes.REM_START_MELTING == clSeg.m_eRem )
 					{
-                        m_clStoreRemovals.IncRemovedTypeCount( stSeg.m_clSegObj.Type );
+                        m_clStoreRemovals.IncRemovedTypeCount( clSeg.m_clSegObj.Type );
 					}
-                    else if ( ERemTypes.REM_START_SHADING == stSeg.m_eRem )
+                    else if ( ERemTypes.REM_START_SHADING == clSeg.m_eRem )
                     {
-                        m_clStoreRemovals.IncRemovedTypeCount( stSeg.m_clSegObj.Type );
+                        m_clStoreRemovals.IncRemovedTypeCount( clSeg.m_clSegObj.Type );
                     }
 				}
 			} while ( m_clBoard.NextIndexStandard( ref stLoc ) );

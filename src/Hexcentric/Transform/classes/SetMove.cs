@@ -22,24 +22,24 @@ namespace Hexcentric
 
 		public override void SetHex ( CBaseHex clHex, bool bStartWithDist )
 		{
-			CTransformMod newMod = new CTransformMod ();
-			newMod.SetType ( ETransformModType.Translate );
+			CTransformMod clNewMove = new CTransformMod ();
+			clNewMove.SetType ( ETransformModType.Translate );
 
 			if ( bStartWithDist ){
-				Vector3 rStart = clHex.GetBaseTransform ().Translation;
+				Vector3 stStart = clHex.GetBaseTransform ().Translation;
 				clHex.GetBaseTransform ().RelTrans ( ref m_stDist );
-				Vector3 rEnd = clHex.GetBaseTransform ().Translation;
+				Vector3 stEnd = clHex.GetBaseTransform ().Translation;
 
-				newMod.Set ( ref rEnd, ref rStart, m_fTime );
+				clNewMove.Set ( ref stEnd, ref stStart, m_fTime );
 			}
 			else {
 				Vector3 stCurrTrans = clHex.GetBaseTransform ().Translation;
 				Vector3 stCurrTransModed = stCurrTrans + m_stDist;
 
-				newMod.Set ( ref stCurrTrans, ref stCurrTransModed, m_fTime );
+				clNewMove.Set ( ref stCurrTrans, ref stCurrTransModed, m_fTime );
 			}
 
-			clHex.SetMovement ( newMod );
+			clHex.SetMovement ( clNewMove );
 		
 		}
 

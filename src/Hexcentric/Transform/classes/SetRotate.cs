@@ -22,11 +22,11 @@ namespace Hexcentric
 			clNewRotate.SetType ( ETransformModType.Rotate );
 
 			if ( bStartWithRot ){
-				Vector3 rStart = clHex.GetBaseTransform ().Rotation;
+				Vector3 stStart = clHex.GetBaseTransform ().Rotation;
 				clHex.GetBaseTransform ().RelRot ( m_stRot.X, m_stRot.Y, m_stRot.Z );
-				Vector3 rEnd = clHex.GetBaseTransform ().Rotation;
+				Vector3 stEnd = clHex.GetBaseTransform ().Rotation;
 
-				clNewRotate.Set ( ref rEnd, ref rStart, m_fTime );
+				clNewRotate.Set ( ref stEnd, ref stStart, m_fTime );
 			}
 			else {
 				Vector3 stCurrRot = clHex.GetBaseTransform ().Rotation;

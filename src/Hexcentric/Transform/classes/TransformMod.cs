@@ -30,21 +30,21 @@ namespace Hexcentric
 				m_dlTransform = new CalcTransform ( this.Scale );
 			}
 		}
-		public virtual void Set ( ref Vector3 stStart, ref Vector3 rEnd, float fTimeTakes ){
+		public virtual void Set ( ref Vector3 rStart, ref Vector3 rEnd, float fTimeTakes ){
 			m_fTimePassed = 0;
 			m_fTimeTakes = fTimeTakes;
 
-			m_stStart = stStart;
+			m_stStart = rStart;
 			m_stEnd = rEnd;
 
 		}
 
-		public virtual void Set ( Vector3 stStart, Vector3 rEnd, float fTimeTakes ){
+		public virtual void Set ( Vector3 stStart, Vector3 stEnd, float fTimeTakes ){
 			m_fTimePassed = 0;
 			m_fTimeTakes = fTimeTakes;
 
 			m_stStart = stStart;
-			m_stEnd = rEnd;
+			m_stEnd = stEnd;
 
 		}
 		
