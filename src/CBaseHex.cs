@@ -327,7 +327,7 @@ namespace Hexcentric
                   m_iSegTypes[5];
                for (int iIndex = 5; 0 < iIndex; iIndex--)
                {
-                  m_iSegTypes[iIndex] = m_iSegTypes[(iIndex + -1)];
+                  m_iSegTypes[iIndex] = m_iSegTypes[(iIndex - 1)];
                }
 
                m_iSegTypes[0] =

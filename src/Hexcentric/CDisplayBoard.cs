@@ -108,8 +108,7 @@ namespace Hexcentric
             clD3D.RenderState.DestinationBlend = Blend.One;
             clD3D.TextureState[0].AlphaArgument1 = TextureArgument.TFactor;
 
-            int iCol = Color.FromArgb(50, 255, 255, 255).ToArgb();
-            clD3D.RenderState.TextureFactor = iCol;
+            clD3D.RenderState.TextureFactor = Color.FromArgb(50, 255, 255, 255).ToArgb();
             clD3D.RenderState.Lighting = false;
 
             clD3D.TextureState[0].ColorOperation = TextureOperation.Add;

@@ -373,7 +373,7 @@ namespace Hexcentric
             }
         }
 
-        public void ResetAllSegLinStartVals()
+        public void ResetAllSegLinkStartVals()
         {
             SBoardLoc clIndex = new SBoardLoc(0, 0);
             GetSeg(clIndex.iC, clIndex.iR).ResetLinkStarts();
@@ -458,7 +458,7 @@ namespace Hexcentric
         {
             get
             {
-                int iNumFilled = 0, iNumType = 0;
+                int iNumFilled = 0, iNumSegs = 0;
                 SBoardLoc clIndex = new SBoardLoc(0, 0);
                 CHexBoardSeg clSeg = GetSeg(clIndex.iC, clIndex.iR);
                 if (clSeg == null)
@@ -469,16 +469,16 @@ namespace Hexcentric
                 {
                     ++iNumFilled;
                 }
-                ++iNumType;
+                ++iNumSegs;
                 while (NextIndexStandard(ref clIndex) == true)
                 {
                     if (true == GetSeg(clIndex.iC, clIndex.iR).m_bHoldsPiece)
                     {
                         ++iNumFilled;
                     }
-                    ++iNumType;
+                    ++iNumSegs;
                 }
-                return (float)iNumFilled / (float)iNumType;
+                return (float)iNumFilled / iNumSegs;
             }
         }
 

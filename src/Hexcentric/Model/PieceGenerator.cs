@@ -403,7 +403,7 @@ namespace Hexcentric
             CBaseHexData clData = (CBaseHexData)GetDataType(EObjectTypes.GAME_PIECE);
             CAttackItemData clAttData = (CAttackItemData)GetDataType(EObjectTypes.ATTACK_ITEM);
             CAttackItem.EAttackTypes eType = 
-                (CAttackItem.EAttackTypes)m_clRand.Next(4);
+                (CAttackItem.EAttackTypes)m_clRand.Next((int)CAttackItem.EAttackTypes.NONE);
             CAttackItem clPiece = clObjM.GetAttackItem();
 
             if (null == clPiece)
