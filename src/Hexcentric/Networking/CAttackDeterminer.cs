@@ -15,7 +15,7 @@ namespace Hexcentric.Networking
 
         public CPAttackedMessage GetAttackResult(CPAttacksMessage clAttack)
         {
-            CPAttackedMessage stResult = new CPAttackedMessage();
+            CPAttackedMessage clResult = new CPAttackedMessage();
 
             float fResist = 1 - m_aResistance[(int)clAttack.GSAttackType];
             float fNonAttackResist = m_aResistance[(int)clAttack.GSAttackType];
@@ -23,35 +23,35 @@ namespace Hexcentric.Networking
             switch (clAttack.GSAttackType)
             {
                 case CAttackItem.EAttackTypes.NONE:
-                    stResult.AddType(EObjectTypes.PLACEMENT_REQ_PIECE, (int)(clAttack.GSNumPieces * fResist));                    
+                    clResult.AddType(EObjectTypes.PLACEMENT_REQ_PIECE, (int)(clAttack.GSNumPieces * fResist));                    
                     break;
                 case CAttackItem.EAttackTypes.STEEL_DROP:
                     // If you can't resist the rest, add in the nonresist pieces.
                     if (0 <= fNonAttackResist)
-                        stResult.AddType(EObjectTypes.PLACEMENT_REQ_PIECE, (int)(clAttack.GSNumPieces * (1 - fResist)));
-                    stResult.AddType(EObjectTypes.STEEL_PIECE, (int)(clAttack.GSNumPieces * fResist));
+                        clResult.AddType(EObjectTypes.PLACEMENT_REQ_PIECE, (int)(clAttack.GSNumPieces * (1 - fResist)));
+                    clResult.AddType(EObjectTypes.STEEL_PIECE, (int)(clAttack.GSNumPieces * fResist));
                     break;
                 case CAttackItem.EAttackTypes.CONVERT_PIECES_TO_ACID:
                      // If you can't resist the rest, add in the nonresist pieces.
                     if (0 <= fNonAttackResist)
-                        stResult.AddType(EObjectTypes.PLACEMENT_REQ_PIECE, (int)(clAttack.GSNumPieces * (1 - fResist)));
-                    stResult.AddType(EObjectTypes.ACID_ITEM, (int)(clAttack.GSNumPieces * fResist));
+                        clResult.AddType(EObjectTypes.PLACEMENT_REQ_PIECE, (int)(clAttack.GSNumPieces * (1 - fResist)));
+                    clResult.AddType(EObjectTypes.ACID_ITEM, (int)(clAttack.GSNumPieces * fResist));
                     break;
                 case CAttackItem.EAttackTypes.CONVERT_PIECES_TO_MYSTERY:
                     // If you can't resist the rest, add in the nonresist pieces.
                     if (0 <= fNonAttackResist)
-                        stResult.AddType(EObjectTypes.PLACEMENT_REQ_PIECE, (int)(clAttack.GSNumPieces * (1 - fResist)));
-                    stResult.AddType(EObjectTypes.MYSTERY_PIECE, (int)(clAttack.GSNumPieces * fResist));
+                        clResult.AddType(EObjectTypes.PLACEMENT_REQ_PIECE, (int)(clAttack.GSNumPieces * (1 - fResist)));
+                    clResult.AddType(EObjectTypes.MYSTERY_PIECE, (int)(clAttack.GSNumPieces * fResist));
                     break;
                 case CAttackItem.EAttackTypes.BLOCKING_MULTIPLIER:
-                    stResult.AddType(EObjectTypes.PLACEMENT_REQ_PIECE, (int)(clAttack.GSNumPieces * (1 + m_aResistance[(int)clAttack.GSAttackType])));
+                    clResult.AddType(EObjectTypes.PLACEMENT_REQ_PIECE, (int)(clAttack.GSNumPieces * (1 + m_aResistance[(int)clAttack.GSAttackType])));
                     break;
                 default:
                     throw new Exception("Unhandled attack type: " + clAttack.GSAttackType.ToString());
             }
 
 
-            return stResult;
+            return clResult;
         }
 
         public void SetResistance(CAttackItem.EAttackTypes eType, float fResistance)

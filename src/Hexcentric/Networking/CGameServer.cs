@@ -15,7 +15,7 @@ namespace Hexcentric.Networking
 		private Socket m_clServerSocket = null;
 		private Queue m_clFreeClientObjs = null;
 		private ArrayList m_clActiveClients = null;
-		private AsyncCallback m_clDataRecievedCallback = null;
+		private AsyncCallback m_dlDataRecievedCallback = null;
 		private CServerMessageHandler m_clMessageProcessor = null;
 		#endregion
 
@@ -28,7 +28,7 @@ namespace Hexcentric.Networking
 			m_clFreeClientObjs  = Queue.Synchronized(new Queue());
 			m_clFreeClientObjs.Enqueue(new CServerClientObj(1));
 			m_clFreeClientObjs.Enqueue(new CServerClientObj(2));
-			m_clDataRecievedCallback = new AsyncCallback(OnDataReceived);
+			m_dlDataRecievedCallback = new AsyncCallback(OnDataReceived);
 			m_clMessageProcessor = new CServerMessageHandler();
 		}
 
@@ -119,7 +119,7 @@ namespace Hexcentric.Networking
 			try
 			{
 				CSockPack clSocketPack  = new CSockPack(GetClientObj(iClientID));
-				clSocketPack.m_clClient.GSSocket.BeginReceive (clSocketPack.m_aData, 0, clSocketPack.m_aData.Length, SocketFlags.None, m_clDataRecievedCallback, clSocketPack);
+				clSocketPack.m_clClient.GSSocket.BeginReceive (clSocketPack.m_aData, 0, clSocketPack.m_aData.Length, SocketFlags.None, m_dlDataRecievedCallback, clSocketPack);
 			}
 			catch (SocketException clExcep)
 			{

@@ -31,8 +31,8 @@ namespace Hexcentric
         public override void LoadMode(Device clD3D)
         {
             string clLevPath;
-            int i;
-            m_clLevelTracker.GetNextLev(out i, out clLevPath);
+            int iLevID;
+            m_clLevelTracker.GetNextLev(out iLevID, out clLevPath);
             clLevPath = m_clModePath + clLevPath + "/";
 
             CLoadSetupData clLoader = new CLoadSetupData();
@@ -55,7 +55,7 @@ namespace Hexcentric
             m_clSetBoardHandler.m_clBoardHandler.GSDispMove = LoadShowCanMove(clD3D);
             m_clRunGame.SUseMoveArrows = m_bUseMoveArrows;
 
-            clNewFont.OnCreateDevice(clD3D, m_clTexM);
+            m_clFont.OnCreateDevice(clD3D, m_clTexM);
             m_clRunGame.GSAppVals = m_clAppVals;
 
             CCharacterReactions clReactions = new CCharacterReactions();
@@ -93,17 +93,17 @@ namespace Hexcentric
 
             m_clObjsToCreate = new CObjsToCreate();
 
-            foreach (CObjCount X in m_clModeData.clObjCounts.m_clCounts)
+            foreach (CObjCount clCount in m_clModeData.clObjCounts.m_clCounts)
             {
-                m_clObjFiles.LoadTypeData(X.eType, clD3D, m_clPieceGen, m_clTexM, m_clMeshM);
-                m_clObjsToCreate.AddObjects(X.eType, X.iCount, false);
+                m_clObjFiles.LoadTypeData(clCount.eType, clD3D, m_clPieceGen, m_clTexM, m_clMeshM);
+                m_clObjsToCreate.AddObjects(clCount.eType, clCount.iCount, false);
             }
 
             LoadStatsDisplayM(clD3D, clPath + "StatsSetup.txt");
 
-            clNewFont.ClearStrings();
+            m_clFont.ClearStrings();
 
-            m_clStats.m_clFont = clNewFont;
+            m_clStats.m_clFont = m_clFont;
 
 
             m_clObjsToCreate.CreateObjects(m_clObjM, m_clObjFiles);
@@ -217,7 +217,7 @@ namespace Hexcentric
 
         public override void DeviceReset(Device clD3D, Size stSize)
         {
-            clNewFont.OnResetDevice(clD3D);
+            m_clFont.OnResetDevice(clD3D);
             m_clParticleMs.DeviceReset(clD3D);
             m_clRunGame.DeviceReset(clD3D);
             m_clRunGame.Resize(stSize);
@@ -265,7 +265,7 @@ namespace Hexcentric
 
         private int m_iServerPort;
 
-        CImageFont clNewFont = new CImageFont("GameFont.fnt", "GameFont.tga");
+        CImageFont m_clFont = new CImageFont("GameFont.fnt", "GameFont.tga");
 
 
 

@@ -25,7 +25,7 @@ namespace Hexcentric
 
       // Network Information
       private Networking.CGameClient m_clNetworkClient = null;
-      private Networking.CNetworkMessageDisps m_clNetworkMessages = null;
+      private Networking.CNetworkMessageDisps m_clNetworkMessageDisp = null;
       private delegate bool DHandleNetworkEvent( Networking.CBaseNetworkMessage clMessage );
       private DHandleNetworkEvent m_dlHandleNetworkEvent = null;
 
@@ -127,7 +127,7 @@ namespace Hexcentric
       private void StartOnUpdate()
       {
          //Reset the messages
-         m_clNetworkMessages.Clear();
+         m_clNetworkMessageDisp.Clear();
 
          // Setup for the update and render
          m_dlRender = new DRenderFunc( RenderGameRunning );            
@@ -231,7 +231,7 @@ namespace Hexcentric
          m_dlCurrUpdate = new DUpdateFunction( RunHandleRestart );         
          m_clInputObject.ClearStoredInputs();
 
-         m_clNetworkMessages.RunMessage( Networking.CNetworkMessageDisps.ENetworkMessageDispType.NetworkGameEnded);
+         m_clNetworkMessageDisp.RunMessage( Networking.CNetworkMessageDisps.ENetworkMessageDispType.NetworkGameEnded);
       }
 
       // Handle the gameover state
@@ -251,8 +251,8 @@ namespace Hexcentric
 
          // Set up the network client to restart when both are ready
          m_clNetworkClient.SendMessage( new Networking.CPlayerStartMessage() );
-         m_clNetworkMessages.Clear();
-         m_clNetworkMessages.RunMessage( Networking.CNetworkMessageDisps.ENetworkMessageDispType.WaitingForStart);
+         m_clNetworkMessageDisp.Clear();
+         m_clNetworkMessageDisp.RunMessage( Networking.CNetworkMessageDisps.ENetworkMessageDispType.WaitingForStart);
       }
 
       // Retrieve the function to attempt a replay
@@ -502,16 +502,16 @@ namespace Hexcentric
          
          // Go through all attack types
          ArrayList aRandAttacks = clAttack.GValues;
-         foreach( Networking.CPAttackedMessage.CEntry stAttack in aRandAttacks )
+         foreach( Networking.CPAttackedMessage.CEntry clEntry in aRandAttacks )
          {
             // Switch based on the enum type
-            switch ( stAttack.m_eType )
+            switch ( clEntry.m_eType )
             {
                case EObjectTypes.PLACEMENT_REQ_PIECE:
-                  for ( int k=0; k<stAttack.m_iCount; k++ )
+                  for ( int k=0; k<clEntry.m_iCount; k++ )
                   {
                      if ( !clSpawner.FindOpenLoc( m_clBoardHandler.GetBoard(), ref stLoc ) ) break;
-                     StartNPPSpawn( stAttack.m_eType, EControlTransformType.ControlMove, ref stLoc, -1 );
+                     StartNPPSpawn( clEntry.m_eType, EControlTransformType.ControlMove, ref stLoc, -1 );
                   }
                   break;
 
@@ -519,33 +519,33 @@ namespace Hexcentric
                   // Determine the center piece loc
                   SBoardLoc stCenter = m_clBoardHandler.GCurrPieceLoc;
 
-                  for ( int k=0; k<stAttack.m_iCount; k++ )
+                  for ( int k=0; k<clEntry.m_iCount; k++ )
                   {
                      if ( !clSpawner.FindTypeLoc( EObjectTypes.GAME_PIECE,m_clBoardHandler.GetBoard(), ref stLoc, ref stCenter ) ) break;
                      if ( stLoc.iC == stCenter.iC && stLoc.iR == stCenter.iR ) continue;
-                        m_clBoardHandler.SwapOutPiece( stAttack.m_eType, ref stLoc );
+                        m_clBoardHandler.SwapOutPiece( clEntry.m_eType, ref stLoc );
                   }
                   break;
                case EObjectTypes.MYSTERY_PIECE:
                   // Determine the center piece loc
                   SBoardLoc stInputPiece = m_clBoardHandler.GCurrPieceLoc;
 
-                  for ( int k=0; k<stAttack.m_iCount; k++ )
+                  for ( int k=0; k<clEntry.m_iCount; k++ )
                   {
                      if ( !clSpawner.FindTypeLoc( EObjectTypes.GAME_PIECE,m_clBoardHandler.GetBoard(), ref stLoc, ref stInputPiece ) ) break;
                      if ( stLoc.iC == stInputPiece.iC && stLoc.iR == stInputPiece.iR ) continue;
 
                      // Convert the piece
-                     m_clBoardHandler.SwapOutPiece( stAttack.m_eType, ref stLoc );
+                     m_clBoardHandler.SwapOutPiece( clEntry.m_eType, ref stLoc );
                   }
                   break;
 
                // Handle the steel pieces drops
                case EObjectTypes.STEEL_PIECE:
-                  for ( int k=0; k<stAttack.m_iCount; k++ )
+                  for ( int k=0; k<clEntry.m_iCount; k++ )
                   {
                      if ( !clSpawner.FindOpenLoc( m_clBoardHandler.GetBoard(), ref stLoc ) ) break;
-                     StartNPPSpawn( stAttack.m_eType, EControlTransformType.ControlMove, ref stLoc, -1 );
+                     StartNPPSpawn( clEntry.m_eType, EControlTransformType.ControlMove, ref stLoc, -1 );
                   }
                   break;
 
@@ -759,7 +759,7 @@ namespace Hexcentric
       }
        
       // Set the network message display object
-      public Networking.CNetworkMessageDisps SNetworkMessageDispObj { set { m_clNetworkMessages = value; } }
+      public Networking.CNetworkMessageDisps SNetworkMessageDispObj { set { m_clNetworkMessageDisp = value; } }
       public Board.CGenBoardSprite SMiniBoard { set { m_clGenBoard = value; } }
 
       // Override the resize funtion to rescale win lose text
