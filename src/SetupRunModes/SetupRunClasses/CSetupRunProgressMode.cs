@@ -13,7 +13,7 @@ namespace Hexcentric
 {
 	public class CSetupRunProgressMode : CBaseSetupRunMode
 	{
-		private CImageFont clNewFont = new CImageFont("GameFont.fnt", "GameFont.tga");
+		private CImageFont m_clFont = new CImageFont("GameFont.fnt", "GameFont.tga");
 
 		private CSetInputObj m_clSetInput = null;
 		private CObjFiles m_clObjFiles = null;
@@ -74,7 +74,7 @@ namespace Hexcentric
 			// tell it whether to use move arrows
 			m_clRunGame.SUseMoveArrows = m_bUseMoveArrows;
 
-			clNewFont.OnCreateDevice(clD3D, this.m_clTexM);
+			m_clFont.OnCreateDevice(clD3D, this.m_clTexM);
 
 			this.m_clRunGame.GSAppVals = m_clAppVals;
 		}
@@ -115,8 +115,8 @@ namespace Hexcentric
 			}
 
 			this.LoadStatsDisplayM(clD3D, clPath + "StatsSetup.txt");
-			clNewFont.ClearStrings();
-			m_clStats.m_clFont = clNewFont;
+			m_clFont.ClearStrings();
+			m_clStats.m_clFont = m_clFont;
 
 			// now create the objects
 			m_clObjsToCreate.CreateObjects(m_clObjM, m_clObjFiles);
@@ -361,7 +361,7 @@ namespace Hexcentric
 
 		public override void DeviceReset(Microsoft.DirectX.Direct3D.Device clD3D, System.Drawing.Size stSize)
 		{
-			clNewFont.OnResetDevice(clD3D);
+			m_clFont.OnResetDevice(clD3D);
 			this.m_clParticleMs.DeviceReset(clD3D);
 			m_clRunGame.Resize(stSize);
 		}

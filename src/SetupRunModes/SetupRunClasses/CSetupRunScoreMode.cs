@@ -10,7 +10,7 @@ namespace Hexcentric
 {
 	public class CSetupRunScoreMode : CBaseSetupRunMode
 	{
-		private CImageFont clNewFont = new CImageFont("GameFont.fnt", "GameFont.tga");
+		private CImageFont m_clFont = new CImageFont("GameFont.fnt", "GameFont.tga");
 
 		private CSetInputObj m_clSetInput = null;
 		private CObjFiles m_clObjFiles = null;
@@ -75,7 +75,7 @@ namespace Hexcentric
 			// tell it whether to use move arrows
 			m_clRunGame.SUseMoveArrows = m_bUseMoveArrows;
 
-			clNewFont.OnCreateDevice(clD3D, this.m_clTexM);
+			m_clFont.OnCreateDevice(clD3D, this.m_clTexM);
 			this.m_clRunGame.GSAppVals = m_clAppVals;
 		}
 
@@ -114,8 +114,8 @@ namespace Hexcentric
 			}
 
 			this.LoadStatsDisplayM(clD3D, clPath + "StatsSetup.txt");
-			clNewFont.ClearStrings();
-			m_clStats.m_clFont = this.clNewFont;
+			m_clFont.ClearStrings();
+			m_clStats.m_clFont = this.m_clFont;
 
 			// now create the objects
 			m_clObjsToCreate.CreateObjects(m_clObjM, m_clObjFiles);
@@ -276,7 +276,7 @@ namespace Hexcentric
 
 		public override void DeviceReset(Microsoft.DirectX.Direct3D.Device clD3D, System.Drawing.Size stSize)
 		{
-			clNewFont.OnResetDevice(clD3D);
+			m_clFont.OnResetDevice(clD3D);
 			this.m_clParticleMs.DeviceReset(clD3D);
 			m_clRunGame.Resize(stSize);
 		}
