@@ -20,8 +20,8 @@ namespace Hexcentric {
 			//Board Data
 			m_clFile = new StreamReader(clFolder + "/BoardData.txt");
 			SPieceDescrip[] aDefinedPieces = LoadPieceDescriptions();
-            ((CScoreModeData)m_clModeData).clObjCounts = new CStoreObjAmounts();
-			LoadObjAmounts(((CScoreModeData)m_clModeData).clObjCounts);
+            ((CScoreModeData)m_clModeData).m_clObjCounts = new CStoreObjAmounts();
+			LoadObjAmounts(((CScoreModeData)m_clModeData).m_clObjCounts);
 			m_clFile.ReadLine(); //#default board
 			((CScoreModeData)m_clModeData).m_clBoardData = LoadDefaultBoard(aDefinedPieces);
 			m_clFile.ReadLine();
@@ -32,7 +32,7 @@ namespace Hexcentric {
 
 			//Spawn Data
 			m_clFile = new StreamReader(clFolder + "/SpawnData.txt");
-			LoadObjAmounts(((CScoreModeData)m_clModeData).clObjCounts);
+			LoadObjAmounts(((CScoreModeData)m_clModeData).m_clObjCounts);
 			m_clFile.ReadLine();
 			((CScoreModeData)m_clModeData).m_stInsertData = LoadInsertData();
 			m_clFile.ReadLine();
@@ -145,8 +145,7 @@ namespace Hexcentric {
 			while(--iNumDescriptions >= 0) {
 				SPieceDescrip stToSetup = new SPieceDescrip();
 
-				string s = m_clFile.ReadLine();
-				string[] aLine = s.Split(' ');
+				string[] aLine = m_clFile.ReadLine().Split(' ');
 
 				stToSetup.iDescripID = Convert.ToInt32(aLine[0]);
 				stToSetup.m_clHexD = new CHexSetup();
@@ -412,8 +411,8 @@ namespace Hexcentric {
 
 			string line = m_clFile.ReadLine();
 			while(null != line) {
-				string szSystemType = line.Split(' ')[2];
-                clRet.Add(LoadParticleData(szSystemType));
+				string clSystemType = line.Split(' ')[2];
+                clRet.Add(LoadParticleData(clSystemType));
 
 				line = m_clFile.ReadLine();
 				if("" == line)

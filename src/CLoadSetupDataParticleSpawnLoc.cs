@@ -6,9 +6,9 @@ namespace Hexcentric {
 	public partial class CLoadSetupData {
 		// Body of one ParticleData.txt block (after its "System = TYPE" line): 6 lines
 		// "MinV = f", "MaxV = f", "Length = x y z", "Width = x y z", "Center = x y z", "NumP = n".
-		private CParticleData LoadParticleData(string szSystemType) {
+		private CParticleData LoadParticleData(string clSystemType) {
 			CExplosionParticleData clRet;
-			CBaseParticles.EParticleTypes eType = CBaseParticles.StringToType(szSystemType);
+			CBaseParticles.EParticleTypes eType = CBaseParticles.StringToType(clSystemType);
 			if(CBaseParticles.EParticleTypes.FlameParticles == eType)
 				clRet = new CFlameParticleData();
 			else if(CBaseParticles.EParticleTypes.SparkParticles == eType)

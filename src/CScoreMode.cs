@@ -254,9 +254,9 @@ namespace Hexcentric
 
             //update the game where there are no changes 
             m_clBoardHandler.Update();
-            CBoardHandler.EHandlerState clHandleState = 
+            CBoardHandler.EHandlerState eState = 
                 m_clBoardHandler.GHandlerState;
-            if(CBoardHandler.EHandlerState.UPDATE_DEFAULT == clHandleState)
+            if(CBoardHandler.EHandlerState.UPDATE_DEFAULT == eState)
             {
                 if(UpdateNPPSpawn())
                     return;

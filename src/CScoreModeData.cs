@@ -11,7 +11,7 @@ namespace Hexcentric {
 	#region Data
 	//Self contained data structs
 	public class CScoreModeData : CBaseModeData {
-		public CStoreObjAmounts clObjCounts = null;
+		public CStoreObjAmounts m_clObjCounts = null;
 		public int m_iNumStorePieces = 0;
 		public float m_fForcePlaceTime = 0.0f;
 

@@ -8,12 +8,12 @@ namespace Hexcentric {
 
         private Int32 m_iLinksRemoved;
 
-        private bool bSuccessOnEnd;
+        private bool m_bSuccessOnEnd;
 
         public RemoveLinkCount() {
             m_iLinksToRemove = 0;
             m_iLinksRemoved = 0;
-            bSuccessOnEnd = true;
+            m_bSuccessOnEnd = true;
 
             m_aObjReqs = new EObjReqs[1];
             m_eState = EChallangeStates.InProgress;
@@ -28,7 +28,7 @@ namespace Hexcentric {
         public override void Update(ArrayList clObjs)
         {
             if (m_iLinksToRemove <= (m_iLinksRemoved += ((CRemovalEvents)clObjs[0]).m_iNumLinks)) {
-                if (true == bSuccessOnEnd) {
+                if (true == m_bSuccessOnEnd) {
                     m_eState = EChallangeStates.Completed;
                 } else {
                     m_eState = EChallangeStates.Failed;

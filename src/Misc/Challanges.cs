@@ -217,7 +217,7 @@ namespace Hexcentric
 		{
 			get
 			{
-				return 1f - ((float)(m_iPieceReq - m_iCombinedRemoval))/((float)m_iPieceReq);
+				return 1f - ((float)(m_iPieceReq - m_iCombinedRemoval))/m_iPieceReq;
 			}
 		}	//END public float GPercentComplete
 	}	//END public class CRemovePieceCount : CBaseChallange

@@ -44,30 +44,30 @@ namespace Hexcentric
 				return new StreamReader(m_clDefaultObjDataPath + clFile);
 			}
 		}
-		public void LoadTypeData(EObjectTypes eType, Device clD3D, CPieceGenerator clPieceGen, CTextureManager oTexM, CMeshManager oMeshM)
+		public void LoadTypeData(EObjectTypes eType, Device clD3D, CPieceGenerator clPieceGen, CTextureManager clTexM, CMeshManager clMeshM)
 		{
 			if (EObjectTypes.STEEL_PIECE == eType)
-				LoadSteelHexegonPiece(clD3D, clPieceGen, oTexM, oMeshM, "SteelHex.txt");
+				LoadSteelHexegonPiece(clD3D, clPieceGen, clTexM, clMeshM, "SteelHex.txt");
 			else if (EObjectTypes.GAME_PIECE == eType)
-				LoadHexagonPiece(clD3D, clPieceGen, oTexM, oMeshM, "BaseHex.txt");
+				LoadHexagonPiece(clD3D, clPieceGen, clTexM, clMeshM, "BaseHex.txt");
 			else if (EObjectTypes.PIECE_SEGMENT == eType)
-				LoadPieceSegment(clD3D, clPieceGen, oTexM, oMeshM, "PieceSegment.txt");
+				LoadPieceSegment(clD3D, clPieceGen, clTexM, clMeshM, "PieceSegment.txt");
 			else if (EObjectTypes.FIRE_ITEM == eType)
-				LoadFireItem(clD3D, clPieceGen, oTexM, oMeshM, "FireItem.txt");
+				LoadFireItem(clD3D, clPieceGen, clTexM, clMeshM, "FireItem.txt");
 			else if (EObjectTypes.BOMB_ITEM == eType)
-				LoadBombItem(clD3D, clPieceGen, oTexM, oMeshM, "BombItem.txt");
+				LoadBombItem(clD3D, clPieceGen, clTexM, clMeshM, "BombItem.txt");
 			else if (EObjectTypes.MYSTERY_PIECE == eType)
-				LoadMysteryPiece(clD3D, clPieceGen, oTexM, oMeshM, "MysteryPiece.txt");
+				LoadMysteryPiece(clD3D, clPieceGen, clTexM, clMeshM, "MysteryPiece.txt");
 			else if (EObjectTypes.MAGIC_PIECE == eType)
-				LoadMagicPiece(clD3D, clPieceGen, oTexM, oMeshM, "MagicPiece.txt");
+				LoadMagicPiece(clD3D, clPieceGen, clTexM, clMeshM, "MagicPiece.txt");
 			else if (EObjectTypes.ACID_ITEM == eType)
-				LoadAcidItem(clD3D, clPieceGen, oTexM, oMeshM, "AcidItem.txt");
+				LoadAcidItem(clD3D, clPieceGen, clTexM, clMeshM, "AcidItem.txt");
 			else if (EObjectTypes.LINK_REQ_PIECE == eType)
-				LoadLinkReqPiece(clD3D, clPieceGen, oTexM, oMeshM, "LinkReqPiece.txt");
+				LoadLinkReqPiece(clD3D, clPieceGen, clTexM, clMeshM, "LinkReqPiece.txt");
 			else if (EObjectTypes.PLACEMENT_REQ_PIECE == eType)
-				LoadPlacementReqPiece(clD3D, clPieceGen, oTexM, oMeshM, "PlacementReqPiece.txt");
+				LoadPlacementReqPiece(clD3D, clPieceGen, clTexM, clMeshM, "PlacementReqPiece.txt");
 			else if (EObjectTypes.ATTACK_ITEM == eType)
-				LoadAttackItem(clD3D, clPieceGen, oTexM, oMeshM, "AttackItem.txt");
+				LoadAttackItem(clD3D, clPieceGen, clTexM, clMeshM, "AttackItem.txt");
 			else
 				throw new Exception("Unhandled Type: " + eType.ToString());
 		}

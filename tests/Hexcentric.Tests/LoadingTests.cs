@@ -61,7 +61,7 @@ namespace Hexcentric.Tests
 				Assert.True(Assert.IsType<CSolidTransformMod>(clData.m_clBoardDisplayData).GUsesTranformMod);
 
 				// object amounts of BoardData.txt and SpawnData.txt together, in file order
-				string[] aCounts = Array.ConvertAll(clData.clObjCounts.m_clCounts.ToArray(), o => ((CObjCount)o).eType + " " + ((CObjCount)o).iCount);
+				string[] aCounts = Array.ConvertAll(clData.m_clObjCounts.m_clCounts.ToArray(), o => ((CObjCount)o).eType + " " + ((CObjCount)o).iCount);
 				Assert.Equal(new[] { "GAME_PIECE 110", "ACID_ITEM 10", "MYSTERY_PIECE 10", "MAGIC_PIECE 10", "STEEL_PIECE 10", "PLACEMENT_REQ_PIECE 10" }, aCounts);
 
 				// SpawnData.txt: insertion, spawn methods, player and non-player rules and locations

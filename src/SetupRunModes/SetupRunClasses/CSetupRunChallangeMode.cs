@@ -68,7 +68,7 @@ namespace Hexcentric
 
             m_clObjsToCreate = new CObjsToCreate();
 
-            foreach (CObjCount clCount in m_clModeData.clObjCounts.m_clCounts)
+            foreach (CObjCount clCount in m_clModeData.m_clObjCounts.m_clCounts)
             {
                 m_clObjFiles.LoadTypeData(clCount.eType, clD3D, m_clPieceGen, m_clTexM, m_clMeshM);
                 m_clObjsToCreate.AddObjects(clCount.eType, clCount.iCount, false);

@@ -104,7 +104,7 @@ namespace Hexcentric
 			m_clObjsToCreate = new CObjsToCreate();
 
 			// load each of the object data structures
-			IEnumerator clIter = m_clModeData.clObjCounts.m_clCounts.GetEnumerator();
+			IEnumerator clIter = m_clModeData.m_clObjCounts.m_clCounts.GetEnumerator();
 			while (clIter.MoveNext())
 			{
 				m_clObjFiles.LoadTypeData(((CObjCount)(clIter.Current)).eType, clD3D, m_clPieceGen,
