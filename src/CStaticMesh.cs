@@ -39,26 +39,26 @@ namespace Hexcentric
         {
             Dispose();
 
-            ExtendedMaterial[] stMeshMaterials;
+            ExtendedMaterial[] aMeshMaterials;
 
-            m_clMeshData = Mesh.FromFile(clFileName, MeshFlags.Managed, clD3D, out stMeshMaterials);
+            m_clMeshData = Mesh.FromFile(clFileName, MeshFlags.Managed, clD3D, out aMeshMaterials);
 
             // Load the materials and textures
 
-            m_aMaterials = new Material[stMeshMaterials.Length];
+            m_aMaterials = new Material[aMeshMaterials.Length];
             m_clTextureFiles = new ArrayList();
             m_clTextures = new ArrayList();
 
-            for (int i = 0; i < stMeshMaterials.Length; i++)
+            for (int i = 0; i < aMeshMaterials.Length; i++)
             {
-                Material stCurrMat = stMeshMaterials[i].Material3D;
+                Material stCurrMat = aMeshMaterials[i].Material3D;
                 stCurrMat.Ambient = stCurrMat.Diffuse;
                 m_aMaterials[i] = stCurrMat;
 
                 // Set the texture
-                clTexManager.AddTexture(stMeshMaterials[i].TextureFilename, clD3D, true);
-                m_clTextureFiles.Add(stMeshMaterials[i].TextureFilename);
-                m_clTextures.Add(clTexManager.GetTexture(stMeshMaterials[i].TextureFilename));
+                clTexManager.AddTexture(aMeshMaterials[i].TextureFilename, clD3D, true);
+                m_clTextureFiles.Add(aMeshMaterials[i].TextureFilename);
+                m_clTextures.Add(clTexManager.GetTexture(aMeshMaterials[i].TextureFilename));
             }
 
             m_clFileName = Path.GetFileName(clFileName);

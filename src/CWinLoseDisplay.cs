@@ -52,12 +52,12 @@ namespace Hexcentric
 		}
 		public bool GFinished
 		{ get { return m_clTimeWait.Finished(); } }
-		public void StartWinLose(bool bChoice)
+		public void StartWinLose(bool bWin)
 		{
 			m_clWinSprite.GSTransform.AbsScale(0, m_stStoreWinScale.Y, m_stStoreWinScale.Z);
 			m_clLoseSprite.GTransform.AbsScale(0, m_stStoreLoseScale.Y, m_stStoreLoseScale.Z);
 
-			m_bWinScreen = bChoice;
+			m_bWinScreen = bWin;
 			if(m_bWinScreen)
 			{
 				m_clTimeWait.GSTimeWait = m_fWinTime;

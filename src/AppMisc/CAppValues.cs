@@ -82,53 +82,53 @@ namespace Hexcentric.MiscAppObjs
 		 * Save Options*/
 		public void SaveOptions()
 		{
-			StreamWriter opt = new StreamWriter(m_clOptionPath + "InitValues.txt");
+			StreamWriter clFile = new StreamWriter(m_clOptionPath + "InitValues.txt");
 
-			opt.WriteLine("WindowedRes = " + m_stWindowedRes.Width + " " + m_stWindowedRes.Height);
-			opt.WriteLine("FullscreenRes = " + m_stFullScreenRes.Width + " " + m_stFullScreenRes.Height);
+			clFile.WriteLine("WindowedRes = " + m_stWindowedRes.Width + " " + m_stWindowedRes.Height);
+			clFile.WriteLine("FullscreenRes = " + m_stFullScreenRes.Width + " " + m_stFullScreenRes.Height);
 
 			if (m_bStartFullscreen)
-				opt.WriteLine("StartFullscreen = 1");
+				clFile.WriteLine("StartFullscreen = 1");
 			else
-				opt.WriteLine("StartFullscreen = 0");
+				clFile.WriteLine("StartFullscreen = 0");
 
 			if (m_bDisplayMovementArrows)
-				opt.WriteLine("DisplayMovementArrows = 1");
+				clFile.WriteLine("DisplayMovementArrows = 1");
 			else
-				opt.WriteLine("DisplayMovementArrows = 0");
+				clFile.WriteLine("DisplayMovementArrows = 0");
 
-			opt.WriteLine("DifficultyLevel = " + m_iDifficultyLevel.ToString());
-			opt.Close();
+			clFile.WriteLine("DifficultyLevel = " + m_iDifficultyLevel.ToString());
+			clFile.Close();
 		}
 		/*
 		 * Save High Scores*/
 		public void SaveHighScores()
 		{
-			StreamWriter hs = new StreamWriter(m_clOptionPath + "HighScores.txt");
+			StreamWriter clFile = new StreamWriter(m_clOptionPath + "HighScores.txt");
 
-			foreach (int clScore in m_aScoreModeHighScores)
-				hs.WriteLine(clScore.ToString());
-			hs.WriteLine();
-			foreach (int clScore in m_aProgressModeHighScores)
-				hs.WriteLine(clScore.ToString());
-			hs.Close();
+			foreach (int iScore in m_aScoreModeHighScores)
+				clFile.WriteLine(iScore.ToString());
+			clFile.WriteLine();
+			foreach (int iScore in m_aProgressModeHighScores)
+				clFile.WriteLine(iScore.ToString());
+			clFile.Close();
 		}
 		/*
 		 * Load High Scores from file*/
 		public void LoadHighScores()
 		{
-			using (StreamReader clHS = new StreamReader("Options//HighScores.txt"))
+			using (StreamReader clFile = new StreamReader("Options//HighScores.txt"))
 			{
 
 				m_aScoreModeHighScores = new int[6];
 				for (int i=0; i<6; i++)
-					m_aScoreModeHighScores[i] = int.Parse(clHS.ReadLine());
+					m_aScoreModeHighScores[i] = int.Parse(clFile.ReadLine());
 
-				clHS.ReadLine();
+				clFile.ReadLine();
 
 				m_aProgressModeHighScores = new int[6];
 				for (int i = 0; i < 6; i++)
-					m_aProgressModeHighScores[i] = int.Parse(clHS.ReadLine());
+					m_aProgressModeHighScores[i] = int.Parse(clFile.ReadLine());
 			}
 		}
 		/*

@@ -51,18 +51,18 @@ namespace Hexcentric
 
 
 		#region input functions
-		public void StoreInput(System.Windows.Forms.Keys clKey)
+		public void StoreInput(System.Windows.Forms.Keys eInput)
 		{
 			if (m_clInput != null)
 			{
-				m_clInput.AddInput(clKey);
+				m_clInput.AddInput(eInput);
 			}
 		}
 
 		#endregion
 
 		#region rendering functions
-		public void LoadMessageBox(Microsoft.DirectX.Direct3D.Device clD3D, CTextureManager clTexM, CGameApp.DInterfaceFunc clButtonInterface, string clMessageBox, string clMessage)
+		public void LoadMessageBox(Microsoft.DirectX.Direct3D.Device clD3D, CTextureManager clTexM, CGameApp.DInterfaceFunc dlButtonInterface, string clMessageBox, string clMessage)
 		{
 			m_bMenuFinished = false;
 
@@ -112,7 +112,7 @@ namespace Hexcentric
 					if (clSearchString == clString)
 					{
 						m_clCurrMenu = new Hexcentric.Menus.CMenuScreen();
-						LoadMenu(clD3D, clButtonInterface, clFile);
+						LoadMenu(clD3D, dlButtonInterface, clFile);
 
 						clFile.Close();
 						m_clSoundM.EndAll();
@@ -178,10 +178,10 @@ namespace Hexcentric
 
 		public void Resize(Microsoft.DirectX.Vector2 stDims)
 		{
-			System.Drawing.Size clSize;
-			clSize = new System.Drawing.Size((int)stDims.X ,(int)stDims.Y);
+			System.Drawing.Size stSize;
+			stSize = new System.Drawing.Size((int)stDims.X ,(int)stDims.Y);
 
-			m_clScaleDims.CalcNewScale(ref clSize);
+			m_clScaleDims.CalcNewScale(ref stSize);
 
 			if (m_clCurrMenu != null)
 			{

@@ -152,7 +152,7 @@ namespace Hexcentric
 		public void LoadMenu(Device clD3D, CTextureManager clTexM)
 		{
 			#region Setup
-			String clStripName = null;
+			String clSoundName = null;
 
 			m_clScoreDispWait.GSTimeWait = 9;
 			m_clTexM = clTexM;
@@ -190,13 +190,13 @@ namespace Hexcentric
 			clFile.ReadLine(); //Skip dashed line
 			
 			#region Load Sound
-			clStripName = clFile.ReadLine().Split(' ')[2]; //Hopefully setup sound section
-			m_clSoundM.AddSound(clStripName);
-			m_iSelectChangeSoundID = m_clSoundM.GetSoundID(clStripName);
+			clSoundName = clFile.ReadLine().Split(' ')[2]; //Hopefully setup sound section
+			m_clSoundM.AddSound(clSoundName);
+			m_iSelectChangeSoundID = m_clSoundM.GetSoundID(clSoundName);
 
-			clStripName = clFile.ReadLine().Split(' ')[2]; //Hopefully setup moo sound section
-			m_clSoundM.AddSound(clStripName);
-			m_iMooSoundID = m_clSoundM.GetSoundID(clStripName);
+			clSoundName = clFile.ReadLine().Split(' ')[2]; //Hopefully setup moo sound section
+			m_clSoundM.AddSound(clSoundName);
+			m_iMooSoundID = m_clSoundM.GetSoundID(clSoundName);
 
 			#endregion
 			

@@ -33,7 +33,7 @@ namespace Hexcentric
 		/// </summary>
 		public void AddTexture(string clFileName, Device clD3D, bool bFlag)
 		{
-			// bFlag is unused (true from fonts, skybox, meshes; false from CSetupMode).
+			// bFlag is unused (true from fonts, sprites, skybox, meshes; false from CBaseSetupRunMode and CObjData).
 			if (String.IsNullOrEmpty(clFileName) || m_clTextures.ContainsKey(clFileName))
 			{
 				return;

@@ -17,19 +17,18 @@ namespace Hexcentric.Board
         {
             int iTexMod = -1;
             m_iNumChanged = 0;
-            SBoardLoc clWalkLoc = new SBoardLoc();
+            SBoardLoc stWalkLoc = new SBoardLoc();
             for (int iCurrMove = 0; iCurrMove <= 3; ++iCurrMove)
             {
-                if (clMoveChecker.MovePossible((EInputTypes)iCurrMove, ref rCurrLoc, ref clWalkLoc, ref iTexMod) == true)
+                if (clMoveChecker.MovePossible((EInputTypes)iCurrMove, ref rCurrLoc, ref stWalkLoc, ref iTexMod) == true)
                 {
-                    CBaseHex clBaseHex = (CBaseHex)clBoard.GetSeg(clWalkLoc.iC, clWalkLoc.iR).m_clSegObj;
+                    CBaseHex clBaseHex = clBoard.GetSeg(stWalkLoc.iC, stWalkLoc.iR).m_clSegObj;
                     if (clBaseHex != null)
                     {
-                        CTexture clBaseTex = (CTexture)clBaseHex.m_clDisp.GMesh.Textures[iTexMod];
-                        m_aTexVals[m_iNumChanged] = clBaseTex;
+                        m_aTexVals[m_iNumChanged] = (CTexture)clBaseHex.m_clDisp.GMesh.Textures[iTexMod];
                         clBaseHex.m_clDisp.GMesh.Textures[iTexMod] = m_clDispTex;
                         m_aSegChange[m_iNumChanged] = iTexMod;
-                        m_aChangedLocs[m_iNumChanged++] = clWalkLoc;
+                        m_aChangedLocs[m_iNumChanged++] = stWalkLoc;
                     }
                 }
             }
@@ -39,7 +38,7 @@ namespace Hexcentric.Board
         {
             for (int iCurrMove = 0; iCurrMove < m_iNumChanged; ++iCurrMove)
             {
-                CBaseHex clBaseHex = (CBaseHex)clBoard.GetSeg(m_aChangedLocs[iCurrMove].iC, m_aChangedLocs[iCurrMove].iR).m_clSegObj;
+                CBaseHex clBaseHex = clBoard.GetSeg(m_aChangedLocs[iCurrMove].iC, m_aChangedLocs[iCurrMove].iR).m_clSegObj;
                 clBaseHex.m_clDisp.GMesh.Textures[m_aSegChange[iCurrMove]] = m_aTexVals[iCurrMove];
             }
         }

@@ -13,9 +13,9 @@ namespace Hexcentric
 	{
 		private Device									m_clDevice = null;
 		private PresentParameters						m_clPP = null;
-		private Caps									m_clCaps;
+		private Caps									m_stCaps;
 		private Control									m_clRenderWindow = null;
-		private DisplayMode								m_clDisplayMode;
+		private DisplayMode								m_stDisplayMode;
 		private bool									m_bWindowed;
 		private Size									m_stBufferDim;
 
@@ -27,19 +27,19 @@ namespace Hexcentric
 			m_bWindowed = bWindowed;
 			m_clRenderWindow = clControl;
 			
-			m_clDisplayMode = Manager.Adapters [ 0 ].CurrentDisplayMode;
-			m_clCaps =  Manager.GetDeviceCaps ( 0, DeviceType.Hardware );
+			m_stDisplayMode = Manager.Adapters [ 0 ].CurrentDisplayMode;
+			m_stCaps =  Manager.GetDeviceCaps ( 0, DeviceType.Hardware );
 
 			CreateFlags eCreateFlags;
 
-			if ( m_clCaps.DeviceCaps.SupportsHardwareTransformAndLight ){
+			if ( m_stCaps.DeviceCaps.SupportsHardwareTransformAndLight ){
 				eCreateFlags = CreateFlags.HardwareVertexProcessing;
 			}
 			else {
 				eCreateFlags = CreateFlags.SoftwareVertexProcessing;
 			}
 
-			if ( m_clCaps.DeviceCaps.SupportsPureDevice && ( ( eCreateFlags & CreateFlags.HardwareVertexProcessing ) != 0 ) ){
+			if ( m_stCaps.DeviceCaps.SupportsPureDevice && ( ( eCreateFlags & CreateFlags.HardwareVertexProcessing ) != 0 ) ){
 				eCreateFlags |= CreateFlags.PureDevice;
 			}
 
@@ -63,7 +63,7 @@ namespace Hexcentric
 		{
 			m_clPP = new PresentParameters ();
 
-			Format eFormat = ( m_bWindowed )? m_clDisplayMode.Format : Format.X8R8G8B8;
+			Format eFormat = ( m_bWindowed )? m_stDisplayMode.Format : Format.X8R8G8B8;
 
 			if ( Manager.CheckDeviceFormat ( 0, DeviceType.Hardware, eFormat, 
 											 Usage.DepthStencil, ResourceType.Surface, DepthFormat.D24S8 ) ){
@@ -95,7 +95,7 @@ namespace Hexcentric
 			m_clPP.Windowed					= m_bWindowed;
 			m_clPP.EnableAutoDepthStencil	= true;
 			m_clPP.PresentFlag				= PresentFlag.DiscardDepthStencil;
-			m_clPP.FullScreenRefreshRateInHz=( m_bWindowed )? 0 : m_clDisplayMode.RefreshRate;
+			m_clPP.FullScreenRefreshRateInHz=( m_bWindowed )? 0 : m_stDisplayMode.RefreshRate;
 			m_clPP.PresentationInterval		=( m_bWindowed )? PresentInterval.Immediate : PresentInterval.Default;
 
 			return true;
