@@ -92,14 +92,14 @@ namespace Hexcentric {
 
 		private void CreateInputObj( ) {
 			m_clInput = new CInputObject( );
-			ArrayList aClInput = new ArrayList( );
-			aClInput.Add( m_clAppVals.m_clInput.m_aInputVals[ 0 ] );
-			aClInput.Add( m_clAppVals.m_clInput.m_aInputVals[ 1 ] );
-			aClInput.Add( m_clAppVals.m_clInput.m_aInputVals[ 2 ] );
-			aClInput.Add( m_clAppVals.m_clInput.m_aInputVals[ 3 ] );
-			aClInput.Add( m_clAppVals.m_clInput.m_aInputVals[ 4 ] );
-			aClInput.Add( m_clAppVals.m_clInput.m_aInputVals[ 5 ] );
-			aClInput.Add( m_clAppVals.m_clInput.m_aInputVals[ 6 ] );
+			ArrayList aKeys = new ArrayList( );
+			aKeys.Add( m_clAppVals.m_clInput.m_aInputVals[ 0 ] );
+			aKeys.Add( m_clAppVals.m_clInput.m_aInputVals[ 1 ] );
+			aKeys.Add( m_clAppVals.m_clInput.m_aInputVals[ 2 ] );
+			aKeys.Add( m_clAppVals.m_clInput.m_aInputVals[ 3 ] );
+			aKeys.Add( m_clAppVals.m_clInput.m_aInputVals[ 4 ] );
+			aKeys.Add( m_clAppVals.m_clInput.m_aInputVals[ 5 ] );
+			aKeys.Add( m_clAppVals.m_clInput.m_aInputVals[ 6 ] );
 
 			ArrayList aInputConvert = new ArrayList( );
 			aInputConvert.Add( ( int )CInputObject.EInputButtons.b0 );
@@ -110,7 +110,7 @@ namespace Hexcentric {
 			aInputConvert.Add( ( int )CInputObject.EInputButtons.b5 );
 			aInputConvert.Add( ( int )CInputObject.EInputButtons.b6 );
 
-			m_clInput.AddKeysInputTypes( aClInput , aInputConvert );
+			m_clInput.AddKeysInputTypes( aKeys , aInputConvert );
 			m_clInput.GSAcceptInput = true;
 
 			m_clSetInput = new CSetInputObj( );
@@ -244,9 +244,7 @@ namespace Hexcentric {
 		
 		//When the menu is running
 		void HandleMenuInput( KeyEventArgs clEvent ) {
-			Keys eKey = clEvent.KeyCode;
-
-			if( eKey == Keys.Escape ) {
+			if( clEvent.KeyCode == Keys.Escape ) {
 				if( null == m_clNetworkMessageDisp ) {
 					LoadNetworkMessages( );
 				}
@@ -275,9 +273,9 @@ namespace Hexcentric {
 				dlFunc = this.GetContinueMenu( );
 			}	else {
 				if( "EndClient" == clAction ) {
-					return( ( CGameClient )( ( CSetupRunClient )m_clRunMode ).GetGame( ) ).GetEndClient( );
+					return( ( CGameClient )m_clRunMode.GetGame( ) ).GetEndClient( );
 				}	else if( "AttemptReplay" == clAction ) {
-					return( ( CGameClient )( ( CSetupRunClient )m_clRunMode ).GetGame( ) ).GetAttemptReplay( );
+					return( ( CGameClient )m_clRunMode.GetGame( ) ).GetAttemptReplay( );
 				}	else if( "EndNetworkGame" == clAction ) {
 					dlFunc = this.GetEndNetworkGame();
 				}
@@ -287,8 +285,7 @@ namespace Hexcentric {
 		}
 
 		void OnKeyDown( object sender , KeyEventArgs clEvent ) {
-			Keys key = clEvent.KeyCode;
-			if( key == Keys.F1 ) {
+			if( clEvent.KeyCode == Keys.F1 ) {
 				m_clFramework.ToggleFullscreen( );
 			}
 			HandleMessageBoxInput( clEvent );

@@ -29,9 +29,9 @@ namespace Hexcentric.Menus
         {
             if (aMenuSelections != null)
             {
-                foreach (CMenuSelection mSelect in aMenuSelections)
-                    if (mSelect != null)
-                        mSelect.Dispose();
+                foreach (CMenuSelection sel in aMenuSelections)
+                    if (sel != null)
+                        sel.Dispose();
             }
         }
 

@@ -114,7 +114,7 @@ namespace Hexcentric.Menus
     public class CMenuMultiSelection : CMenuSelection
     {
         public int m_iCurrInd = 0;
-        public CBaseSprite[] m_aSelections = null;  // Interleave two sprites (normal, selected)
+        public CBaseSprite[] m_aSelections = null;  // Interleave two sprites (selected, normal)
         
         public CMenuMultiSelection()
         {
@@ -154,27 +154,27 @@ namespace Hexcentric.Menus
 
         public override void Dispose()
         {
-            foreach (CBaseSprite v in m_aSelections)
+            foreach (CBaseSprite clSprite in m_aSelections)
             {
-                v.Dispose();
+                clSprite.Dispose();
             }
             base.Dispose();
         }
 
         public override void Resize(Vector2 stDims)
         {
-            foreach(CBaseSprite v in m_aSelections)
+            foreach(CBaseSprite clSprite in m_aSelections)
             {
-                v.SetDim(stDims);
+                clSprite.SetDim(stDims);
             }
             base.Resize(stDims);
         }
 
         public override void Resize(System.Drawing.Size stDims)
         {
-            foreach (CBaseSprite v in m_aSelections)
+            foreach (CBaseSprite clSprite in m_aSelections)
             {
-                v.SetDim(stDims);
+                clSprite.SetDim(stDims);
             }
             base.Resize(stDims);
         }

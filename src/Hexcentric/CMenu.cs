@@ -881,10 +881,10 @@ namespace Hexcentric
 		{
 			StreamReader clFile = new StreamReader(m_clAppVals.m_clNetworkModePath + "Handycap.txt");
 
-			String clInput = null;
-			while((clInput = clFile.ReadLine()) != null)
+			String clLine = null;
+			while((clLine = clFile.ReadLine()) != null)
 			{
-				String[] aStrs = clInput.Split(' ');
+				String[] aStrs = clLine.Split(' ');
 
 				if("MaxHandycap" == aStrs[0])
 				{
@@ -915,12 +915,12 @@ namespace Hexcentric
 		{
 			StreamReader clFile = new StreamReader(m_clAppVals.m_clProgressModePath + "LevelOrders.txt");
 
-			String clInput = null;
+			String clLine = null;
 			Int32 iCount = 1;
 			m_clFont.ClearStrings();
-			while((clInput = clFile.ReadLine()) != null)
+			while((clLine = clFile.ReadLine()) != null)
 			{
-				CStringBlock clTemp = new CStringBlock("Level " + iCount + ": " + clInput, new RectangleF(m_clLevSelectProgressModeMenu.m_aExtraPos[0].X, m_clLevSelectProgressModeMenu.m_aExtraPos[0].Y, 900, 900), CImageFont.EAlign.Left, 28, new ColorValue(1,1,1),true);
+				CStringBlock clTemp = new CStringBlock("Level " + iCount + ": " + clLine, new RectangleF(m_clLevSelectProgressModeMenu.m_aExtraPos[0].X, m_clLevSelectProgressModeMenu.m_aExtraPos[0].Y, 900, 900), CImageFont.EAlign.Left, 28, new ColorValue(1,1,1),true);
 				clTemp = clTemp.GetAdjusted(m_clScaleDims.m_fScale);
 				m_clFont.AddString(clTemp, false);
 
@@ -936,12 +936,12 @@ namespace Hexcentric
         {
             StreamReader clFile = new StreamReader(m_clAppVals.m_clScoreModePath + "LevelOrders.txt");
 
-            String clInput = null;
+            String clLine = null;
             Int32 iCount = 1;
             m_clFont.ClearStrings();
-            while ((clInput = clFile.ReadLine()) != null)
+            while ((clLine = clFile.ReadLine()) != null)
             {
-                CStringBlock clTemp = new CStringBlock("Level " + iCount + ": " + clInput, new RectangleF(m_clLevSelectProgressModeMenu.m_aExtraPos[0].X, m_clLevSelectProgressModeMenu.m_aExtraPos[0].Y, 900, 900), CImageFont.EAlign.Left, 28, new ColorValue(1, 1, 1), true);
+                CStringBlock clTemp = new CStringBlock("Level " + iCount + ": " + clLine, new RectangleF(m_clLevSelectProgressModeMenu.m_aExtraPos[0].X, m_clLevSelectProgressModeMenu.m_aExtraPos[0].Y, 900, 900), CImageFont.EAlign.Left, 28, new ColorValue(1, 1, 1), true);
                 clTemp = clTemp.GetAdjusted(m_clScaleDims.m_fScale);
                 m_clFont.AddString(clTemp, false);
 
@@ -957,12 +957,12 @@ namespace Hexcentric
         {
             StreamReader clFile = new StreamReader(m_clAppVals.m_clProgressModePath + "LevelOrders.txt");
 
-            String clInput = null;
+            String clLine = null;
             Int32 iCount = 1;
             m_clFont.ClearStrings();
-            while ((clInput = clFile.ReadLine()) != null)
+            while ((clLine = clFile.ReadLine()) != null)
             {
-                CStringBlock clTemp = new CStringBlock("Level " + iCount + ": " + clInput, new RectangleF(m_clLevSelectProgressModeMenu.m_aExtraPos[0].X, m_clLevSelectProgressModeMenu.m_aExtraPos[0].Y, 900, 900), CImageFont.EAlign.Left, 28, new ColorValue(1, 1, 1), true);
+                CStringBlock clTemp = new CStringBlock("Level " + iCount + ": " + clLine, new RectangleF(m_clLevSelectProgressModeMenu.m_aExtraPos[0].X, m_clLevSelectProgressModeMenu.m_aExtraPos[0].Y, 900, 900), CImageFont.EAlign.Left, 28, new ColorValue(1, 1, 1), true);
                 clTemp = clTemp.GetAdjusted(m_clScaleDims.m_fScale);
                 m_clFont.AddString(clTemp, false);
 
@@ -978,12 +978,12 @@ namespace Hexcentric
 		{
 			StreamReader clFile = new StreamReader(m_clAppVals.m_clScoreModePath + "LevelOrders.txt");
 
-			String clInput = null;
+			String clLine = null;
 			Int32 iCount = 1;
 			m_clFont.ClearStrings();
-			while((clInput = clFile.ReadLine()) != null)
+			while((clLine = clFile.ReadLine()) != null)
 			{
-				CStringBlock clTemp = new CStringBlock("Level " + iCount + ": " + clInput, new RectangleF(m_clLevSelectMenu.m_aExtraPos[0].X, m_clLevSelectMenu.m_aExtraPos[0].Y, 900, 900), CImageFont.EAlign.Left, 28, new ColorValue(1,1,1),true);
+				CStringBlock clTemp = new CStringBlock("Level " + iCount + ": " + clLine, new RectangleF(m_clLevSelectMenu.m_aExtraPos[0].X, m_clLevSelectMenu.m_aExtraPos[0].Y, 900, 900), CImageFont.EAlign.Left, 28, new ColorValue(1,1,1),true);
 				clTemp = clTemp.GetAdjusted(m_clScaleDims.m_fScale);
 				m_clFont.AddString(clTemp, false);
 
@@ -1460,7 +1460,7 @@ namespace Hexcentric
 			get { return m_iLevToLoad; }
 		}
 
-		public static CMenu LoadMenu(StreamReader clFile, CGameApp.DInterfaceFunc clInterfaceFunc, Device clD3D, CTextureManager clTexM)
+		public static CMenu LoadMenu(StreamReader clFile, CGameApp.DInterfaceFunc dlInterfaceFunc, Device clD3D, CTextureManager clTexM)
 		{
 			return null;
 		}
@@ -1504,7 +1504,7 @@ namespace Hexcentric
 
 		//Used to toggle between score and progress mode high scores on the main menu.
 		CTimeWait m_clScoreDispWait = null;
-		CRunGame.EGameType m_eModeToRun = 0;
+		CRunGame.EGameType m_eModeToRun = CRunGame.EGameType.ScoreMode;
 		CRunGame.EGameType m_eShowScoreFor = CRunGame.EGameType.ScoreMode;
 
 		//Used to get the size of the window, the size used to change the size of menu sprites, and the size used to load the appropiate assets for the resolution.
