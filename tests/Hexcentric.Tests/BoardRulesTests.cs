@@ -198,7 +198,7 @@ namespace Hexcentric.Tests
 
 				// no colour twice, as the network game deals, with one colour to deal from
 				clGen.SReuseColorAllowed = false;
-				clGen.SNumColsToUse = 1;
+				clGen.SNumColorsToUse = 1;
 				System.Threading.Tasks.Task<CBaseHex> clDeal = System.Threading.Tasks.Task.Run(() => clGen.GenerateRandomHex(m_clHandler.GetObjectManager()));
 				Assert.True(clDeal.Wait(5000), "dealing from one colour hangs");
 				for (int iSeg = 1; iSeg < 6; iSeg++)

@@ -156,9 +156,9 @@ namespace Hexcentric
 
             if (clObj != null)
             {
-                Vector3 clWorld = new Vector3(0, 0, 0);
-                Vector3 clPiecePos = m_clSetHexPos.GetPiecePos(iC, iR, ref clWorld);
-                clBoardSeg.m_clSegObj.GetBaseTransform().AbsTrans(clPiecePos.X, clPiecePos.Y, clPiecePos.Z);
+                Vector3 stWorld = new Vector3(0, 0, 0);
+                Vector3 stPiecePos = m_clSetHexPos.GetPiecePos(iC, iR, ref stWorld);
+                clBoardSeg.m_clSegObj.GetBaseTransform().AbsTrans(stPiecePos.X, stPiecePos.Y, stPiecePos.Z);
             }
 
             if (bReinsertOldObj == true)
@@ -257,15 +257,15 @@ namespace Hexcentric
 
                 if (clBoardSeg0.m_clSegObj != null)
                 {
-                    Vector3 clWorld = new Vector3(0, 0, 0);
-                    Vector3 clPiecePos = m_clSetHexPos.GetPiecePos(iC1, iR1, ref clWorld);
-                    clBoardSeg0.m_clSegObj.GetBaseTransform().AbsTrans(clPiecePos.X, clPiecePos.Y, clPiecePos.Z);
+                    Vector3 stWorld = new Vector3(0, 0, 0);
+                    Vector3 stPiecePos = m_clSetHexPos.GetPiecePos(iC1, iR1, ref stWorld);
+                    clBoardSeg0.m_clSegObj.GetBaseTransform().AbsTrans(stPiecePos.X, stPiecePos.Y, stPiecePos.Z);
                 }
                 if (clBoardSeg1.m_clSegObj != null)
                 {
-                    Vector3 clWorld = new Vector3(0, 0, 0);
-                    Vector3 clPiecePos = m_clSetHexPos.GetPiecePos(iC0, iR0, ref clWorld);
-                    clBoardSeg1.m_clSegObj.GetBaseTransform().AbsTrans(clPiecePos.X, clPiecePos.Y, clPiecePos.Z);
+                    Vector3 stWorld = new Vector3(0, 0, 0);
+                    Vector3 stPiecePos = m_clSetHexPos.GetPiecePos(iC0, iR0, ref stWorld);
+                    clBoardSeg1.m_clSegObj.GetBaseTransform().AbsTrans(stPiecePos.X, stPiecePos.Y, stPiecePos.Z);
                 }
                 return true;
             }
@@ -304,10 +304,9 @@ namespace Hexcentric
                     CHexBoardSeg clSeg = GetSeg(iCurrCol, iCurrRow);
                     if (clSeg.m_clSegObj != null)
                     {
-                        CTransform clSegTransform = clSeg.m_clSegObj.GetBaseTransform();
-                        Vector3 clWorld = new Vector3(0, 0, 0);
-                        Vector3 clPiecePos = m_clSetHexPos.GetPiecePos(iCurrCol, iCurrRow, ref clWorld);
-                        clSegTransform.AbsTrans(clPiecePos.X, clPiecePos.Y, clPiecePos.Z);
+                        Vector3 stWorld = new Vector3(0, 0, 0);
+                        Vector3 stPiecePos = m_clSetHexPos.GetPiecePos(iCurrCol, iCurrRow, ref stWorld);
+                        clSeg.m_clSegObj.GetBaseTransform().AbsTrans(stPiecePos.X, stPiecePos.Y, stPiecePos.Z);
                     }
                 }
             }
@@ -325,13 +324,12 @@ namespace Hexcentric
             {
                 return false;
             }
-            int iNumRows = NumRows;
             if (rIndex.iC < NumCols - 1)
             {
                 ++rIndex.iC;
                 return true;
             }
-            else if (rIndex.iR < iNumRows - 1)
+            else if (rIndex.iR < NumRows - 1)
             {
                 rIndex.iC = 0;
                 ++rIndex.iR;
@@ -347,13 +345,12 @@ namespace Hexcentric
             {
                 return false;
             }
-            int iNumCols = NumCols;
             if (rIndex.iR < NumRows - 1)
             {
                 ++rIndex.iR;
                 return true;
             }
-            else if (rIndex.iC < iNumCols - 1)
+            else if (rIndex.iC < NumCols - 1)
             {
                 rIndex.iR = 0;
                 ++rIndex.iC;
@@ -364,23 +361,23 @@ namespace Hexcentric
 
         public void ResetSegLinkStartVal(int iVal)
         {
-            SBoardLoc clIndex = new SBoardLoc(0,0);
-            GetSeg(clIndex.iC, clIndex.iR).ResetLinkStart(iVal);
+            SBoardLoc stIndex = new SBoardLoc(0,0);
+            GetSeg(stIndex.iC, stIndex.iR).ResetLinkStart(iVal);
 
-            while (NextIndexStandard(ref clIndex) == true)
+            while (NextIndexStandard(ref stIndex) == true)
             {
-                GetSeg(clIndex.iC, clIndex.iR).ResetLinkStart(iVal);
+                GetSeg(stIndex.iC, stIndex.iR).ResetLinkStart(iVal);
             }
         }
 
         public void ResetAllSegLinkStartVals()
         {
-            SBoardLoc clIndex = new SBoardLoc(0, 0);
-            GetSeg(clIndex.iC, clIndex.iR).ResetLinkStarts();
+            SBoardLoc stIndex = new SBoardLoc(0, 0);
+            GetSeg(stIndex.iC, stIndex.iR).ResetLinkStarts();
 
-            while (NextIndexStandard(ref clIndex) == true)
+            while (NextIndexStandard(ref stIndex) == true)
             {
-                GetSeg(clIndex.iC, clIndex.iR).ResetLinkStarts();
+                GetSeg(stIndex.iC, stIndex.iR).ResetLinkStarts();
             }
         }
 
@@ -450,8 +447,8 @@ namespace Hexcentric
 
         public Vector3 GetWorldPos(int iC, int iR)
         {
-            Vector3 clWorld = new Vector3(0,0,0);
-            return m_clSetHexPos.GetPiecePos(iC, iR, ref clWorld);
+            Vector3 stWorld = new Vector3(0,0,0);
+            return m_clSetHexPos.GetPiecePos(iC, iR, ref stWorld);
         }
 
         public float GFillPercent
@@ -459,8 +456,8 @@ namespace Hexcentric
             get
             {
                 int iNumFilled = 0, iNumSegs = 0;
-                SBoardLoc clIndex = new SBoardLoc(0, 0);
-                CHexBoardSeg clSeg = GetSeg(clIndex.iC, clIndex.iR);
+                SBoardLoc stIndex = new SBoardLoc(0, 0);
+                CHexBoardSeg clSeg = GetSeg(stIndex.iC, stIndex.iR);
                 if (clSeg == null)
                 {
                     return 0.0f;
@@ -470,9 +467,9 @@ namespace Hexcentric
                     ++iNumFilled;
                 }
                 ++iNumSegs;
-                while (NextIndexStandard(ref clIndex) == true)
+                while (NextIndexStandard(ref stIndex) == true)
                 {
-                    if (true == GetSeg(clIndex.iC, clIndex.iR).m_bHoldsPiece)
+                    if (true == GetSeg(stIndex.iC, stIndex.iR).m_bHoldsPiece)
                     {
                         ++iNumFilled;
                     }
@@ -484,9 +481,9 @@ namespace Hexcentric
 
         public CHexBoardSeg GetSegTouching(int iSegOnFrom, ref SBoardLoc rCheckFrom)
         {
-            SBoardLoc clCheck = new SBoardLoc();
-            GetPosHexTouching(iSegOnFrom, ref rCheckFrom, ref clCheck);
-            return GetSeg(clCheck.iC, clCheck.iR);
+            SBoardLoc stCheck = new SBoardLoc();
+            GetPosHexTouching(iSegOnFrom, ref rCheckFrom, ref stCheck);
+            return GetSeg(stCheck.iC, stCheck.iR);
         }
 
         public Vector3 GSOrient

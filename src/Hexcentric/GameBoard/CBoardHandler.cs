@@ -754,12 +754,12 @@ namespace Hexcentric
             }
 
             // Setup and transform to run not just assign the strait move.
-            Vector3 vBegin = new Vector3( 0, -m_fSelectedDistFromB, 0 );
-            vBegin += clUserPiece.GetBaseTransform().Translation;
+            Vector3 vEnd = new Vector3( 0, -m_fSelectedDistFromB, 0 );
+            vEnd += clUserPiece.GetBaseTransform().Translation;
             CTransformMod clMod = new CTransformMod();
             clMod.SetType( ETransformModType.Translate );
             Vector3 vTrans = clUserPiece.GetBaseTransform().Translation;
-            clMod.Set( ref vTrans, ref vBegin, m_fPushInTime );
+            clMod.Set( ref vTrans, ref vEnd, m_fPushInTime );
             
             clUserPiece.SetMovement( clMod );
 
@@ -1784,12 +1784,12 @@ namespace Hexcentric
 		/// <returns> Matching setup method or null. </returns>
 		private DHandleSpawning GetSpawnSetupMethod( EControlTransformType eType )
 		{
-            IEnumerator i = m_clSpawnSetupFuncs.GetEnumerator();
-            while ( i.MoveNext() )
+            IEnumerator clIter = m_clSpawnSetupFuncs.GetEnumerator();
+            while ( clIter.MoveNext() )
             {
-                if ( ((SSpawnHandler)i.Current).eSpawnType == eType )
+                if ( ((SSpawnHandler)clIter.Current).eSpawnType == eType )
                 {
-                    return ((SSpawnHandler)i.Current).dlHandleSpawnFunc;
+                    return ((SSpawnHandler)clIter.Current).dlHandleSpawnFunc;
                 }
             }
 			
@@ -1803,12 +1803,12 @@ namespace Hexcentric
 		/// <returns> Matching update method or null. </returns>
 		private DHandleSpawning GetSpawnUpdateMethod( EControlTransformType eType )
 		{
-            IEnumerator i = m_clSpawnUpdateFuncs.GetEnumerator();
-            while ( i.MoveNext() )
+            IEnumerator clIter = m_clSpawnUpdateFuncs.GetEnumerator();
+            while ( clIter.MoveNext() )
             {
-                if ( ((SSpawnHandler)i.Current).eSpawnType == eType )
+                if ( ((SSpawnHandler)clIter.Current).eSpawnType == eType )
                 {
-                    return ((SSpawnHandler)i.Current).dlHandleSpawnFunc;
+                    return ((SSpawnHandler)clIter.Current).dlHandleSpawnFunc;
                 }
             }
 			
@@ -1933,9 +1933,7 @@ namespace Hexcentric
                 return false;
             }
 
-            CPlacementReqPiece clObj = (CPlacementReqPiece)(clSeg.m_clSegObj);
-            
-            if ( clObj.ReqMet() )
+            if ( ((CPlacementReqPiece)(clSeg.m_clSegObj)).ReqMet() )
             {
                 clSeg.m_eRem = ERemTypes.REM_START_BURNING;
                 return true;

@@ -23,7 +23,7 @@ namespace Hexcentric
 
             if (EObjectTypes.GAME_PIECE == clData.GType)
             {
-                m_iNumColsUse = ((CBaseHexData)GetDataType(EObjectTypes.GAME_PIECE)).m_aSegIDs.Length - 1;
+                m_iNumColorsUse = ((CBaseHexData)GetDataType(EObjectTypes.GAME_PIECE)).m_aSegIDs.Length - 1;
             }
         }
 
@@ -50,7 +50,7 @@ namespace Hexcentric
         CParticleManagers m_clParticlMs = null;
         System.Random m_clRand = null;
         bool m_bReuseColorAllowed;
-        int m_iNumColsUse;
+        int m_iNumColorsUse;
 
         /// <summary>
         /// Basic constructor
@@ -213,7 +213,7 @@ namespace Hexcentric
             //the final one will be (GenerateWithSegVal hides it)
             CMysteryPiece clPiece = (CMysteryPiece)GenerateWithSegVal(
                 EObjectTypes.MYSTERY_PIECE, 
-                clHexData.m_aSegIDs[m_clRand.Next(m_iNumColsUse)], clObjM);
+                clHexData.m_aSegIDs[m_clRand.Next(m_iNumColorsUse)], clObjM);
 
             if (null == clPiece)
             {
@@ -502,14 +502,14 @@ namespace Hexcentric
         {
             int[] aColorInds = new int[]
             {
-				m_clRand.Next( m_iNumColsUse ),
-				m_clRand.Next( m_iNumColsUse ),
-				m_clRand.Next( m_iNumColsUse ),
+				m_clRand.Next( m_iNumColorsUse ),
+				m_clRand.Next( m_iNumColorsUse ),
+				m_clRand.Next( m_iNumColorsUse ),
             };
 			
-            if( m_bReuseColorAllowed == false && 1 < m_iNumColsUse)
+            if( m_bReuseColorAllowed == false && 1 < m_iNumColorsUse)
             {
-				if( 2 == m_iNumColsUse)
+				if( 2 == m_iNumColorsUse)
 				{
 					aColorInds[1] = ( 1 == aColorInds[0] ) ? 0 : 1; //toggle back and forth
 					aColorInds[2] = ( 1 == aColorInds[0] ) ? 0 : 1; //toggle back and forth
@@ -519,7 +519,7 @@ namespace Hexcentric
 					while( aColorInds[ 0 ] == aColorInds[ 1 ] )
 					{
 						//Ensures that the first two colors are distinct
-						if( ++aColorInds[ 1 ] >= m_iNumColsUse )
+						if( ++aColorInds[ 1 ] >= m_iNumColorsUse )
 						{
 							aColorInds[ 1 ] = 0;
 						}
@@ -529,7 +529,7 @@ namespace Hexcentric
     						aColorInds[ 1 ] == aColorInds[ 2 ] )
 					{
 						//Ensures that the third color is disctinct
-						if( ++aColorInds[ 2 ] >= m_iNumColsUse )
+						if( ++aColorInds[ 2 ] >= m_iNumColorsUse )
 						{
 							aColorInds[ 2 ] = 0;
 						}							
@@ -925,7 +925,7 @@ namespace Hexcentric
         public void GetRandLinkableSegTypeVals(out int oSegVal, out CTexture oSegTex)
         {
             CBaseHexData clData = (CBaseHexData)GetDataType(EObjectTypes.GAME_PIECE);
-            int iRand = m_clRand.Next(m_iNumColsUse);
+            int iRand = m_clRand.Next(m_iNumColorsUse);
 
             oSegVal = clData.m_aSegIDs[iRand];
             oSegTex = clData.m_aTextures[iRand];
@@ -962,7 +962,7 @@ namespace Hexcentric
             get
             {
                 CBaseHexData clData = (CBaseHexData)GetDataType(EObjectTypes.GAME_PIECE);
-                return clData.m_aSegIDs[m_clRand.Next(m_iNumColsUse)];
+                return clData.m_aSegIDs[m_clRand.Next(m_iNumColorsUse)];
             }
         }
 
@@ -982,18 +982,18 @@ namespace Hexcentric
             }
         }
 
-        public int SNumColsToUse
+        public int SNumColorsToUse
         {
             set
             {
                 if(-1 == value || 
                     value > ((CBaseHexData)GetDataType(EObjectTypes.GAME_PIECE)).m_aSegIDs.Length - 1)
                 {
-                    m_iNumColsUse = ((CBaseHexData)GetDataType(EObjectTypes.GAME_PIECE)).m_aSegIDs.Length - 1;
+                    m_iNumColorsUse = ((CBaseHexData)GetDataType(EObjectTypes.GAME_PIECE)).m_aSegIDs.Length - 1;
                 }
                 else
                 {
-                    m_iNumColsUse = value;
+                    m_iNumColorsUse = value;
                 }
             }
         }

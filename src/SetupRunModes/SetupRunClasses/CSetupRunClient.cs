@@ -112,7 +112,7 @@ namespace Hexcentric
             m_clSetPieceGen.m_clPieceGen = m_clPieceGen;
             SetupParticleM(clD3D);
 
-            m_clPieceGen.SNumColsToUse = m_clAppVals.m_iMultiPlayerPieceHandycap;
+            m_clPieceGen.SNumColorsToUse = m_clAppVals.m_iMultiPlayerPieceHandycap;
         }
 
         private void CreateBoardHandler()
