@@ -173,21 +173,21 @@ namespace Hexcentric {
 			CBoardData clRet = new CBoardData();
 			clRet.m_clInits = null;
 
-			string[] s = m_clFile.ReadLine().Split(' ');
-			clRet.m_iW = Convert.ToInt32(s[0]);
-			clRet.m_iH = Convert.ToInt32(s[1]);
+			string[] aLine = m_clFile.ReadLine().Split(' ');
+			clRet.m_iW = Convert.ToInt32(aLine[0]);
+			clRet.m_iH = Convert.ToInt32(aLine[1]);
 
 			m_clFile.ReadLine();
 
 			int iNumSegments = Convert.ToInt32(m_clFile.ReadLine());
 			if(0 != iNumSegments) {
 				clRet.m_clInits = new CBoardInitObjects();
-				CSegmentSetup stSegSetup;
+				CSegmentSetup clSegSetup;
 
 				while(--iNumSegments >= 0) {
-					stSegSetup = new CSegmentSetup();
-					LoadSegVal(stSegSetup, aDefinedPieces);
-					clRet.m_clInits.AddSetupValue(stSegSetup);
+					clSegSetup = new CSegmentSetup();
+					LoadSegVal(clSegSetup, aDefinedPieces);
+					clRet.m_clInits.AddSetupValue(clSegSetup);
 				}
 			}
 
@@ -195,16 +195,16 @@ namespace Hexcentric {
 		}
 
 		private void LoadSegVal(CSegmentSetup clSegToSet, SPieceDescrip[] aDefinedPieces) {
-			string[] s = m_clFile.ReadLine().Split(' ');
+			string[] aLine = m_clFile.ReadLine().Split(' ');
 
-			clSegToSet.m_stLoc.iC = Convert.ToInt32(s[0]);
-			clSegToSet.m_stLoc.iR = Convert.ToInt32(s[1]);
-			int iDescrip = Convert.ToInt32(s[2]);
+			clSegToSet.m_stLoc.iC = Convert.ToInt32(aLine[0]);
+			clSegToSet.m_stLoc.iR = Convert.ToInt32(aLine[1]);
+			int iDescrip = Convert.ToInt32(aLine[2]);
 			
-			foreach(SPieceDescrip iter in aDefinedPieces) {
-				if(iter.iDescripID == iDescrip) {
-					clSegToSet.m_clHexSetup = iter.m_clHexD;
-					if("1" == s[3])
+			foreach(SPieceDescrip stPiece in aDefinedPieces) {
+				if(stPiece.iDescripID == iDescrip) {
+					clSegToSet.m_clHexSetup = stPiece.m_clHexD;
+					if("1" == aLine[3])
 						clSegToSet.m_bValid = true;
 
 					return; //found
@@ -217,19 +217,19 @@ namespace Hexcentric {
 		private void LoadObjAmounts(CStoreObjAmounts clCounts) {
 			int iNumToLoad = Convert.ToInt32(m_clFile.ReadLine());
 			while(--iNumToLoad >= 0) {
-				string[] s = m_clFile.ReadLine().Split(' ');
+				string[] aLine = m_clFile.ReadLine().Split(' ');
 
-				clCounts.StoreCount(CBaseObj.ObjTypeOfString(s[0]), Convert.ToInt32(s[1]), EAddMethod.Add_To_Existing);
+				clCounts.StoreCount(CBaseObj.ObjTypeOfString(aLine[0]), Convert.ToInt32(aLine[1]), EAddMethod.Add_To_Existing);
 			}
 		}
 
 		private CStoreSpawnRules LoadSpawnRules() {
 			CStoreSpawnRules clRet = new CStoreSpawnRules();
-			string[] s = m_clFile.ReadLine().Split(' ');
-			if("1" == s[2]) {
+			string[] aLine = m_clFile.ReadLine().Split(' ');
+			if("1" == aLine[2]) {
 				clRet.m_bDoColorCheck = true;
-				clRet.m_eDefaultObjType = CBaseObj.ObjTypeOfString(s[3]);
-				clRet.m_eDefaultTransform = CCreateTransformMod.ControlTransformTypeOfString(s[4]);
+				clRet.m_eDefaultObjType = CBaseObj.ObjTypeOfString(aLine[3]);
+				clRet.m_eDefaultTransform = CCreateTransformMod.ControlTransformTypeOfString(aLine[4]);
 			} else
 				clRet.m_bDoColorCheck = false;
 
@@ -238,13 +238,13 @@ namespace Hexcentric {
 			int iNumRules = Convert.ToInt32(m_clFile.ReadLine());
 			while(--iNumRules >= 0) {
 				CSpawnRulesForObj clCur = new CSpawnRulesForObj();
-				string[] s1 = m_clFile.ReadLine().Split(' ');
+				string[] aRule = m_clFile.ReadLine().Split(' ');
 
-				clCur.eObjType = CBaseObj.ObjTypeOfString(s1[0]);
-				clCur.iProb = Convert.ToInt32(s1[1]);
-				clCur.aSpawnMethods = new EControlTransformType[Convert.ToInt32(s1[2])];
+				clCur.eObjType = CBaseObj.ObjTypeOfString(aRule[0]);
+				clCur.iProb = Convert.ToInt32(aRule[1]);
+				clCur.aSpawnMethods = new EControlTransformType[Convert.ToInt32(aRule[2])];
 				for(int i = 0; i < clCur.aSpawnMethods.Length; ++i)
-					clCur.aSpawnMethods[i] = CCreateTransformMod.ControlTransformTypeOfString(s1[3+i]);
+					clCur.aSpawnMethods[i] = CCreateTransformMod.ControlTransformTypeOfString(aRule[3+i]);
 
 				clRet.StoreRule(clCur);
 			}
@@ -270,16 +270,16 @@ namespace Hexcentric {
 				CRemoveTypeCount clCur = new CRemoveTypeCount();
 
 				DictionaryEntry stEntry = new DictionaryEntry();
-				string[] s = m_clFile.ReadLine().Split(' ');
-				stEntry.Key = CBaseObj.ObjTypeOfString(s[0]);
-				stEntry.Value = Convert.ToInt32(s[1]);
+				string[] aLine = m_clFile.ReadLine().Split(' ');
+				stEntry.Key = CBaseObj.ObjTypeOfString(aLine[0]);
+				stEntry.Value = Convert.ToInt32(aLine[1]);
 				clCur.GSRequirment = stEntry;
 
 				clRet = clCur;
             } else if(EChallangeType.RemoveLinkSize == eType) {
                 CRemoveLinkSize clCur = new CRemoveLinkSize();
-                string[] s = m_clFile.ReadLine().Split(' ');
-                clCur.SetRequirments(Convert.ToInt32(s[0]), Convert.ToInt32(s[1]), CBaseChallange.StringToReqType(s[2]));
+                string[] aLine = m_clFile.ReadLine().Split(' ');
+                clCur.SetRequirments(Convert.ToInt32(aLine[0]), Convert.ToInt32(aLine[1]), CBaseChallange.StringToReqType(aLine[2]));
 				clRet = clCur;
             } else if(EChallangeType.RemoveLinkCount == eType) {
                 RemoveLinkCount clCur = new RemoveLinkCount();
@@ -304,26 +304,26 @@ namespace Hexcentric {
 			EControlTransformType eType = CCreateTransformMod.ControlTransformTypeOfString(m_clFile.ReadLine());
 			if (EControlTransformType.ControlMove == eType) {
 				CSetMove clMove = new CSetMove();
-				float fMagnitude = (float)Convert.ToDecimal(m_clFile.ReadLine(), CultureInfo.InvariantCulture);
-				string[] s = m_clFile.ReadLine().Split(' ');
-				Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[2], CultureInfo.InvariantCulture));
-				clMove.Set(ref v1, fMagnitude);
+				float fTime = (float)Convert.ToDecimal(m_clFile.ReadLine(), CultureInfo.InvariantCulture);
+				string[] aLine = m_clFile.ReadLine().Split(' ');
+				Microsoft.DirectX.Vector3 stDist = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(aLine[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(aLine[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(aLine[2], CultureInfo.InvariantCulture));
+				clMove.Set(ref stDist, fTime);
 
 				return clMove;
 			} else if (EControlTransformType.ControlScale == eType) {
 				CSetScale clRet = new CSetScale();
-				float fMagnitude = (float)Convert.ToDecimal(m_clFile.ReadLine(), CultureInfo.InvariantCulture);
-				string[] s = m_clFile.ReadLine().Split(' ');
-				Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[2], CultureInfo.InvariantCulture));
-				clRet.Set(ref v1, fMagnitude);
+				float fTime = (float)Convert.ToDecimal(m_clFile.ReadLine(), CultureInfo.InvariantCulture);
+				string[] aLine = m_clFile.ReadLine().Split(' ');
+				Microsoft.DirectX.Vector3 stScale = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(aLine[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(aLine[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(aLine[2], CultureInfo.InvariantCulture));
+				clRet.Set(ref stScale, fTime);
 
                 return clRet;
 			} else if (EControlTransformType.ControlRotate == eType) {
 				CSetRotate clRet = new CSetRotate();
-				float fMagnitude = (float)Convert.ToDecimal(m_clFile.ReadLine(), CultureInfo.InvariantCulture);
-				string[] s = m_clFile.ReadLine().Split(' ');
-				Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[2], CultureInfo.InvariantCulture));
-				clRet.Set(ref v1, fMagnitude);
+				float fTime = (float)Convert.ToDecimal(m_clFile.ReadLine(), CultureInfo.InvariantCulture);
+				string[] aLine = m_clFile.ReadLine().Split(' ');
+				Microsoft.DirectX.Vector3 stRot = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(aLine[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(aLine[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(aLine[2], CultureInfo.InvariantCulture));
+				clRet.Set(ref stRot, fTime);
 
 				return clRet;
 			} else
@@ -335,26 +335,26 @@ namespace Hexcentric {
             EControlTransformType eType = CCreateTransformMod.ControlTransformTypeOfString(clFile.ReadLine());
             if (EControlTransformType.ControlMove == eType) {
                 CSetMove clMove = new CSetMove();
-                float fMagnitude = (float)Convert.ToDecimal(clFile.ReadLine(), CultureInfo.InvariantCulture);
-                string[] s = clFile.ReadLine().Split(' ');
-                Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[2], CultureInfo.InvariantCulture));
-                clMove.Set(ref v1, fMagnitude);
+                float fTime = (float)Convert.ToDecimal(clFile.ReadLine(), CultureInfo.InvariantCulture);
+                string[] aLine = clFile.ReadLine().Split(' ');
+                Microsoft.DirectX.Vector3 stDist = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(aLine[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(aLine[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(aLine[2], CultureInfo.InvariantCulture));
+                clMove.Set(ref stDist, fTime);
 
                 return clMove;
             } else if (EControlTransformType.ControlScale == eType) {
                 CSetScale clRet = new CSetScale();
-                float fMagnitude = (float)Convert.ToDecimal(clFile.ReadLine(), CultureInfo.InvariantCulture);
-                string[] s = clFile.ReadLine().Split(' ');
-                Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[2], CultureInfo.InvariantCulture));
-                clRet.Set(ref v1, fMagnitude);
+                float fTime = (float)Convert.ToDecimal(clFile.ReadLine(), CultureInfo.InvariantCulture);
+                string[] aLine = clFile.ReadLine().Split(' ');
+                Microsoft.DirectX.Vector3 stScale = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(aLine[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(aLine[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(aLine[2], CultureInfo.InvariantCulture));
+                clRet.Set(ref stScale, fTime);
 
                 return clRet;
             } if (EControlTransformType.ControlRotate == eType) {
                 CSetRotate clRet = new CSetRotate();
-                float fMagnitude = (float)Convert.ToDecimal(clFile.ReadLine(), CultureInfo.InvariantCulture);
-                string[] s = clFile.ReadLine().Split(' ');
-                Microsoft.DirectX.Vector3 v1 = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(s[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(s[2], CultureInfo.InvariantCulture));
-                clRet.Set(ref v1, fMagnitude);
+                float fTime = (float)Convert.ToDecimal(clFile.ReadLine(), CultureInfo.InvariantCulture);
+                string[] aLine = clFile.ReadLine().Split(' ');
+                Microsoft.DirectX.Vector3 stRot = new Microsoft.DirectX.Vector3((float)Convert.ToDecimal(aLine[0], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(aLine[1], CultureInfo.InvariantCulture), (float)Convert.ToDecimal(aLine[2], CultureInfo.InvariantCulture));
+                clRet.Set(ref stRot, fTime);
 
                 return clRet;
             } else
@@ -373,13 +373,12 @@ namespace Hexcentric {
 
         private CRemovalSetups LoadRemovalSetups() {
             CRemovalSetups clRet = new CRemovalSetups();
-            int i = Convert.ToInt32(m_clFile.ReadLine());
+            int iNumRemovals = Convert.ToInt32(m_clFile.ReadLine());
             m_clFile.ReadLine();
 
-            while (i-- > 0) {
-                ERemovalEventTypes e = CRemovalSetups.StringToType(m_clFile.ReadLine());
-                clRet.AddType(e, LoadCreateTransform());
-                if (0 != i)
+            while (iNumRemovals-- > 0) {
+                clRet.AddType(CRemovalSetups.StringToType(m_clFile.ReadLine()), LoadCreateTransform());
+                if (0 != iNumRemovals)
                     m_clFile.ReadLine();
             }
 
@@ -389,17 +388,17 @@ namespace Hexcentric {
 		private CChallangeManager LoadChallanges()
 		{
 			CChallangeManager clRet = new CChallangeManager();
-			int i = Convert.ToInt32(m_clFile.ReadLine());
+			int iNumChallanges = Convert.ToInt32(m_clFile.ReadLine());
 			m_clFile.ReadLine();
 
 			int iOrder = 0;
-			for(int j = 0; j < i; ++j) {
+			for(int j = 0; j < iNumChallanges; ++j) {
 				CChallangeManager.EUpdateType eUpdateType;
 				CBaseChallange clChallange = LoadChallange(out eUpdateType);
 				clChallange.GSOrder = iOrder++;
 				clRet.AddChallange(clChallange, eUpdateType);
 
-				if(j+1 != i)
+				if(j+1 != iNumChallanges)
 					m_clFile.ReadLine();
 			}
 

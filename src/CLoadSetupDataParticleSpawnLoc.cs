@@ -38,8 +38,8 @@ namespace Hexcentric {
 
 			int iNumLocs = Convert.ToInt32(m_clFile.ReadLine());
 			while(--iNumLocs >= 0) {
-				string[] s = m_clFile.ReadLine().Split(' ');
-				clRet.AddLoc(new SBoardLoc(Convert.ToInt32(s[0]), Convert.ToInt32(s[1])));
+				string[] aLine = m_clFile.ReadLine().Split(' ');
+				clRet.AddLoc(new SBoardLoc(Convert.ToInt32(aLine[0]), Convert.ToInt32(aLine[1])));
 			}
 
 			return clRet;

@@ -32,9 +32,9 @@ namespace Hexcentric
 			aFiles = new string[aVals.Length];
 			for (int i = 0; i < aVals.Length; ++i)
 			{
-				string[] s = clFile.ReadLine().Split(' ');
-				aVals[i] = Convert.ToInt32(s[0]);
-				aFiles[i] = s[1];
+				string[] aLine = clFile.ReadLine().Split(' ');
+				aVals[i] = Convert.ToInt32(aLine[0]);
+				aFiles[i] = aLine[1];
 			}
 		}
 	}
@@ -168,8 +168,8 @@ namespace Hexcentric
 			m_clMesh = Val(clFile);
 			m_clTexture = Val(clFile);
 			m_fDispP = FVal(clFile);
-			string[] s = clFile.ReadLine().Split(' ');
-			m_stDistDraw = new Vector3((float)Convert.ToDouble(s[2], CultureInfo.InvariantCulture), (float)Convert.ToDouble(s[3], CultureInfo.InvariantCulture), (float)Convert.ToDouble(s[4], CultureInfo.InvariantCulture));
+			string[] aLine = clFile.ReadLine().Split(' ');
+			m_stDistDraw = new Vector3((float)Convert.ToDouble(aLine[2], CultureInfo.InvariantCulture), (float)Convert.ToDouble(aLine[3], CultureInfo.InvariantCulture), (float)Convert.ToDouble(aLine[4], CultureInfo.InvariantCulture));
 			m_fFuseTime = FVal(clFile);
 			m_clTransform = CLoadSetupData.LoadStandardTransform(clFile);
 		}
@@ -201,10 +201,10 @@ namespace Hexcentric
 		{
 			for (int i = 0; i < m_aSymbolMeshes.Length; ++i)
 			{
-				string[] s = clFile.ReadLine().Split(' ');
-				int iAttack = (int)Enum.Parse(typeof(CAttackItem.EAttackTypes), s[0]);
-				m_aSymbolMeshes[iAttack] = s[1];
-				m_aSymbolTextures[iAttack] = s[2];
+				string[] aLine = clFile.ReadLine().Split(' ');
+				int iAttack = (int)Enum.Parse(typeof(CAttackItem.EAttackTypes), aLine[0]);
+				m_aSymbolMeshes[iAttack] = aLine[1];
+				m_aSymbolTextures[iAttack] = aLine[2];
 			}
 			m_clTransform = CLoadSetupData.LoadStandardTransform(clFile);
 		}
