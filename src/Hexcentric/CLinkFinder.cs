@@ -93,8 +93,6 @@ namespace Hexcentric
 
             CHexBoardSeg c_clSegCheck = clBoard.GetSeg(stBoardPos.iC, stBoardPos.iR);
 
-            CHexBoardSeg c_clSegPiece = clBoard.GetSeg(rPiecePos.iC, rPiecePos.iR);
-
             if ((null != c_clSegCheck) && (true == c_clSegCheck.m_bHoldsPiece)) {
                 Int32 c_iSeg = GetSegTouching(iSegCheck);
                 rTouchingVal = c_clSegCheck.m_clSegObj.GetSegType(c_iSeg);

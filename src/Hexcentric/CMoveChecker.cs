@@ -23,15 +23,15 @@ namespace Hexcentric
             m_uiRules = 0;
         }
 
-        public int GetSegIndTouching(ref SBoardLoc stCurrP, EInputTypes eDir) {
+        public int GetSegIndTouching(ref SBoardLoc rCurrP, EInputTypes eDir) {
 
             switch(eDir) {
                 case EInputTypes.MOVE_HEX_LEFT:
-                    if (0 != stCurrP.iC % 2) {return 1;}
+                    if (0 != rCurrP.iC % 2) {return 1;}
                     return 0;
 
                 case EInputTypes.MOVE_HEX_RIGHT:
-                    if (0 == stCurrP.iC % 2) {return 4;}
+                    if (0 == rCurrP.iC % 2) {return 4;}
                     return 2;
 
                 case EInputTypes.MOVE_HEX_UP:
@@ -95,12 +95,12 @@ namespace Hexcentric
 
         public virtual bool MovePossible(EInputTypes eMoveDir, ref SBoardLoc rStartPos, ref SBoardLoc rNewPos) {
             Int32 c_iNotUsed = -1;
-            if (0 > (int)eMoveDir || 3 < (int)eMoveDir) { return false; }
+            if (EInputTypes.MOVE_HEX_UP > eMoveDir || EInputTypes.MOVE_HEX_LEFT < eMoveDir) { return false; }
             return m_aMoveFuncs[(int)eMoveDir](ref rStartPos, ref rNewPos, ref c_iNotUsed);
         }
 
         public virtual bool MovePossible(EInputTypes eMoveDir, ref SBoardLoc rStartPos, ref SBoardLoc rNewPos, ref Int32 rSegInd) {
-            if (0 > (int)eMoveDir || 3 < (int)eMoveDir) { return false; }
+            if (EInputTypes.MOVE_HEX_UP > eMoveDir || EInputTypes.MOVE_HEX_LEFT < eMoveDir) { return false; }
             return m_aMoveFuncs[(int)eMoveDir](ref rStartPos, ref rNewPos, ref rSegInd);
         }
 

@@ -481,7 +481,7 @@ namespace Hexcentric
 				if( ((CBaseObj)clVal).Index == clObj.Index )
 				{
 					((ArrayList )m_clFreeObjects[iType]).Add( clVal );
-					((ArrayList )m_clActiveObjects[iType]).RemoveAt( iInd );
+					clActiveObjects.RemoveAt( iInd );
 					return;
 				}
 				++iInd;
