@@ -200,9 +200,8 @@ namespace Hexcentric
         {
             m_clAccumulatedStats.AddStats(m_clStoreRemEvents);
 
-            int iTot = m_clAccumulatedStats.m_aAccumStats[
-                (int)CShowEndLevelStats.ETypeToDraw.TotalRemoved];
-            CheckForUnlocks(iTot);
+            CheckForUnlocks(m_clAccumulatedStats.m_aAccumStats[
+                (int)CShowEndLevelStats.ETypeToDraw.TotalRemoved]);
 
             //get the score change
             CScoreVals clScoreGained = m_clScoreObj.CalcValue(

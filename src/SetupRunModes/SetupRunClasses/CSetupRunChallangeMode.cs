@@ -138,7 +138,7 @@ namespace Hexcentric
 
             m_clRunGame.SChallangeM = m_clModeData.m_clChallanges;
 
-            m_clRunGame.GSChallangeDisplayManager = m_clChallangeDisplays;
+            m_clRunGame.SChallangeDisplayManager = m_clChallangeDisplays;
 
             m_clRunGame.StartGame();
         }

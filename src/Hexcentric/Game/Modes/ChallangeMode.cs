@@ -133,14 +133,14 @@ namespace Hexcentric
             if ( null != m_clChallangeM )
             {
                 // update link first, then remaining since they have priority.
-                CBaseChallange[] clLChallanges = m_clChallangeM.GSLinkChallanges;
-                if ( null != clLChallanges )
+                CBaseChallange[] aLinkChallanges = m_clChallangeM.GSLinkChallanges;
+                if ( null != aLinkChallanges )
                 {
-                    for ( int i = 0; i < clLChallanges.Length; ++i )
+                    for ( int i = 0; i < aLinkChallanges.Length; ++i )
                     {
-                        UpdateChallange( clLChallanges[ i ] );
+                        UpdateChallange( aLinkChallanges[ i ] );
 
-                        if ( EChallangeStates.Failed == clLChallanges[ i ].GState )
+                        if ( EChallangeStates.Failed == aLinkChallanges[ i ].GState )
                         {
                             StartLose();
                             return;
@@ -152,8 +152,8 @@ namespace Hexcentric
                                                          m_clChallangeM.GSLinkChallanges[ i ].GChallangeLeft );
 
                             // set the challange to stop editing as well, if it is a success type.
-                            if ( true == clLChallanges[ i ].GSSuccessType )
-                                m_clDisplayCs.SetCompleted( clLChallanges[ i ].GSOrder, true );
+                            if ( true == aLinkChallanges[ i ].GSSuccessType )
+                                m_clDisplayCs.SetCompleted( aLinkChallanges[ i ].GSOrder, true );
                         }
                         else
                         {
@@ -162,7 +162,7 @@ namespace Hexcentric
                                                          m_clChallangeM.GSLinkChallanges[ i ].GChallangeLeft );
 
                             // mark it as incomplete in display.
-                            m_clDisplayCs.SetCompleted( clLChallanges[ i ].GSOrder, false );
+                            m_clDisplayCs.SetCompleted( aLinkChallanges[ i ].GSOrder, false );
                         }
                     }
 
@@ -322,17 +322,17 @@ namespace Hexcentric
         private void UpdateChallange( CBaseChallange clChallange )
         {
             ArrayList clParams = new ArrayList();
-            EObjReqs[] clObjReqs = clChallange.GObjReqs;
+            EObjReqs[] aReqs = clChallange.GObjReqs;
 
             clParams.Capacity = clChallange.GObjReqs.Length;
 
             for ( int i = 0; i < clChallange.GObjReqs.Length; ++i )
             {
-                if ( EObjReqs.LinkRemEvents == clObjReqs[ i ] )
+                if ( EObjReqs.LinkRemEvents == aReqs[ i ] )
                 {   // adding a remove event to the list
                     clParams.Add( m_clStoreRemEvents );
                 }
-                else if ( EObjReqs.TimeEllapsed == clObjReqs[ i ] )
+                else if ( EObjReqs.TimeEllapsed == aReqs[ i ] )
                 {   // add total amount of time to list
                     clParams.Add( m_clGameTimer.EllapsedTime() );
                 }
@@ -351,38 +351,38 @@ namespace Hexcentric
         /// <returns>Returns TRUE if a lose event happens, otherwise FALSE.</returns>
         private bool UpdateNonEventChallanges()
         {
-            CBaseChallange[] clChallanges = m_clChallangeM.GSChallanges;
+            CBaseChallange[] aChallanges = m_clChallangeM.GSChallanges;
             
-            if ( null == clChallanges )
+            if ( null == aChallanges )
                 return false;
 
-            for ( int i = 0; i < clChallanges.Length; ++i )
+            for ( int i = 0; i < aChallanges.Length; ++i )
             {
-                UpdateChallange( clChallanges[ i ] );
+                UpdateChallange( aChallanges[ i ] );
 
-                if ( EChallangeStates.Failed == clChallanges[ i ].GState )
+                if ( EChallangeStates.Failed == aChallanges[ i ].GState )
                 {
                     StartLose();
                     return true;
                 }
-                else if ( EChallangeStates.Completed == clChallanges[ i ].GState )
+                else if ( EChallangeStates.Completed == aChallanges[ i ].GState )
                 {
                     // set the challange to done status, update ChallangesLeft as well.
-                    m_clDisplayCs.SetChangeable( clChallanges[ i ].GSOrder,
-                                                 clChallanges[ i ].GChallangeLeft );
+                    m_clDisplayCs.SetChangeable( aChallanges[ i ].GSOrder,
+                                                 aChallanges[ i ].GChallangeLeft );
 
                     // set the challange to stop editing as well, if it is a success type.
-                    if ( true == clChallanges[ i ].GSSuccessType )
-                        m_clDisplayCs.SetCompleted( clChallanges[ i ].GSOrder, true );
+                    if ( true == aChallanges[ i ].GSSuccessType )
+                        m_clDisplayCs.SetCompleted( aChallanges[ i ].GSOrder, true );
                 }
                 else
                 {
                     // Update how many are left available to be cleared
-                    m_clDisplayCs.SetChangeable( clChallanges[ i ].GSOrder,
-                                                 clChallanges[ i ].GChallangeLeft );
+                    m_clDisplayCs.SetChangeable( aChallanges[ i ].GSOrder,
+                                                 aChallanges[ i ].GChallangeLeft );
 
                     // mark it as incomplete in display, in case it was completed earlier and failed later.
-                    m_clDisplayCs.SetCompleted( clChallanges[ i ].GSOrder, false );
+                    m_clDisplayCs.SetCompleted( aChallanges[ i ].GSOrder, false );
                 }
             }
 
@@ -396,7 +396,7 @@ namespace Hexcentric
             return false;
         }
 
-        public CChallangeDisplaySetups GSChallangeDisplayManager
+        public CChallangeDisplaySetups SChallangeDisplayManager
         {
             set { m_clDisplayCs = value; }
         }

@@ -107,8 +107,7 @@ namespace Hexcentric
             if ( ( true == m_clInputObject.InputStored() ) &&
                  ( CBoardHandler.EHandlerState.UPDATE_DEFAULT == m_clBoardHandler.GHandlerState ) )
             {
-                EInputTypes eInput = (EInputTypes) m_clInputObject.GetCurrInputAssocVal();
-                m_clBoardHandler.PassInput( eInput );
+                m_clBoardHandler.PassInput( (EInputTypes) m_clInputObject.GetCurrInputAssocVal() );
             }
             else
             {
@@ -421,45 +420,45 @@ namespace Hexcentric
         protected void AddPieceToSpawnStored()
         {
             EObjectTypes eType = m_clDetSpawn.DetObjType();
-            CBaseHex clTemp = null;
+            CBaseHex clGen = null;
 
             if ( EObjectTypes.GAME_PIECE == eType )
             {
-                clTemp = m_clPieceGen.GenerateRandomHex( m_clObjM );
+                clGen = m_clPieceGen.GenerateRandomHex( m_clObjM );
             }
             else if ( EObjectTypes.BOMB_ITEM == eType )
             {
-                clTemp = m_clPieceGen.GenerateRandomBombHex( m_clObjM );
+                clGen = m_clPieceGen.GenerateRandomBombHex( m_clObjM );
             }
             else if ( EObjectTypes.ACID_ITEM == eType )
             {
-                clTemp = m_clPieceGen.GenerateRandomAcidHex( m_clObjM );
+                clGen = m_clPieceGen.GenerateRandomAcidHex( m_clObjM );
             }
             else if ( EObjectTypes.FIRE_ITEM == eType )
             {
-                clTemp = m_clPieceGen.GenerateRandomFireHex( m_clObjM );
+                clGen = m_clPieceGen.GenerateRandomFireHex( m_clObjM );
             }
             else if ( EObjectTypes.MYSTERY_PIECE == eType )
             {
-                clTemp = m_clPieceGen.GenerateMysteryPiece( m_clObjM );
+                clGen = m_clPieceGen.GenerateMysteryPiece( m_clObjM );
             }
             else if ( EObjectTypes.MAGIC_PIECE == eType )
             {
-                clTemp = m_clPieceGen.GenerateMagicPiece( m_clObjM );
+                clGen = m_clPieceGen.GenerateMagicPiece( m_clObjM );
             }
             else if ( EObjectTypes.LINK_REQ_PIECE == eType )
             {
-                clTemp = m_clPieceGen.GenerateRandomLinkReqPiece( m_clObjM );
+                clGen = m_clPieceGen.GenerateRandomLinkReqPiece( m_clObjM );
             }
             else if ( EObjectTypes.ATTACK_ITEM == eType )
             {
-                clTemp = m_clPieceGen.GenerateAttackItem( m_clObjM );
+                clGen = m_clPieceGen.GenerateAttackItem( m_clObjM );
             }
 
-            if ( null == clTemp )
+            if ( null == clGen )
                 throw( new Exception( "Object type requested not available." ) );
 
-            m_clGamePieces.Enqueue( clTemp );
+            m_clGamePieces.Enqueue( clGen );
         }
 
         public int GSMaxPiecesStore
@@ -608,9 +607,9 @@ namespace Hexcentric
 
             if ( CBoardHandler.EHandlerState.WAITING_FOR_SPAWN == m_clBoardHandler.GHandlerState )
             {
-                CRunGame.DUpdateFunction clUpdate = ( CRunGame.DUpdateFunction ) m_clUpdateStates.Pop();
+                CRunGame.DUpdateFunction dlUpdate = ( CRunGame.DUpdateFunction ) m_clUpdateStates.Pop();
                 m_dlCurrUpdate = ( CRunGame.DUpdateFunction ) m_clUpdateStates.Pop();
-                clUpdate();
+                dlUpdate();
             }
         }
 
