@@ -121,13 +121,12 @@ namespace Hexcentric.Networking
 				int			 iBytesReceived = clSockPack.m_clSocket.EndReceive(clObj);
 				if (0 == iBytesReceived) throw new SocketException((int)SocketError.ConnectionReset); // closed by the server: lost connection
 
-				char[] clArray			 = new char[iBytesReceived+1];
-				UTF8Encoding encoding	 = new UTF8Encoding();
-				Decoder clUTF8Decode	 = encoding.GetDecoder();
+				char[] aChars			 = new char[iBytesReceived+1];
+				Decoder clUTF8Decode	 = new UTF8Encoding().GetDecoder();
 				
-				// for the size of the message above we are putting it into a clArray
-				clUTF8Decode.GetChars(clSockPack.m_aData, 0, iBytesReceived, clArray, 0);
-				String clMessages		 = new String(clArray);
+				// for the size of the message above we are putting it into aChars
+				clUTF8Decode.GetChars(clSockPack.m_aData, 0, iBytesReceived, aChars, 0);
+				String clMessages		 = new String(aChars);
 				
 				lock(m_clMessageProcessor)
 				{

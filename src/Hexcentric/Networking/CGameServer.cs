@@ -10,7 +10,7 @@ namespace Hexcentric.Networking
 	public class CGameServer
 	{
 		#region MemberVariables
-		private bool m_bProcessAcceptThread;
+		private bool m_bSocketOpen;
 		private int m_iListenPort;
 		private Socket m_clServerSocket = null;
 		private Queue m_clFreeClientObjs = null;
@@ -21,7 +21,7 @@ namespace Hexcentric.Networking
 
 		public CGameServer()
 		{
-			m_bProcessAcceptThread = false;
+			m_bSocketOpen = false;
 			m_iListenPort = -1;
 			
 			m_clActiveClients   = ArrayList.Synchronized(new ArrayList());
@@ -34,7 +34,7 @@ namespace Hexcentric.Networking
 
 		public void StartServer()
 		{	
-			m_bProcessAcceptThread = true;
+			m_bSocketOpen = true;
 			m_clServerSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
 			if (-1 == m_iListenPort) throw new Exception("Server listen port not specified.");
@@ -58,7 +58,7 @@ namespace Hexcentric.Networking
 			{
 				lock(m_clServerSocket)
 				{
-					m_bProcessAcceptThread = false;
+					m_bSocketOpen = false;
 					m_clServerSocket.Close();
 					m_clServerSocket = null;		
 					lock(m_clActiveClients.SyncRoot)
@@ -128,7 +128,7 @@ namespace Hexcentric.Networking
 		}
 		private void OnDataReceived(IAsyncResult clObj)
 		{
-			if (!m_bProcessAcceptThread) return;
+			if (!m_bSocketOpen) return;
 
 			CSockPack clPack = (CSockPack)clObj.AsyncState;
 			try
@@ -142,13 +142,12 @@ namespace Hexcentric.Networking
 					int iBytesReceived = clClientSocket.EndReceive(clObj);
 					if (0 == iBytesReceived) throw new SocketException((int)SocketError.ConnectionReset); // closed by the client: lost connection
 
-					char[] clArray			 = new char[iBytesReceived+1];
-					UTF8Encoding encoding	 = new UTF8Encoding();
-					Decoder clUTF8Decode	 = encoding.GetDecoder();
-					// for the size of the message above we are putting it into a clArray
-					clUTF8Decode.GetChars(clPack.m_aData, 0, iBytesReceived, clArray, 0);
+					char[] aChars			 = new char[iBytesReceived+1];
+					Decoder clUTF8Decode	 = new UTF8Encoding().GetDecoder();
+					// for the size of the message above we are putting it into aChars
+					clUTF8Decode.GetChars(clPack.m_aData, 0, iBytesReceived, aChars, 0);
 				
-					String clMessages		 = new String(clArray);
+					String clMessages		 = new String(aChars);
 				
 					m_clMessageProcessor.AddMessage(clMessages, clPack.m_clClient.GSClientID);
 

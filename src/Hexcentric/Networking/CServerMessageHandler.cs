@@ -41,7 +41,7 @@ namespace Hexcentric.Networking
 		private CClientMessages m_clClient1;
 		private CClientMessages m_clClient2;
 		private DProcessMessage m_dlProcessMessage = null;
-		private DProcessAllMessages m_dlProcessMessages = null;
+		private DProcessAllMessages m_dlProcessAllMessages = null;
 		private Queue m_clStoreMessages = null;
 		#endregion
 
@@ -50,7 +50,7 @@ namespace Hexcentric.Networking
 		public CServerMessageHandler()
 		{
 			m_dlProcessMessage = new DProcessMessage(this.ProcessMessage);
-			m_dlProcessMessages = new DProcessAllMessages(this.ProcessInGameMessages);
+			m_dlProcessAllMessages = new DProcessAllMessages(this.ProcessInGameMessages);
 
 			m_clClient1			  = new CClientMessages();
 			m_clClient2			  = new CClientMessages();
@@ -345,7 +345,7 @@ namespace Hexcentric.Networking
 								clCurrClient.m_eState = EClientState.WillingToRestart;
 
 								// if both are set to want to reset send each a pm_start message
-								// and set the m_dlProcessMessages to the version we use when we are actually playing
+								// and set the m_dlProcessAllMessages to the version we use when we are actually playing
 								if (EClientState.WillingToRestart == clOpponent.m_eState)
 								{
 									//The should synchronously start the same game.
@@ -355,7 +355,7 @@ namespace Hexcentric.Networking
 									int iSeed = new System.Random().Next();
 									m_clClient1.m_clMessages.Insert(0, new CSeed(iSeed));
 									m_clClient2.m_clMessages.Insert(0, new CSeed(iSeed));
-									m_dlProcessMessages = new DProcessAllMessages(this.ProcessSetClientsAsPlayingOnProcess);
+									m_dlProcessAllMessages = new DProcessAllMessages(this.ProcessSetClientsAsPlayingOnProcess);
 								}
 							}
 							break;
@@ -373,7 +373,7 @@ namespace Hexcentric.Networking
 
 		public void ProcessMessages()
 		{
-			m_dlProcessMessages();
+			m_dlProcessAllMessages();
 		}
 
 		private void ProcessInGameMessages()
@@ -390,7 +390,7 @@ namespace Hexcentric.Networking
 			m_clClient1.m_eState = EClientState.InPlay;
 			m_clClient2.m_eState = EClientState.InPlay;
 			
-			m_dlProcessMessages = new DProcessAllMessages(this.ProcessInGameMessages);
+			m_dlProcessAllMessages = new DProcessAllMessages(this.ProcessInGameMessages);
 			m_dlProcessMessage = new DProcessMessage(this.ProcessMessage);
 		}
 

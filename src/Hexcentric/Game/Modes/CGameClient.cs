@@ -501,8 +501,7 @@ namespace Hexcentric
          SBoardLoc stLoc = new SBoardLoc();
          
          // Go through all attack types
-         ArrayList aRandAttacks = clAttack.GValues;
-         foreach( Networking.CPAttackedMessage.CEntry clEntry in aRandAttacks )
+         foreach( Networking.CPAttackedMessage.CEntry clEntry in clAttack.GValues )
          {
             // Switch based on the enum type
             switch ( clEntry.m_eType )
